@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CustomAchievementView : MonoBehaviour {
+
+	void Start() {
+		Init();
+	}
+	
+	void Init() {
+	}
+
+}

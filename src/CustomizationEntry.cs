@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CustomizationEntry : MonoBehaviour {
+	public Customization customization;
+
+	public void OnPlayerActivate(){
+		if(Debug.isDebugBuild)
+			Debug.Log("Hitting customization");
+		if(!customization.enabled && Debug.isDebugBuild)
+			Debug.Log("Activating customization disabled");
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class QualityParticles : MonoBehaviour
+{
+	private void Start()
+	{
+		if (this.target == null)
+		{
+			this.target = base.GetComponent<ParticleSystem>();
+		}
+		if (this.target != null)
+		{
+			int num = Mathf.Min(this.particleRates.Length - 1, QualitySettings.GetQualityLevel());
+			if (this.particleRates.Length > 0)
+			{
+				ParticleSystem.EmissionModule emission = this.target.emission;
+				ParticleSystem.MinMaxCurve rateOverTime = new ParticleSystem.MinMaxCurve(this.particleRates[num]);
+				emission.rateOverTime = rateOverTime;
+			}
+			num = Mathf.Min(this.particleLifetimes.Length - 1, QualitySettings.GetQualityLevel());
+			if (this.particleLifetimes.Length > 0)
+			{
+				ParticleSystem.MainModule main = this.target.main;
+				main.startLifetime = this.particleLifetimes[num];
+			}
+		}
+	}
+
+	public float[] particleRates;
+
+	public float[] particleLifetimes;
+
+	public ParticleSystem target;
+}
