@@ -3,6 +3,7 @@
  * text captured first; it listens only while enabled.
  */
 using UnityEngine;
+using Localization;
 
 [RequireComponent(typeof (GUIText))]
 [AddComponentMenu("GenericToolBox/Localized GUIText")]

@@ -3,6 +3,7 @@
  * key.
  */
 using UnityEngine;
+using Localization;
 
 [AddComponentMenu("GenericToolBox/Localized TextMesh")]
 [RequireComponent(typeof (TextMesh))]

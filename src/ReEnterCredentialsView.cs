@@ -1,5 +1,6 @@
 using BrivoVex.Authentication;
 using UnityEngine;
+using SelsavexAPI = SwordAndGlory.Server.API;
 using UnityEngine.UI;
 
 public class ReEnterCredentialsView : MonoBehaviour

@@ -1,4 +1,5 @@
 using UnityEngine;
+namespace GameScenes {
     public static class SceneManager
     {
         public enum Scene { MainMenu, Home, Arena };
@@ -8,3 +9,4 @@ using UnityEngine;
             Application.LoadLevel(scene.ToString());
         }
     }
+}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SelsavexAPI = SwordAndGlory.Server.API;
 using System.Collections;
 using System.Collections.Generic;
 

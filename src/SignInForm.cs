@@ -2,6 +2,7 @@ using BrivoVex.Authentication;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using SelsavexAPI = SwordAndGlory.Server.API;
 using UnityEngine.UI;
 
 public class SignInForm : MonoBehaviour

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+namespace Localization {
 public static class Text {
 	private static System.Action _OnLoadLanguage;
 	public static event System.Action OnLoadLanguage {
@@ -79,4 +80,5 @@ public static class Text {
 			Debug.Log(key);//When there is a translation file loaded, then show the missing key
 		return key;
 	}
+}
 }

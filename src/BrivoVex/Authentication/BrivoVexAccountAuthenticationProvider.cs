@@ -2,6 +2,7 @@ namespace BrivoVex.Authentication
 {
     using System;
     using UnityEngine;
+using SelsavexAPI = SwordAndGlory.Server.API;
 
     public class LoginErrorArguments
     {
