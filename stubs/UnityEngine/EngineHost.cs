@@ -89,6 +89,7 @@ namespace UnityEngine {
 			levelLoadTime = 0f;
 			SceneManagement.SceneManager.ResetAll();
 			Resources.ClearCache();
+			GUI.ResetAll();
 			ActiveSceneName = "";
 		}
 
