@@ -83,7 +83,7 @@ public class CareerData
 	public int glory;
 	public int experience;
 	public RegionId lastRegion = RegionId.Home;
-	public int money = 999999888;
+	public int money = 0;
 	
 	public List<Adventure.Tag> tags;
 	public List<string> memories;

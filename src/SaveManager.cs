@@ -900,7 +900,7 @@ public class SaveManager : MonoBehaviour
     /// </summary>
     public void Save(bool sync = true)
     {
-		if (!Player.Instance.IsLoaded) {
+		if (!Player.Instance || !Player.Instance.IsLoaded) {
 			if (GameVersion.ShouldDebug ()) {
 				Debug.Log ("Skip Save because player is not loaded");
 			}
@@ -1152,6 +1152,19 @@ public class SaveManager : MonoBehaviour
         }
 
         return result;
+    }
+
+    public static string GetString(string key)
+    {
+        return Instance.GetString(Datastore.None, key);
+    }
+
+    public static void SetString(string key, string value)
+    {
+        if(Instance.GameData != null)
+        {
+            Instance.GameData.Put(key, value);
+        }
     }
 
     public string GetString(Datastore store, string key)
