@@ -65,14 +65,16 @@ public class Player : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Makes the given character the player's living character with a fresh career, counts the
-	/// game in the lifetime stats and saves.
+	/// Makes the given character the player's living character with a fresh career, keeps its
+	/// gender as the preferred one for the next creation, counts the game in the lifetime stats
+	/// and saves.
 	/// </summary>
 	public static void SetNewCharacter(CharacterData character) {
 		character.isAlive = true;
 		Instance.characterData = character;
 		Instance.careerData = new CareerData();
 		Instance.playerData.playerState = PlayerData.State.Home;
+		Instance.playerData.preferredGender = character.gender;
 		Instance.totalStats.gamesStarted++;
 		Instance.totalStats.charactersClan[(int)character.clan]++;
 		Save();
