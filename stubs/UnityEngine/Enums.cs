@@ -20,6 +20,7 @@ namespace UnityEngine {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 	public enum Space { World = 0, Self = 1 }
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	[System.Flags]
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 }
