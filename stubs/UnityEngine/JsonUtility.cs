@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.JsonUtility, on Newtonsoft.Json, with Unity's serializer rules: public and [SerializeField]
 // instance fields (not readonly, not [NonSerialized]) of primitive, string, enum (as int), engine struct (Vector3, Color...),
 // [Serializable] class/struct, array or List<T> types; no properties, no Dictionary or other System types; engine object
-// fields are not written. Constructors run before fields are filled; ISerializationCallbackReceiver hooks are called.
+// fields are left out. Constructors run before fields are filled; ISerializationCallbackReceiver hooks are called.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,9 +17,6 @@ namespace UnityEngine {
 		const int MaxDepth = 10;
 		static readonly object Skip = new object();
 		static readonly Dictionary<Type, List<FieldInfo>> fieldCache = new Dictionary<Type, List<FieldInfo>>();
-
-		// Host hook (e.g. the Resources loader): turns the JSON of an engine-object field into the object. Unset: such fields are left alone.
-		public static Func<JToken, Type, object> ResolveObject;
 
 		public static string ToJson(object obj) { return ToJson(obj, false); }
 		public static string ToJson(object obj, bool prettyPrint) {
@@ -69,15 +66,15 @@ namespace UnityEngine {
 		static bool IsComposite(Type t) {
 			if (t.IsAbstract || t.IsInterface || t.IsPointer || t.ContainsGenericParameters || typeof(Delegate).IsAssignableFrom(t)) return false;
 			if (t.Assembly == typeof(JsonUtility).Assembly) return t.IsValueType;
-			return (t.Attributes & TypeAttributes.Serializable) != 0 && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
+			return t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 		}
 		static bool IsSupported(Type t) {
-			if (IsLeaf(t) || IsEngineObject(t)) return true;
+			if (IsLeaf(t)) return true;
+			if (IsEngineObject(t)) return false;
 			Type e = ElementType(t);
 			if (e != null) return ElementType(e) == null && IsSupported(e);
 			return IsComposite(t);
 		}
-		static bool WritesObjects(Type t) { Type e = ElementType(t); return IsEngineObject(e ?? t); }
 
 		static List<FieldInfo> Fields(Type type) {
 			List<FieldInfo> list;
@@ -92,7 +89,7 @@ namespace UnityEngine {
 			list = new List<FieldInfo>();
 			foreach (Type t in chain)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSupported(f.FieldType))
+					if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSupported(f.FieldType))
 						list.Add(f);
 			fieldCache[type] = list;
 			return list;
@@ -112,7 +109,6 @@ namespace UnityEngine {
 			w.WriteStartObject();
 			if (depth <= MaxDepth)
 				foreach (FieldInfo f in Fields(obj.GetType())) {
-					if (WritesObjects(f.FieldType)) continue;
 					w.WritePropertyName(f.Name);
 					WriteValue(w, f.GetValue(obj), f.FieldType, depth + 1);
 				}
@@ -145,7 +141,6 @@ namespace UnityEngine {
 		}
 
 		static object Read(JToken tok, Type t, object existing, int depth) {
-			if (IsEngineObject(t)) return ResolveObject != null ? ResolveObject(tok, t) : Skip;
 			var jv = tok as JValue;
 			if (t == typeof(string)) return jv != null && jv.Value != null ? Convert.ToString(jv.Value, CultureInfo.InvariantCulture) : Skip;
 			if (IsLeaf(t)) {
@@ -162,7 +157,7 @@ namespace UnityEngine {
 				IList list = t.IsArray ? (IList)Array.CreateInstance(e, arr.Count) : (IList)Activator.CreateInstance(t);
 				for (int i = 0; i < arr.Count; i++) {
 					object item = Read(arr[i], e, null, depth);
-					if (item == Skip) item = IsEngineObject(e) ? null : Create(e);
+					if (item == Skip) item = Create(e);
 					if (t.IsArray) list[i] = item; else list.Add(item);
 				}
 				return list;
