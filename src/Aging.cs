@@ -133,6 +133,11 @@ public static class Aging
 		}
 	}
 
+	public static int GetAgeEffectLevel(float agingAmount, Perk.EffectType effectType)
+	{
+		return GetAgeEffectLevel((int)agingAmount, effectType);
+	}
+
 	public static float GetAgeEffectBonus(int agingAmount, Perk.EffectType effectType)
 	{
 		return GetAgeEffectLevel(agingAmount, effectType) * Perk.effectTypeFactors[effectType];

@@ -70,6 +70,8 @@ public class CharacterData
         }
     }
 
+    public string texture { get { return Texture; } set { Texture = value; } }
+
     public int Tier
     {
         get

@@ -40,7 +40,7 @@ public class CharacterMenu : MonoBehaviour {
 
 	CharacterData opponent;
 
-	public static void Open(CareerData careerData, CharacterData character, Action closeCallBack, bool forOpponent, CharacterData opponent)
+	public static void Open(CareerData careerData, CharacterData character, Action closeCallBack, bool forOpponent, CharacterData opponent = null)
 	{
 		if (string.IsNullOrEmpty(prefabName))
 		{

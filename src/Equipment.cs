@@ -5,7 +5,7 @@ public class Equipment : MonoBehaviour
 {
     public enum Slot
     {
-        WeaponHand, ShieldHand, Hat, Beard, Boots, Belt, Chest, Wrist, Undefined
+        WeaponHand, ShieldHand, Hat, Beard, Boots, Belt, Chest, Wrist, Undefined, None
     }
 
     private static Perk MakePerk(string id, string name, int tier, Perk.EffectType effectType, Perk.Condition condition, string description)

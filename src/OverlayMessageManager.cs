@@ -67,7 +67,7 @@ public class OverlayMessageManager : MonoBehaviour
 		return new Rect(Screen.width * 0.5f - messageSize.x * 0.5f * scale, -messageSize.y * scale, messageSize.x * scale, messageSize.y * scale);
 	}
 
-	public static void ShowMessage(string title, string text, Texture image)
+	public static void ShowMessage(string title, string text, Texture image = null)
 	{
 		if (Instance == null)
 			return;
@@ -75,7 +75,7 @@ public class OverlayMessageManager : MonoBehaviour
 		Instance.AddMessage(title, text, image);
 	}
 
-	public void AddMessage(string title, string text, Texture image)
+	public void AddMessage(string title, string text, Texture image = null)
 	{
 		if (GameVersion.ShouldDebug())
 			Debug.Log("Adding message " + title);

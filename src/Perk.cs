@@ -265,7 +265,13 @@ public class Perk
 		OpponentPreview,
 		NegativeHealth,
 		TitleGlory,
+		Personality,
+		Unknown,
 	}
+
+	public enum ConditionType { NONCOMBATACTIVATED = (int)Condition.NonCombat }
+
+	public static class Effect { public const EffectType None = EffectType.None; }
 
 	public string id = "0";
 	public string name = "Undefined";
@@ -275,7 +281,7 @@ public class Perk
 	public Category category;
 	public List <string> requiredPerks = new List <string>();
 
-	string description;
+	public string description;
 
 	public string gameVersion;
 	public bool isActive;
@@ -1307,7 +1313,7 @@ public class Perk
 		return GetConditionalLevel (data, effectType, opponent, perFight) * effectTypeFactors [effectType];
 	}
 
-	public static float GetConditionalLevel (CharacterData data, EffectType effectType, CharacterData opponent, bool perFight)
+	public static float GetConditionalLevel (CharacterData data, EffectType effectType, CharacterData opponent = null, bool perFight = false)
 	{
 		float value = 0;
 
