@@ -174,6 +174,7 @@ namespace UnityEngine {
 		public bool playAutomatically = true;
 		readonly List<AnimationState> states = new List<AnimationState>();
 		readonly List<AnimationState> queue = new List<AnimationState>();
+		List<KeyValuePair<string, AnimationClip>> added = new List<KeyValuePair<string, AnimationClip>>();	// copied by Instantiate
 		int builtFor, autoPlayedFor;	// instance ids, so that a copy made by Instantiate rebuilds its own states
 
 		List<AnimationState> States {
@@ -182,6 +183,7 @@ namespace UnityEngine {
 					builtFor = instanceId;
 					if (clip != null) Find(clip.name, clip);
 					foreach (AnimationClip c in clips) if (c != null) Find(c.name, c);
+					foreach (var a in added) { states.RemoveAll(s => s.name == a.Key && !s.playing); Find(a.Key, a.Value); }
 				}
 				return states;
 			}
@@ -261,6 +263,7 @@ namespace UnityEngine {
 			Sync();
 			states.RemoveAll(s => s.name == newName && !s.playing);
 			Find(newName, clip);
+			added.Add(new KeyValuePair<string, AnimationClip>(newName, clip));
 		}
 		public int GetClipCount() { return States.Count; }
 	}
