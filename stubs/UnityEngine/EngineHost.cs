@@ -410,7 +410,7 @@ namespace UnityEngine {
 			}
 		}
 		internal static bool Serialized(FieldInfo f) {
-			if (f.IsNotSerialized || f.IsStatic) return false;
+			if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsStatic) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 		static object CopyValue(object v, Dictionary<Object, Object> map, int depth) {
