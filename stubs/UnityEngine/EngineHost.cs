@@ -90,6 +90,7 @@ namespace UnityEngine {
 			SceneManagement.SceneManager.ResetAll();
 			Resources.ClearCache();
 			GUI.ResetAll();
+			Input.Clear();
 			ActiveSceneName = "";
 		}
 

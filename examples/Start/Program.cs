@@ -1,0 +1,81 @@
+// The start example: the host's part of the engine. It registers the scenes the boot goes through, runs the frame
+// loop, prints the log and what IMGUI, TextMesh and UI texts show, and reads typed input as the device:
+//   tap <object name>   a tap on the named object (through the camera, as a touch would)
+//   press <label>       a press of the GUI or UI button with that label
+//   key <KeyCode>       a key press
+//   wait <seconds>      let time pass
+//   quit
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using UnityEngine.SceneManagement;
+
+public static class Program {
+	static string lastScreen = "";
+
+	public static int Main(string[] args) {
+		Debug.echo = false;
+		Debug.logged += line => Console.WriteLine("log: " + line);
+		Scenes.RegisterAll();
+		SceneManager.LoadScene(0);
+		Settle();
+		string command;
+		while (!Application.quitRequested && (command = Console.ReadLine()) != null) {
+			command = command.Trim();
+			if (command.Length == 0) continue;
+			Console.WriteLine("> " + command);
+			string verb = command.Split(' ')[0].ToLowerInvariant(), arg = command.Substring(verb.Length).Trim();
+			switch (verb) {
+				case "tap": Tap(arg); break;
+				case "press": Press(arg); break;
+				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
+				case "wait": EngineHost.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+				case "quit": return 0;
+				default: Console.WriteLine("commands: tap <object>, press <label>, key <KeyCode>, wait <seconds>, quit"); continue;
+			}
+			Settle();
+		}
+		return 0;
+	}
+
+	/// <summary>Runs frames until the screen stops changing for a second (or 20 s pass), then prints it.</summary>
+	static void Settle() {
+		string last = null;
+		int still = 0;
+		for (int i = 0; i < 600 && still < 30 && !Application.quitRequested; i++) {
+			EngineHost.Step();
+			string screen = Screen();
+			still = screen == last ? still + 1 : 0;
+			last = screen;
+		}
+		if (last != lastScreen) Console.WriteLine(last);
+		lastScreen = last;
+	}
+
+	static string Screen() {
+		List<string> lines = new List<string> { "== scene " + SceneManager.GetActiveScene().name };
+		foreach (GUI.Entry e in GUI.Record) if (e.kind != "Texture") lines.Add("  gui " + e.kind + " \"" + e.text + "\"");
+		foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) if (!string.IsNullOrEmpty(t.text)) lines.Add("  3d \"" + t.text.Replace("\n", " / ") + "\" (" + t.gameObject.name + ")");
+		foreach (UnityEngine.UI.Text t in Object.FindObjectsOfType<UnityEngine.UI.Text>()) if (!string.IsNullOrEmpty(t.text)) lines.Add("  ui \"" + t.text.Replace("\n", " / ") + "\" (" + t.gameObject.name + ")");
+		return string.Join("\n", lines);
+	}
+
+	static void Tap(string name) {
+		GameObject go = Object.FindObjectsOfType<Collider>().Select(c => c.gameObject).FirstOrDefault(g => g.name == name);
+		if (go == null || Camera.main == null) { Console.WriteLine("nothing to tap named " + name); return; }
+		Vector3 point = Camera.main.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
+		Input.SetMouse(point, true);
+		EngineHost.Step();
+		Input.SetMouse(point, false);
+	}
+
+	static void Press(string label) {
+		foreach (UnityEngine.UI.Button b in Object.FindObjectsOfType<UnityEngine.UI.Button>()) {
+			UnityEngine.UI.Text t = b.GetComponentInChildren<UnityEngine.UI.Text>();
+			if (b.interactable && (b.gameObject.name == label || (t != null && t.text == label))) { b.onClick.Invoke(); return; }
+		}
+		GUI.QueuePress(label);
+	}
+}
