@@ -10,7 +10,6 @@ internal class ThirdPartyDriver : MonoBehaviour {
 	static ThirdPartyDriver instance;
 	readonly List<KeyValuePair<int, Action>> later = new List<KeyValuePair<int, Action>>();
 	internal readonly List<Tween> tweens = new List<Tween>();
-	int frame;
 
 	internal static ThirdPartyDriver Instance {
 		get {
@@ -27,23 +26,27 @@ internal class ThirdPartyDriver : MonoBehaviour {
 
 	// Runs the action on the main thread in a later frame than the current one (as a store or SDK answers).
 	internal static void Later(Action action) {
-		var d = Instance;
-		d.later.Add(new KeyValuePair<int, Action>(d.frame, action));
+		Instance.later.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
 	}
 
 	void Update() {
-		var due = later.FindAll(p => p.Key < frame);
-		later.RemoveAll(p => p.Key < frame);
-		frame++;
-		foreach (var p in due) {
-			try { p.Value(); } catch (Exception e) { Debug.LogException(e); }
-		}
+		int now = Time.frameCount;
+		var due = later.FindAll(p => p.Key < now);
+		later.RemoveAll(p => p.Key < now);
+		foreach (var p in due) Guard(p.Value);
 		foreach (var t in tweens.ToArray()) {
 			if (t.dead) continue;
 			if (t.owner == null) { t.dead = true; continue; }
-			if (!t.Advance(t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime)) t.dead = true;
+			bool running = false;
+			Guard(() => running = t.Advance(t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime));
+			if (!running) t.dead = true;
 		}
 		tweens.RemoveAll(t => t.dead);
+	}
+
+	// A callback that throws is reported as the engine reports script errors, and the rest still run.
+	static void Guard(Action action) {
+		try { action(); } catch (Exception e) { EngineHost.errors.Add(e); Debug.LogException(e); }
 	}
 }
 
