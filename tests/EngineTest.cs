@@ -14,6 +14,9 @@ public abstract class EngineTest : IDisposable {
 		dataPath = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+		Amazon.CognitoIdentity.CognitoCloud.Folder = Path.Combine(dataPath, "cloud");
+		UnityEngine.Analytics.Analytics.loggedEvents.Clear();
+		Prime31.FlurryAnalytics.loggedEvents.Clear();
 		EngineHost.Reset();
 		PlayerPrefs.Reload();
 	}
