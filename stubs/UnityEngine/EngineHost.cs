@@ -91,6 +91,8 @@ namespace UnityEngine {
 			Resources.ClearCache();
 			GUI.ResetAll();
 			Input.Clear();
+			Application.openedUrls.Clear();
+			Application.quitRequested = false;
 			ActiveSceneName = "";
 		}
 
@@ -120,6 +122,8 @@ namespace UnityEngine {
 		internal static void Register(GameObject go) { objects.Add(go); }
 
 		static void Frame() {
+			// Web requests finish in real time: give them some while any is pending, as frames would.
+			if (WWW.pendingRequests > 0) System.Threading.Thread.Sleep(5);
 			Time.frameCount++;
 			Time.unscaledDeltaTime = frameDelta;
 			Time.unscaledTime += frameDelta;
