@@ -1,7 +1,8 @@
 /*
  * Turns a tap or a click into the custom mouse messages of the 3D buttons. The first touch (or,
  * with no touch, the left mouse button) is cast as a ray from touchCamera (this object's camera,
- * else the main camera) into the scene, and the collider's game object it hits receives:
+ * else the main camera) into the scene, up to the camera's far plane and only against the layers in
+ * layerMask, and the collider's game object it hits receives:
  * OnMouseDownCustom on press, OnMouseCustom each frame while held over it, OnMouseUpCustom on
  * release (to the object that got the press) and OnMouseUpAsButtonCustom when the release is over
  * that same object. Receivers are optional. isTouched tells whether a press that hit a collider
@@ -13,7 +14,7 @@ using UnityEngine;
 
 public class TouchToMouseEvent : MonoBehaviour {
 	public Camera touchCamera;
-	public float maxDistance = Mathf.Infinity;
+	public int layerMask = Physics.DefaultRaycastLayers;
 
 	public bool isTouched { get; private set; }
 
@@ -67,7 +68,7 @@ public class TouchToMouseEvent : MonoBehaviour {
 		GameObject hitObject = null;
 		if (down || held || up) {
 			RaycastHit hit;
-			if (Physics.Raycast(cam.ScreenPointToRay(position), out hit, maxDistance))
+			if (Physics.Raycast(cam.ScreenPointToRay(position), out hit, cam.farClipPlane, layerMask))
 				hitObject = hit.collider.gameObject;
 		}
 
