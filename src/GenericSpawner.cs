@@ -167,7 +167,6 @@ public class GenericSpawner : MonoBehaviour
         {
             job = Job.Make(SpawnAmountAtCoroutine(amount, location));
             job.Start();
-            job.JobComplete += (bool obj) => { if (OnStopSpawning != null) OnStopSpawning(); };
         }
 		else
         {

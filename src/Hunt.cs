@@ -45,13 +45,12 @@ public class HuntRewardContainer
 
     public string ToString()
     {
-        // A count below 1 yields empty text; a single item shows the base money and glory
-        // unscaled, while larger counts show the perk-scaled totals.
+        // A count below 1 yields empty text.
         if (this.count < 1) return string.Empty;
         
         if(this.count == 1)
         {
-            return this.baseReward.nameSingle + " - " + (this.baseReward.money > 0 ? "$"+this.baseReward.money : string.Empty) + (this.baseReward.glory > 0 ? " +"+this.baseReward.glory+" Glory" : string.Empty);
+            return this.baseReward.nameSingle + " - " + (this.baseReward.money > 0 ? "$"+GetRewardMoney() : string.Empty) + (this.baseReward.glory > 0 ? " +"+GetRewardGlory()+" Glory" : string.Empty);
         } else
         {
             int cashReward = GetRewardMoney() ;
