@@ -107,11 +107,11 @@ public class AIWarrior : MonoBehaviour {
                     actionTimer = .05f;
                 }
 
-                if (warrior.IsTired) {
-                    actionTimer += .1f;
-                }
-                else if (warrior.IsExhausted) {
+                if (warrior.IsExhausted) {
                     actionTimer += .25f;
+                }
+                else if (warrior.IsTired) {
+                    actionTimer += .1f;
                 }
 
                 if (warrior.IsGuardUp && action != AIAction.Guard) {
@@ -210,8 +210,6 @@ public class AIWarrior : MonoBehaviour {
     public void Init() {
         opponent = Combat.Instance.warriorOne;
 
-        actionTimeMod = 4f / (1 + difficulty);
-
         lastErrorCheck = -100;
 
         actionPreferences[AIAction.AttackCarefulPower] = 0;
@@ -225,6 +223,7 @@ public class AIWarrior : MonoBehaviour {
         }
 
         difficulty = Mathf.Clamp(difficulty, 0, maxDifficulty);
+        actionTimeMod = 4f / (1 + difficulty);
 
         if (warrior.characterData.perks.Contains("fighting_style_defensive")) {
             actionPreferences[AIAction.AttackCarefulFast] *= 2;
@@ -307,7 +306,7 @@ public class AIWarrior : MonoBehaviour {
                             dominances[Attack.Type.CarefulPower] += Perk.GetEffectStrength(p);
                         }
                         else if (p.condition == Perk.Condition.ShieldBash) {
-                            dominances[Attack.Type.CarefulPower] += Perk.GetEffectStrength(p);
+                            dominances[Attack.Type.Bash] += Perk.GetEffectStrength(p);
                         }
                     }
                 }
@@ -374,7 +373,7 @@ public class AIWarrior : MonoBehaviour {
                             dominances[Attack.Type.CarefulPower] -= Perk.GetEffectStrength(p);
                         }
                         else if (p.condition == Perk.Condition.ShieldBash) {
-                            dominances[Attack.Type.CarefulPower] -= Perk.GetEffectStrength(p);
+                            dominances[Attack.Type.Bash] -= Perk.GetEffectStrength(p);
                         }
                     }
                 }
@@ -460,12 +459,12 @@ public class AIWarrior : MonoBehaviour {
             return BehaviourState.Probe;
         }
 
-        if (warrior.characterData.perks.Contains("Unpredictable")) {
+        if (warrior.characterData.perks.Contains("unpredictable")) {
             if (warrior.randomActive) {
                 return BehaviourState.Attack;
             }
             var v = Enum.GetValues(typeof(BehaviourState));
-            return (BehaviourState)v.GetValue(UnityEngine.Random.Range(0, v.Length - 1));
+            return (BehaviourState)v.GetValue(UnityEngine.Random.Range(0, v.Length));
         }
         return BehaviourState.Attack;
     }
@@ -1022,7 +1021,7 @@ public class AIWarrior : MonoBehaviour {
             prefs[action] *= 5;
         }
 
-        if (Combat.Instance.combatTime < 15 && warrior.characterData.perks.Contains("Impulsive")) {
+        if (Combat.Instance.combatTime < 15 && warrior.characterData.perks.Contains("impulsive")) {
             prefs[AIAction.Idle] *= .1f;
         }
 

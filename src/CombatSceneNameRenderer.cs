@@ -257,6 +257,10 @@ public class CombatSceneNameRenderer : MonoBehaviour
 			causeLabel.text = "For Test";
 			return true;
 		}
+		if (AdventureManager.Instance == null || AdventureManager.Instance.LastChoice == null)
+		{
+			return false;
+		}
 		string causeString = AutomaticPerkManager.GetCauseString(AdventureManager.Instance.LastChoice.tags);
 		if (!string.IsNullOrEmpty(causeString))
 		{

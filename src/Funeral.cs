@@ -74,7 +74,7 @@ public class Funeral : MonoBehaviour
 		if (lifeTitle.title==null || lifeTitle.title==string.Empty)
 		{
 			LifeTitleFactory titleFactory=new LifeTitleFactory();
-			titleFactory.GetTitle(career,character);
+			lifeTitle=titleFactory.GetTitle(career,character);
 		}
 
 		statsTitlesString=CreateStatsTitles();
@@ -372,7 +372,7 @@ public class Funeral : MonoBehaviour
 		{
 			if (career.tags.Contains(Adventure.Tag.Married))
 			{
-				body+="\n[He] was married, and he ";
+				body+="\n[He] was married, and [he] ";
 			}
 			else
 			{

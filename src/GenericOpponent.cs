@@ -204,7 +204,7 @@ public static class GenericOpponent
 			}
 			else if (array[i] == "randomdiff")
 			{
-				level = SetLevel(UnityEngine.Random.Range(0, 2), tier, characterData);
+				level = SetLevel(UnityEngine.Random.Range(0, 3), tier, characterData);
 			}
 			else if (array[i] == "christian")
 			{
@@ -342,7 +342,7 @@ public static class GenericOpponent
 		}
 		if (characterData.clan == Clan.NoClan)
 		{
-			int num2 = UnityEngine.Random.Range(1, 4);
+			int num2 = UnityEngine.Random.Range(1, 5);
 			if (num2 == 1)
 			{
 				characterData.AddPerk("elk_clan");
@@ -404,7 +404,7 @@ public static class GenericOpponent
 			}
 			else
 			{
-				int num4 = UnityEngine.Random.Range(1, 10);
+				int num4 = UnityEngine.Random.Range(1, 11);
 				if (num4 == 1)
 				{
 					characterData.AddPerk("openminded");
@@ -500,7 +500,7 @@ public static class GenericOpponent
 			{
 				break;
 			}
-			int index = UnityEngine.Random.Range(0, list2.Count - 1);
+			int index = UnityEngine.Random.Range(0, list2.Count);
 			text = list2[index];
 			characterData.perks.Add(text);
 			list2.Remove(text);
@@ -540,7 +540,7 @@ public static class GenericOpponent
 		}
 		else if (characterData.perks.Contains("warrior"))
 		{
-			int num5 = UnityEngine.Random.Range(0, 5);
+			int num5 = UnityEngine.Random.Range(0, 6);
 			if (num5 == 0)
 			{
 				characterData.equipment.Add("shield_black_arrows");
@@ -730,12 +730,12 @@ public static class GenericOpponent
 			if (UnityEngine.Random.value < 0.25f)
 			{
 				string[] array2 = new string[] { "necklace_dualaxe", "necklace_fangs", "necklace_knot", "necklace_thor" };
-				characterData.equipment.Add(array2[UnityEngine.Random.Range(0, 3)]);
+				characterData.equipment.Add(array2[UnityEngine.Random.Range(0, array2.Length)]);
 			}
 			if (UnityEngine.Random.value < 0.25f)
 			{
 				string[] array3 = new string[] { "bracelet_1", "bracelet_2", "bracelet_3" };
-				characterData.equipment.Add(array3[UnityEngine.Random.Range(0, 2)]);
+				characterData.equipment.Add(array3[UnityEngine.Random.Range(0, array3.Length)]);
 			}
 		}
 		else if (Player.GetCharacterData().Tier > 2)
@@ -743,12 +743,12 @@ public static class GenericOpponent
 			if (UnityEngine.Random.value < 0.75f)
 			{
 				string[] array4 = new string[] { "necklace_dualaxe", "necklace_fangs", "necklace_knot", "necklace_thor" };
-				characterData.equipment.Add(array4[UnityEngine.Random.Range(0, 3)]);
+				characterData.equipment.Add(array4[UnityEngine.Random.Range(0, array4.Length)]);
 			}
 			if (UnityEngine.Random.value < 0.75f)
 			{
 				string[] array5 = new string[] { "bracelet_1", "bracelet_2", "bracelet_3" };
-				characterData.equipment.Add(array5[UnityEngine.Random.Range(0, 2)]);
+				characterData.equipment.Add(array5[UnityEngine.Random.Range(0, array5.Length)]);
 			}
 		}
 		if (characterData.Tier == 2)
@@ -947,15 +947,15 @@ public static class GenericOpponent
 			}
 			else if (data.clan == Clan.Foreigner)
 			{
-				text = genericNamesForeignFemale[UnityEngine.Random.Range(0, genericNamesForeignFemale.Length - 1)];
+				text = genericNamesForeignFemale[UnityEngine.Random.Range(0, genericNamesForeignFemale.Length)];
 			}
 			else if (data.religion == Religion.Christian)
 			{
-				text = genericNamesChristianFemale[UnityEngine.Random.Range(0, genericNamesChristianFemale.Length - 1)];
+				text = genericNamesChristianFemale[UnityEngine.Random.Range(0, genericNamesChristianFemale.Length)];
 			}
 			else if (data.religion == Religion.Pagan)
 			{
-				text = genericNamesPaganFemale[UnityEngine.Random.Range(0, genericNamesPaganFemale.Length - 1)];
+				text = genericNamesPaganFemale[UnityEngine.Random.Range(0, genericNamesPaganFemale.Length)];
 			}
 			else
 			{
@@ -1000,15 +1000,15 @@ public static class GenericOpponent
 			}
 			else if (data.clan == Clan.Foreigner)
 			{
-				text2 = genericNamesForeignMale[UnityEngine.Random.Range(0, genericNamesForeignMale.Length - 1)];
+				text2 = genericNamesForeignMale[UnityEngine.Random.Range(0, genericNamesForeignMale.Length)];
 			}
 			else if (data.religion == Religion.Christian)
 			{
-				text2 = genericNamesChristianMale[UnityEngine.Random.Range(0, genericNamesChristianMale.Length - 1)];
+				text2 = genericNamesChristianMale[UnityEngine.Random.Range(0, genericNamesChristianMale.Length)];
 			}
 			else if (data.religion == Religion.Pagan)
 			{
-				text2 = genericNamesPaganMale[UnityEngine.Random.Range(0, genericNamesPaganMale.Length - 1)];
+				text2 = genericNamesPaganMale[UnityEngine.Random.Range(0, genericNamesPaganMale.Length)];
 			}
 			else
 			{
@@ -1325,7 +1325,7 @@ public static class GenericOpponent
 		{
 			if (num <= 0.25f)
 			{
-				result = "of " + nicksPlace[UnityEngine.Random.Range(0, nicksPlace.Length - 1)];
+				result = "of " + nicksPlace[UnityEngine.Random.Range(0, nicksPlace.Length)];
 			}
 			else if (num <= 0.3f && data.clan == Clan.Bear)
 			{
@@ -1341,7 +1341,7 @@ public static class GenericOpponent
 			}
 			else if (num <= 0.6f)
 			{
-				result = nicksRandomMale[UnityEngine.Random.Range(0, nicksRandomMale.Length - 1)];
+				result = data.gender == Gender.Female ? nicksRandomFemale[UnityEngine.Random.Range(0, nicksRandomFemale.Length)] : nicksRandomMale[UnityEngine.Random.Range(0, nicksRandomMale.Length)];
 			}
 		}
 		return result;

@@ -292,23 +292,13 @@ public class LifeTitleFactory {
             if (scores.ContainsKey(tag))
                 scores[tag]++;
 
-            if (positiveCrossovers.ContainsKey(tag))
-            {
-                for (int i = 0; i < positiveCrossovers[tag].Length; i++)
-                {
-                    if (positiveCrossovers[tag][i] == tag)
-                        scores[tag] += 0.2f;
-                }
-            }
+            foreach (KeyValuePair<Adventure.Tag, Adventure.Tag[]> pair in positiveCrossovers)
+                if (System.Array.IndexOf(pair.Value, tag) >= 0)
+                    scores[pair.Key] += 0.2f;
 
-            if (negativeCrossovers.ContainsKey(tag))
-            {
-                for (int i = 0; i < negativeCrossovers[tag].Length; i++)
-                {
-                    if (negativeCrossovers[tag][i] == tag)
-                        scores[tag] += 0.25f;
-                }
-            }
+            foreach (KeyValuePair<Adventure.Tag, Adventure.Tag[]> pair in negativeCrossovers)
+                if (System.Array.IndexOf(pair.Value, tag) >= 0)
+                    scores[pair.Key] -= 0.25f;
         }
 
         // Double up on tags because 1-tag choices are sadly common
@@ -325,23 +315,13 @@ public class LifeTitleFactory {
                     if (scores.ContainsKey(tag))
                         scores[tag]+= (character.level - 1);
 
-                    if (positiveCrossovers.ContainsKey(tag))
-                    {
-                        for (int j = 0; j < positiveCrossovers[tag].Length; j++)
-                        {
-                            if (positiveCrossovers[tag][j] == tag)
-                                scores[tag] += (character.level - 1) * 0.2f;;
-                        }
-                    }
+                    foreach (KeyValuePair<Adventure.Tag, Adventure.Tag[]> pair in positiveCrossovers)
+                        if (System.Array.IndexOf(pair.Value, tag) >= 0)
+                            scores[pair.Key] += (character.level - 1) * 0.2f;
 
-                    if (negativeCrossovers.ContainsKey(tag))
-                    {
-                        for (int j = 0; j < negativeCrossovers[tag].Length; j++)
-                        {
-                            if (negativeCrossovers[tag][j] == tag)
-                                scores[tag] += (character.level - 1) * 0.25f;;
-                        }
-                    }
+                    foreach (KeyValuePair<Adventure.Tag, Adventure.Tag[]> pair in negativeCrossovers)
+                        if (System.Array.IndexOf(pair.Value, tag) >= 0)
+                            scores[pair.Key] -= (character.level - 1) * 0.25f;
                 }
             }
         }

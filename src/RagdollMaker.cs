@@ -68,9 +68,9 @@ public class RagdollMaker : MonoBehaviour
             }
         }
 
-        strikeForce.x += UnityEngine.Random.Range(-strikeForceMin.x, strikeForceMin.x);
-        strikeForce.y += UnityEngine.Random.Range(-strikeForceMin.y, strikeForceMin.y);
-        strikeForce.z += UnityEngine.Random.Range(-strikeForceMin.z, strikeForceMin.z);
+        strikeForce.x += UnityEngine.Random.Range(strikeForceMin.x, strikeForceMax.x);
+        strikeForce.y += UnityEngine.Random.Range(strikeForceMin.y, strikeForceMax.y);
+        strikeForce.z += UnityEngine.Random.Range(strikeForceMin.z, strikeForceMax.z);
     }
 
     public void Ragdoll()

@@ -58,7 +58,7 @@ public class StaminaDisplay : MonoBehaviour
     void SetSize()
     {
         float result = (_warrior.combatData.baseStamina - staminaAtMinWidth) / (staminaAtMaxWidth - staminaAtMinWidth);
-        float width = Mathf.Clamp(result * (maxWidth - minWidth), minWidth, maxWidth);
+        float width = Mathf.Clamp(minWidth + result * (maxWidth - minWidth), minWidth, maxWidth);
 
         Vector2 sizeDelta = barNormal.rectTransform.sizeDelta;
         sizeDelta.x = width;

@@ -95,7 +95,7 @@ public class StyleRewardManager : MonoBehaviour {
 		{
 				
 			AddReward("opponent",combatGlory,false);
-			if(AdventureManager.Instance.LastChoice != null && AdventureManager.Instance.LastChoice.isGlorious)
+			if(AdventureManager.Instance != null && AdventureManager.Instance.LastChoice != null && AdventureManager.Instance.LastChoice.isGlorious)
 				AddReward("Glorious Death",1000,true);
 				
 			lifeTitle = Player.GetCareerData().title;		

@@ -23,6 +23,18 @@ public interface IWarrior
         set;
     }
 
+    Warrior.State state { get; }
+    Attack attack { get; }
+    bool IsBroken { get; }
+    bool IsExhausted { get; }
+    bool IsGuardUp { get; }
+    bool IsLosing { get; }
+    bool IsDefenseLow { get; }
+    bool IsTired { get; }
+    List<Attack.Type> lastAttacks { get; }
+    bool randomActive { get; }
+    bool IsWinning { get; }
+
     void Heal(int amount);
     void Celebrate();
     void Salute();
@@ -356,7 +368,7 @@ public class Warrior : MonoBehaviour, IWarrior
 
         for (int i = 0; i < zones.Count; i++)
         {
-            value *= zones[i].DefenseModifier;
+            value += zones[i].DefenseModifier;
         }
 
         return value;
