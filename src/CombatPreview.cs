@@ -159,8 +159,8 @@ public class CombatPreview
 		}
 		if (target.aging > 0)
 		{
-			num += Aging.GetAgeEffectLevel((float)target.aging, Perk.EffectType.Speed);
-			num += Aging.GetAgeEffectLevel((float)target.aging, Perk.EffectType.Stamina);
+			num += Aging.GetAgeEffectLevel(target.aging, Perk.EffectType.Speed);
+			num += Aging.GetAgeEffectLevel(target.aging, Perk.EffectType.Stamina);
 		}
 		if (num < 1f)
 		{
