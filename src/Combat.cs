@@ -31,7 +31,7 @@ public class Combat : MonoBehaviour {
 	/// <summary>
 	/// Distance between the fighters' hit boxes within which a lethal attack lands.
 	/// </summary>
-	public float reach = 3f;
+	public float reach = 3.5f;
 
 	public CombatLocation currentLocation { get; private set; }
 	public CombatStats stats { get; private set; }

@@ -1,0 +1,244 @@
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The arena as its scripts look it up: Game, SaveManager, Player, CharacterFactory with a warrior model,
+/// PlayerController, a main camera with CombatCamera, the status line, the input buttons and Combat.</summary>
+public abstract class ArenaTest : EngineTest {
+	protected Combat combat;
+	protected AttackButton attackButton;
+	protected ShieldButton shieldButton;
+	protected CombatStatusDisplayText statusText;
+
+	const string warriorJson = @"{""name"":""Warrior"",""components"":[{""type"":""CharacterController""},{""type"":""Animation""},{""type"":""MeshRenderer""},{""type"":""OutlineColorManager""},
+		{""type"":""Warrior"",""fields"":{""mainRenderer"":{""$ref"":""""},""hitBox"":{""$ref"":""HitBox""},""weaponPosHome"":{""$ref"":""WeaponHome""},""weaponPosCombat"":{""$ref"":""WeaponCombat""},
+		""shieldPos"":{""$ref"":""Shield""},""beardPos"":{""$ref"":""Beard""},""headGearPos"":{""$ref"":""Head""},""chestPos"":{""$ref"":""Chest""},""rightHandPos"":{""$ref"":""RightHand""},""leftHandPos"":{""$ref"":""LeftHand""}}}],
+		""children"":[{""name"":""HitBox"",""components"":[{""type"":""BoxCollider""}]},{""name"":""Model"",""components"":[{""type"":""WarriorAnimationMessageForwarder"",""fields"":{""target"":{""$ref"":""""}}}]},
+		{""name"":""WeaponHome""},{""name"":""WeaponCombat""},{""name"":""Shield""},{""name"":""Beard""},{""name"":""Head""},{""name"":""Chest""},{""name"":""RightHand""},{""name"":""LeftHand""}]}";
+
+	protected static GameObject WarriorPrefab() {
+		GameObject prefab = AssetJson.BuildPrefab(JObject.Parse(warriorJson), "Warrior");
+		Warrior w = prefab.GetComponent<Warrior>();
+		w.ragdollPrefab = AssetJson.BuildPrefab(JObject.Parse(@"{""name"":""Ragdoll"",""children"":[{""name"":""lower_spine"",""components"":[{""type"":""Rigidbody""}]}]}"), "Ragdoll");
+		w.salute = Clip("salute", 2f); w.idleBattle = Clip("idle", 1f); w.attackFast = Clip("fast", 0.8f); w.attackCarefulFast = Clip("careful", 0.8f);
+		w.attackPower = Clip("power", 1.2f); w.bash = Clip("bash", 0.8f); w.guard = Clip("guard", 1f); w.recoil = Clip("recoil", 0.6f);
+		w.advance = Clip("advance", 1f); w.block = Clip("block", 0.5f); w.retreat = Clip("retreat", 1f);
+		return prefab;
+	}
+
+	static AnimationClip Clip(string name, float length) {
+		AnimationClip clip = new AnimationClip();
+		clip.name = name;
+		clip.length = length;
+		return clip;
+	}
+
+	protected static CharacterData Character(string name, int level) {
+		CharacterData data = new CharacterData();
+		data.name = name;
+		data.level = level;
+		return data;
+	}
+
+	/// <summary>Builds the arena with a living player character and the given opponent; the intro lasts 1 s.</summary>
+	protected void BuildArena(CharacterData player, CharacterData opponent) {
+		EngineHost.Build(() => {
+			new GameObject("Game").AddComponent<Game>();
+			new GameObject("SaveManager").AddComponent<SaveManager>();
+		});
+		Player.Load();
+		Player.SetNewCharacter(player);
+		EngineHost.Build(() => {
+			CharacterFactory factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
+			factory.baseCharacterPrefab = factory.baseFemaleCharacterPrefab = WarriorPrefab();
+			new GameObject("PlayerController").AddComponent<PlayerController>();
+			GameObject cam = new GameObject("Main Camera");
+			cam.tag = "MainCamera";
+			cam.AddComponent<Camera>();
+			cam.AddComponent<CombatCamera>();
+			statusText = new GameObject("Status").AddComponent<CombatStatusDisplayText>();
+			statusText.textObject = statusText.gameObject.AddComponent<TextMesh>();
+			statusText.gameObject.AddComponent<MeshRenderer>();
+			attackButton = Button<AttackButton>("AttackButton");
+			shieldButton = Button<ShieldButton>("ShieldButton");
+			combat = new GameObject("Combat").AddComponent<Combat>();
+			combat.warriorTwo = factory.GetCombatCharacter(opponent).GetComponent<Warrior>();
+			combat.warriorTwo.transform.position = new Vector3(0, 0, 2.5f);
+			combat.statusText = statusText;
+			combat.introTime = 1f;
+			combat.outroTime = 1f;
+		});
+	}
+
+	static T Button<T>(string name) where T : MonoBehaviour {
+		GameObject go = new GameObject(name);
+		go.AddComponent<BoxCollider>();
+		SpriteRenderer sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+		sprite.transform.parent = go.transform;
+		T button = go.AddComponent<T>();
+		if (button is AttackButton) {
+			AttackButton a = button as AttackButton;
+			a.buttonRenderer = sprite; a.buttonTransform = go.transform;
+			Set(a, "tired", new GameObject("tired")); Set(a, "exhausted", new GameObject("exhausted"));
+		}
+		else {
+			ShieldButton s = button as ShieldButton;
+			s.buttonRenderer = sprite; s.buttonTransform = go.transform;
+			s.low = new GameObject("low"); s.broken = new GameObject("broken");
+		}
+		return button;
+	}
+
+	static void Set(object target, string field, object value) {
+		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+	}
+
+	protected void StartFight() {
+		Assert.True(EngineHost.RunUntil(() => Combat.state == Gamestate.Play, 200));
+		EngineHost.Run(0.2f);
+	}
+
+	/// <summary>The attack's animation event: the attack becomes lethal and Combat lands it if in reach.</summary>
+	protected static void Strike(Warrior warrior) {
+		warrior.GetComponentInChildren<WarriorAnimationMessageForwarder>().StartAttack();
+		EngineHost.Step();
+	}
+}
+
+public class CombatTests : ArenaTest {
+	[Fact]
+	public void J43_TheOpponentFightsOnItsOwn() {
+		BuildArena(Character("Hero", 3), Character("Foe", 3));
+		StartFight();
+		AIWarrior ai = combat.warriorTwo.GetComponent<AIWarrior>();
+		Assert.NotNull(ai);
+		Assert.True(EngineHost.RunUntil(() => combat.warriorTwo.state == Warrior.State.Attacking || combat.warriorTwo.IsGuardUp, 1800));
+	}
+
+	[Fact]
+	public void J45_J44_TapAttacksFastAndTheHitLandsOnTheOpponent() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight();
+		combat.warriorTwo.GetComponent<AIWarrior>().isActive = false;
+		Input.PressKey(KeyCode.Alpha2);
+		EngineHost.Step(3);
+		Assert.Equal(Warrior.State.Attacking, combat.warriorOne.state);
+		Assert.Equal(Attack.Type.Fast, combat.warriorOne.attack.type);
+		float defense = combat.warriorTwo.combatData.defense;
+		Strike(combat.warriorOne);
+		Assert.True(combat.warriorTwo.combatData.defense < defense);
+		Assert.Equal(1, combat.stats.hitsFast);
+		Assert.Equal(1, combat.stats.attacksFast);
+	}
+
+	[Fact]
+	public void J46_HoldGuardsAndQuickReleaseBashes() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight();
+		Input.SetKey(KeyCode.Alpha1, true);
+		EngineHost.Step(2);
+		Assert.True(combat.warriorOne.IsGuardUp);
+		Input.SetKey(KeyCode.Alpha1, false);
+		EngineHost.Step(2);
+		Assert.False(combat.warriorOne.IsGuardUp);
+		Assert.Equal(Attack.Type.Bash, combat.warriorOne.attack.type);
+	}
+
+	[Fact]
+	public void J53_J56_WinningByKillAppliesVictoryExperienceAndGlory() {
+		BuildArena(Character("Hero", 1), Character("Foe", 3));
+		StartFight();
+		Warrior foe = combat.warriorTwo;
+		foe.GetComponent<AIWarrior>().isActive = false;
+		for (int i = 0; i < 2 && foe.IsAlive; i++) {
+			foe.combatData.defense = 0;
+			combat.warriorOne.state = Warrior.State.Idle;
+			combat.warriorOne.FastAttack();
+			Strike(combat.warriorOne);
+		}
+		Assert.False(foe.IsAlive);
+		Assert.Equal(Gamestate.Over, Combat.state);
+		CareerData career = Player.GetCareerData();
+		Assert.Equal(1, career.victories);
+		Assert.Equal(Experience.GetCombatExperience(Player.GetCharacterData(), foe.characterData, career.version), career.experience);
+		Assert.True(career.glory > 0);
+		Assert.Equal(1, combat.stats.wasFirstBlood);
+		Assert.Equal(1, career.defeatedClans[(int)foe.characterData.clan]);
+		Assert.StartsWith("You killed the enemy", statusText.textObject.text);
+	}
+
+	[Fact]
+	public void J74_DyingSendsTheCharacterToTheGraveyardAndTheFuneral() {
+		bool funeral = false;
+		EngineHost.RegisterScene("Funeral-1", 5, () => funeral = true);
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight();
+		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
+		foe.GetComponent<AIWarrior>().isActive = false;
+		for (int i = 0; i < 2 && hero.IsAlive; i++) {
+			hero.combatData.defense = 0;
+			foe.state = Warrior.State.Idle;
+			foe.FastAttack();
+			Strike(foe);
+		}
+		Assert.False(Player.GetCharacterData().isAlive);
+		Assert.Equal(1, Player.Instance.totalStats.deaths);
+		Assert.Contains(new Graveyard().characters, m => m.Name == "Hero");
+		Input.SetKey(KeyCode.Space, true);
+		Assert.True(EngineHost.RunUntil(() => funeral, 200));
+	}
+
+	[Fact]
+	public void J118_WinFightCheatEndsTheFightForThePlayer() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight();
+		combat.EndCombat();
+		Assert.Equal(Gamestate.Over, Combat.state);
+		Assert.Equal(1, Player.GetCareerData().victories);
+	}
+
+	[Fact]
+	public void PowerBeatsFastWhenBothLandAtOnce() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight();
+		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
+		foe.GetComponent<AIWarrior>().isActive = false;
+		hero.state = foe.state = Warrior.State.Idle;
+		hero.PowerAttack();
+		foe.FastAttack();
+		hero.GetComponentInChildren<WarriorAnimationMessageForwarder>().StartAttack();
+		Strike(foe);
+		Assert.Equal(1, combat.stats.hitsPower);
+		Assert.Equal(1, combat.stats.hitCountDomination);
+		Assert.Equal(0, combat.stats.GetTotalHitsReceived());
+	}
+
+	[Fact]
+	public void EqualAttacksWithEqualDominanceParry() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight();
+		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
+		foe.GetComponent<AIWarrior>().isActive = false;
+		hero.state = foe.state = Warrior.State.Idle;
+		hero.FastAttack();
+		foe.FastAttack();
+		hero.GetComponentInChildren<WarriorAnimationMessageForwarder>().StartAttack();
+		Strike(foe);
+		Assert.Equal(1, combat.stats.parryCount);
+		Assert.Equal(0, combat.stats.GetTotalHits());
+		Assert.Equal(Warrior.State.Recoil, hero.state);
+	}
+
+	[Fact]
+	public void AnAttackOutOfReachMisses() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight();
+		combat.warriorTwo.GetComponent<AIWarrior>().isActive = false;
+		combat.warriorTwo.transform.position = new Vector3(0, 0, 9f);
+		combat.warriorOne.state = Warrior.State.Idle;
+		combat.warriorOne.FastAttack();
+		Strike(combat.warriorOne);
+		Assert.Equal(0, combat.stats.GetTotalHits());
+	}
+}
