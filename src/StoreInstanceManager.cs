@@ -62,6 +62,7 @@ public class StoreInstanceManager : MonoBehaviour
 		SetDisplays();
 		InitEpicPointToSilverButton();
 		
+		if(buyButtons != null) buyButtons.ForEach(b => b.OnButtonPress += RegisterButtonHit);
 		//if we're jsut opening the scene, initialize the buy buttons
 		if(Store.Instance != null)
 		{
