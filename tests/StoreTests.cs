@@ -1,0 +1,132 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StoreTests : EngineTest {
+	static void NewPlayer(int epic, int money) {
+		new GameObject("SaveManager").AddComponent<SaveManager>();
+		Player.Load();
+		Player.GetPlayerData().epicPoints = epic;
+		Player.GetCareerData().money = money;
+	}
+
+	static void Press(Component button) { button.SendMessage("OnMouseUpAsButtonCustom"); }
+
+	static StoreInstanceManager OpenScreen(StoreInstanceManager.Page page) {
+		Store.Open(page, "test");
+		EngineHost.Run(4);
+		return Object.FindObjectOfType<StoreInstanceManager>();
+	}
+
+	static GenericButton BuyButton(StoreInstanceManager screen, int i) {
+		return screen.epicButtonsPos.GetComponentsInChildren<GenericButton>()[i];
+	}
+
+	public override void Dispose() {
+		Prime31.GoogleIAB.testPaid = false;
+		UnityEngine.Purchasing.UnityPurchasing.testPaid = false;
+		Application.platform = RuntimePlatform.LinuxPlayer;
+		base.Dispose();
+	}
+
+	[Fact]
+	public void J93_StoreScreenListsProductsAndAnUnpaidPurchaseFails() {
+		NewPlayer(30, 100);
+		StoreInstanceManager screen = OpenScreen(StoreInstanceManager.Page.EpicPoints);
+		Assert.Equal("€30", screen.epicDisplays[0].text);
+		Assert.Equal("$100", screen.silverDisplays[0].text);
+		Assert.Equal("epic_points_c_3\n$0.99", BuyButton(screen, 0).GetComponentInChildren<TextMesh>().text);
+		Press(BuyButton(screen, 0));
+		Assert.Equal("Please wait..", screen.transactionScreenStatus.text);
+		EngineHost.Step(3);
+		Assert.Equal("Failed:\nepic_points_c_3", screen.transactionScreenStatus.text);
+		Assert.Equal(30, Player.GetPlayerData().epicPoints);
+	}
+
+	[Fact]
+	public void J93_EpicPointsTurnIntoSilverOnlyWhenShortOfSilver() {
+		NewPlayer(30, 100);
+		StoreInstanceManager screen = OpenScreen(StoreInstanceManager.Page.SilverCoins);
+		Assert.Equal("Turn €25 into $500", screen.epicToSilverButton.GetComponentInChildren<TextMesh>().text);
+		Press(screen.epicToSilverButton);
+		Assert.Equal(5, Player.GetPlayerData().epicPoints);
+		Assert.Equal(600, Player.GetCareerData().money);
+		Assert.Equal("You need at least €25", screen.epicToSilverButton.GetComponentInChildren<TextMesh>().text);
+		Player.GetPlayerData().epicPoints = 100;
+		Player.GetCareerData().money = 10000;
+		Store.GetSilverWithEpic(500);
+		Assert.Equal(100, Player.GetPlayerData().epicPoints);
+	}
+
+	[Fact]
+	public void J93_BuyButtonsStillWorkAfterTheStoreIsReopened() {
+		NewPlayer(0, 0);
+		StoreInstanceManager screen = OpenScreen(StoreInstanceManager.Page.EpicPoints);
+		Store.Close();
+		Assert.False(Store.Instance.isOpen);
+		OpenScreen(StoreInstanceManager.Page.EpicPoints);
+		Press(BuyButton(screen, 1));
+		Assert.Equal("Please wait..", screen.transactionScreenStatus.text);
+	}
+
+	[Fact]
+	public void J95_GooglePlayPurchaseOnAndroidCreditsAndConsumes() {
+		Application.platform = RuntimePlatform.Android;
+		Prime31.GoogleIAB.testPaid = true;
+		NewPlayer(0, 0);
+		Store store = Store.Instance;
+		Assert.True(EngineHost.RunUntil(() => store.products != null));
+		Assert.Equal(new[] { 800, 3000, 10000, 18000 }, store.products.Select(p => p.amount));
+		for (int i = 0; i < 2; i++) {
+			Store.Buy(store.GetProduct("epic_points_g_3"));
+			Assert.True(store.isWaiting);
+			Assert.True(EngineHost.RunUntil(() => !store.isWaiting));
+		}
+		Assert.Equal(6000, Player.GetPlayerData().epicPoints);
+		Assert.Equal(2, Player.Instance.totalStats.purchases.Count);
+	}
+
+	[Fact]
+	public void J95_PausingAndroidClosesTheStoreUnlessAPurchaseIsUnderway() {
+		Application.platform = RuntimePlatform.Android;
+		NewPlayer(0, 0);
+		OpenScreen(StoreInstanceManager.Page.Main);
+		Store.Instance.SetWaiting(true);
+		EngineHost.SendApplicationMessage("OnApplicationPause", true);
+		Assert.True(Store.Instance.isOpen);
+		Store.Instance.SetWaiting(false);
+		EngineHost.SendApplicationMessage("OnApplicationPause", true);
+		Assert.False(Store.Instance.isOpen);
+	}
+
+	[Fact]
+	public void J96_UnityIapPurchaseCreditsThePack() {
+		UnityEngine.Purchasing.UnityPurchasing.testPaid = true;
+		NewPlayer(10, 0);
+		StoreInstanceManager screen = OpenScreen(StoreInstanceManager.Page.EpicPoints);
+		Press(BuyButton(screen, 3));
+		EngineHost.Step(3);
+		Assert.Equal("Success.", screen.transactionScreenStatus.text);
+		Assert.Equal(18010, Player.GetPlayerData().epicPoints);
+		Assert.Equal("epic_points_k_3", Player.Instance.totalStats.purchases.Single());
+	}
+
+	[Fact]
+	public void J97_IosAndSamsungBillingSellNothing() {
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		Prime31.GoogleIAB.testPaid = true;
+		UnityEngine.Purchasing.UnityPurchasing.testPaid = true;
+		NewPlayer(0, 0);
+		bool answered = false;
+		System.Action<bool, string> answer = (ok, id) => answered = true;
+		Store.OnPurchaseComplete += answer;
+		ProductContainer pack = new ProductContainer("epic_points_C", "800", "$0.99", "", ProductContainer.ProductClass.EpicPoints, ProductContainer.ProductType.Consumable, 800);
+		Store.Buy(pack);
+		((IBillingImplementation)new SamsungBillingImplementation()).PurchaseProduct(pack);
+		EngineHost.Run(4);
+		Store.OnPurchaseComplete -= answer;
+		Assert.Null(Store.Instance.products);
+		Assert.False(answered);
+		Assert.Equal(0, Player.GetPlayerData().epicPoints);
+	}
+}
