@@ -90,6 +90,7 @@ namespace UnityEngine {
 			SceneManagement.SceneManager.ResetAll();
 			Resources.ClearCache();
 			GUI.ResetAll();
+			Input.Clear();
 			ActiveSceneName = "";
 		}
 
@@ -410,7 +411,7 @@ namespace UnityEngine {
 			}
 		}
 		internal static bool Serialized(FieldInfo f) {
-			if (f.IsNotSerialized || f.IsStatic) return false;
+			if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsStatic) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 		static object CopyValue(object v, Dictionary<Object, Object> map, int depth) {
