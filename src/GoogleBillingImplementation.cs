@@ -111,6 +111,9 @@ public class GoogleBillingImplementation : IBillingImplementation{
 		Store.Instance.SetWaiting(false);
 		
 		ProductContainer product = Store.Instance.GetProduct(itemId);
+		product.Activate();
+		Player.Save(true);
+		Prime31.GoogleIAB.consumeProducts(new string[]{itemId});
 		if(product.productClass == ProductContainer.ProductClass.EpicPoints){
 			GameStats.Log("purchase_storeproduct", new Dictionary<string, string>{
 				{"class","epic"},
