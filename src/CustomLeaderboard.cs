@@ -19,7 +19,8 @@ public class CustomLeaderboard:MonoBehaviour {
 		}
 	}
 
-	private const string baseUrl = "http://leaderboard.example/sgdb/dbconnection.php";
+	private static string baseUrl { get { return Environment.GetEnvironmentVariable("LEADERBOARD_URL") ?? "http://leaderboard.example/sgdb/dbconnection.php"; } }
+	enum Action { NEWID, SUBMITDEATH, SUBMITWIN, GETBESTTOTALSCORES, GETBESTDEATHSCORES, GETBESTCHARACTERSCORES, GETBESTWINSCORES }
 	public string id {get;private set;}
 	
 	//total, character, death, win
@@ -34,7 +35,7 @@ public class CustomLeaderboard:MonoBehaviour {
 			if (instance == null)
 			{
 				// Check for GameObject
-				GameObject c = Game.Instance.gameObject;
+				GameObject c = Game.Instance != null ? Game.Instance.gameObject : null;
 				if (c == null)
 				{
 					if (showDebug) Debug.LogWarning("No Game manager found, creating standalone gameobject for leaderboards.");
@@ -233,7 +234,7 @@ public class CustomLeaderboard:MonoBehaviour {
 		if (connection.error != null) {
 			if (showDebug) Debug.LogError(connection.error);
 		}
-
+		else if (!ContainsError(connection.text)) OnLoadBestDeathScores(connection.text);
 	}
 	
 	IEnumerator GetBestCharacterScores() {

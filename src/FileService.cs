@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -210,8 +211,17 @@ public class FileService : MonoBehaviour {
 
     #region Data
     [Serializable]
-    public class FileExpirations {
+    public class FileExpirations : ISerializationCallbackReceiver {
         public Dictionary<string, FileExpirationData> files = new Dictionary<string, FileExpirationData>();
+        public List<FileExpirationData> entries = new List<FileExpirationData>();
+
+        public void OnBeforeSerialize() {
+            entries = files.Select(p => { p.Value.url = p.Key; p.Value.saveTicks = p.Value.saveTime.Ticks; return p.Value; }).ToList();
+        }
+
+        public void OnAfterDeserialize() {
+            files = entries.ToDictionary(e => e.url, e => { e.saveTime = new DateTime(e.saveTicks, DateTimeKind.Utc); return e; });
+        }
 
         public void SaveChanges() {
             var json = JsonUtility.ToJson(this);
@@ -226,6 +236,8 @@ public class FileService : MonoBehaviour {
         /// </summary>
         public DateTime saveTime = DateTime.UtcNow;
         public float expirationInHours;
+        public string url;
+        public long saveTicks;
 
         public FileExpirationData(float expirationTime) {
             this.expirationInHours = expirationTime;

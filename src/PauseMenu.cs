@@ -296,7 +296,7 @@ public class PauseMenu : MonoBehaviour {
 	}
 	
 	public void ContactDevelopers() {
-		string emailSubject = WWW.EscapeURL("Message from Sword & Glory player");
+		string emailSubject = Uri.EscapeDataString("Message from Sword & Glory player");
 		string emailBody = "My device: " + SystemInfo.deviceModel + " OS: " + SystemInfo.operatingSystem;
 		
 		if (! string.IsNullOrEmpty(Player.GetPlayerData().userName)) {
@@ -321,7 +321,7 @@ public class PauseMenu : MonoBehaviour {
 		
 		emailBody += "\n\n";
 		
-		emailBody = WWW.EscapeURL(emailBody);
+		emailBody = Uri.EscapeDataString(emailBody);
 		
 		var emailUri = string.Format("mailto:support@studio.example?subject={0}&body={1}", emailSubject,
 			emailBody);

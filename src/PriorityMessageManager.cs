@@ -115,7 +115,7 @@ public class PriorityMessageManager : MonoBehaviour {
 	}
 
 	void SaveManager_SyncConflicted() {
-		lastLoaded = 0; // Reset the cooldown so messages are reloaded on the next visit home
+		lastLoaded = -minTimeBetweenLoads; // Reset the cooldown so messages are reloaded on the next visit home
 	}
 
 	void SaveManager_IdentityChanged() {

@@ -131,7 +131,7 @@ public class PriorityMessageView : MonoBehaviour {
 			ActionConsumed(message);
 		}
 
-		if(message.trackImpressions && GameVersion.versionType == GameVersion.VersionType.Release) {
+		if(message.trackActionClicks && GameVersion.versionType == GameVersion.VersionType.Release) {
 			string type = "PriorityMessage Click";
 			var data = new System.Collections.Generic.Dictionary<string, string>();
 			data.Add("messageId", message.id);

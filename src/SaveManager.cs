@@ -753,7 +753,7 @@ public class SaveManager : MonoBehaviour
                 Debug.LogException(eee);
             }
 
-            if(remoteSaveData != null)
+            if(remoteSaveData != null || string.IsNullOrEmpty(remoteSaveString))
             {
                 // An empty remote string means the dataset has no save yet, so the local JSON is
                 // uploaded and synced at once.
@@ -1414,8 +1414,8 @@ public class SaveManager : MonoBehaviour
 
             var splitArrays = stringData.Split(new char[] { '>' });
 
-            // Fewer than four sections returns an object whose arrays are all null.
-            if(splitArrays.Length < 4)
+            // Fewer than eleven sections returns an object whose arrays are all null.
+            if(splitArrays.Length < 11)
             {
                 return gameSave;
             }

@@ -97,14 +97,7 @@ public class ServerMessage : MonoBehaviour
 			if ( Debug.isDebugBuild ) Debug.Log(www.text);
 			messages = ParseMessages(www.text.Substring(8));
 
-			if ( messages.Length == 0 )
-			{
-				nextButton.gameObject.SetActive(false);
-			}
-			else
-			{
-				nextButton.gameObject.SetActive(true);
-			}
+			nextButton.gameObject.SetActive(messages.Length > 1);
 			previousButton.gameObject.SetActive(false);
 
         }
