@@ -1,8 +1,9 @@
 /*
  * Holds the player's warrior in the scene: the CharacterMover that walks it and the Warrior that
  * carries its equipment. When the scene gives none, Start makes the home character of the player's
- * character data at this object's place. It walks the character to where the player taps, and it
- * records adventure results (choices, tags, glory, silver, equipment, memories) in the career.
+ * character data at this object's place, its Warrior disabled as it does not fight there. It
+ * walks the character to where the player taps, and it records adventure results (choices, tags,
+ * glory, silver, equipment, memories) in the career.
  */
 using System;
 using UnityEngine;
@@ -34,6 +35,8 @@ public class PlayerController : MonoBehaviour {
 			home.transform.rotation = transform.rotation;
 			combatController = home.GetComponent<Warrior>();
 			character = home.GetComponent<CharacterMover>();
+			// At home the warrior only carries the equipment; it does not fight.
+			combatController.enabled = false;
 			combatController.InitEquipment(true);
 			SetHomeShield();
 		}
