@@ -19,6 +19,7 @@ public abstract class EngineTest : IDisposable {
 		Prime31.FlurryAnalytics.loggedEvents.Clear();
 		EngineHost.Reset();
 		PlayerPrefs.Reload();
+		UnityEngine.Random.InitState(12345);
 	}
 
 	public virtual void Dispose() {
