@@ -16,6 +16,9 @@ public static class HomeScene {
 			manager.topOrnament = Resources.Load<Texture>("AdventureScreens/ornament");
 			manager.characterButtonStyle = new GUIStyle();
 		}
+		CharacterFactory factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
+		factory.baseCharacterPrefab = Resources.Load<GameObject>("CharacterModels/BasicWarrior");
+		factory.baseFemaleCharacterPrefab = Resources.Load<GameObject>("CharacterModels/BasicWarriorFemale");
 
 		// The ground, on a layer the home's void check sees.
 		GameObject ground = Box("Ground");

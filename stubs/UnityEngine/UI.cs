@@ -8,6 +8,7 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+	[System.Serializable]
 	public class UnityEvent {
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
@@ -63,6 +64,7 @@ namespace UnityEngine.UI {
 		public void Select() { }
 	}
 	public class Button : Selectable {
+		[System.Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
 		ButtonClickedEvent clicked = new ButtonClickedEvent();
 		public ButtonClickedEvent onClick { get { return clicked; } set { clicked = value; } }

@@ -1,0 +1,96 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>A level-1 pagan Elk Clan woman with a hood at Home (no first-run adventure) whose home warrior carries her kit; no unlocks.</summary>
+public abstract class SheetTest : EngineTest {
+	protected SheetTest() {
+		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
+		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
+		Player.Load();
+		CharacterData ylva = new CharacterData { name = "Ylva", level = 1, gender = Gender.Female };
+		foreach (string perk in new[] { "elk_clan", "pagan", "loner" })
+			ylva.AddPerk(perk);
+		ylva.equipment.Add("hat_hood");
+		Player.SetNewCharacter(ylva);
+		EquipmentPersistentData.InitSyncV2(true);
+		AdventureFactory.Load();
+		Player.GetCareerData().choices.Add(1);
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
+		EngineHost.Step(2);
+		Character.AutoSelectEquipment();
+		HomeWarrior.InitEquipment(true);
+	}
+
+	protected static CharacterData Character { get { return Player.GetCharacterData(); } }
+	protected static Warrior HomeWarrior { get { return PlayerController.Instance.combatController; } }
+	protected static CharacterMenu Sheet { get { return Object.FindObjectOfType<CharacterMenu>(); } }
+	protected static CharacterMainViewController View { get { return Sheet.GetComponentInChildren<CharacterMainViewController>(); } }
+
+	protected static void OpenSheet() {
+		Object.FindObjectOfType<HomeGUI>().customizeButton.SendMessage("OnMouseUpAsButtonCustom");
+		EngineHost.Step();
+	}
+
+	protected static string Text(string path) { return Sheet.transform.Find(path).GetComponent<Text>().text; }
+
+	/// <summary>The titles of the panels in a list of the sheet (Main/Scroll/&lt;list&gt;).</summary>
+	protected static string[] Titles(string list) {
+		return Sheet.transform.Find("Main/Scroll/" + list).Cast<Transform>().Where(t => t.gameObject.activeSelf)
+			.Select(t => t.GetComponentInChildren<Text>(true).text).ToArray();
+	}
+
+	/// <summary>Taps a panel open and presses its button; answers the button's label.</summary>
+	protected static string Choose(string list, string title) {
+		Transform panel = Sheet.transform.Find("Main/Scroll/" + list).Cast<Transform>().First(t => t.GetComponentInChildren<Text>(true).text == title);
+		CharacterMenuDetailsPanel details = panel.GetComponent<CharacterMenuDetailsPanel>();
+		if (details != null)
+			details.ToggleContentMode();
+		Button button = panel.GetComponentsInChildren<Button>().Last();
+		string label = button.GetComponentInChildren<Text>(true).text;
+		button.onClick.Invoke();
+		EngineHost.Step();
+		return label;
+	}
+}
+
+public class SheetTests : SheetTest {
+	[Fact] // J18: the customize button opens the sheet over the hidden world; Escape closes it, shows the world and saves.
+	public void SheetOpensAndClosesAtHome() {
+		Player.GetPlayerData().epicPoints = 7;
+		Player.GetCareerData().money = 12;
+		OpenSheet();
+		Assert.Equal("Ylva", Text("Name"));
+		Assert.Equal("Level 1", Text("Level"));
+		Assert.Equal(" Elk Clan Pagan", Text("Faction"));
+		Assert.Equal("€ 7", Text("Epic"));
+		Assert.Equal("$ 12", Text("Silver"));
+		Assert.Equal("1/1", Text("Health/Text"));
+		Assert.True(ScreenManager.IsWorldHidden);
+		Assert.Equal(Gamestate.Uninteractive, Game.Instance.State);
+
+		Input.PressKey(KeyCode.Escape);
+		EngineHost.Step(2);
+		Assert.Null(Sheet);
+		Assert.False(ScreenManager.IsWorldHidden);
+		Assert.Equal(Gamestate.Play, Game.Instance.State);
+		Assert.Equal("Ylva", SaveManager.Instance.LocalSave.characterData.name);
+	}
+
+	[Fact] // J19: sections list her equipment per slot, her buildings and her own perks; Back returns to the overview.
+	public void SectionsListPerksEquipmentAndHome() {
+		OpenSheet();
+		Assert.NotEmpty(Titles("Overview"));
+		View.ShowEquipment();
+		Assert.Equal(CharacterMainViewController.Section.Equipment, View.CurrentSection);
+		Assert.Equal(new[] { "Basic Sword", "Basic Shield", "Hood", "No Chest", "No Wrist", "Ordinary Outfit" }, Titles("Equipment"));
+		View.ShowHomePerks();
+		Assert.Equal(new[] { "Longhouse", "Fence", "Pen" }, Titles("Home"));
+		View.ShowPerks();
+		Assert.Equal(new[] { "Loner" }, Titles("Perks"));
+		Assert.True(View.Back());
+		Assert.Equal(CharacterMainViewController.Section.Overview, View.CurrentSection);
+		Assert.False(View.Back());
+	}
+}
