@@ -302,7 +302,7 @@ public class CharacterMainViewController : MonoBehaviour
                 rt.SetParent(panelRect);
                 SetupButtonTransform(rt);
                 rt.SetSiblingIndex(panelRect.childCount - 1);
-                bool unlocked = Player.GetCharacterData().equipment.Contains(availableEquipment[i].id) || EquipmentPersistentData.IsUnlocked(availableEquipment[i].data.id);
+                bool unlocked = Player.GetCharacterData().equipment.Contains(availableEquipment[i].id) || EquipmentPersistentData.IsUnlocked(availableEquipment[i].id);
                 bool equipped = Player.GetCharacterData().selectedEquipment.Contains(availableEquipment[i].id);
 
                 if (equipped)
@@ -951,9 +951,15 @@ public class CharacterMainViewController : MonoBehaviour
                 var destroyObj = PlayerController.Instance.combatController.SetEquipment(eq, true);
                 if (destroyObj != null)
                 {
-                    Destroy(destroyObj);
+                    Destroy(destroyObj.gameObject);
                 }
             }
+        }
+        else if (PlayerController.Instance.combatController != null)
+        {
+            var removed = PlayerController.Instance.combatController.RemoveEquipment(slot);
+            if (removed != null)
+                Destroy(removed.gameObject);
         }
 
         this.MakeEquipmentView();

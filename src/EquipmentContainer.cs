@@ -56,7 +56,7 @@ public class EquipmentContainer
 	{
 		int order = 0;
 
-		bool isOwned = (Player.GetCharacterData().equipment.Contains (id) || EquipmentPersistentData.IsUnlocked(data.id));
+		bool isOwned = (Player.GetCharacterData().equipment.Contains (id) || EquipmentPersistentData.IsUnlocked(id));
 		bool isSelected = Player.GetCharacterData ().selectedEquipment.Contains (id);
 		
 		if(isSelected)

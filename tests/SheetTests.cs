@@ -93,4 +93,42 @@ public class SheetTests : SheetTest {
 		Assert.Equal(CharacterMainViewController.Section.Overview, View.CurrentSection);
 		Assert.False(View.Back());
 	}
+
+	[Fact] // J20: "Change" lists the slot's items; an owned one is equipped on the record, the pose and the live home warrior.
+	public void EquipAnOwnedSword() {
+		Character.equipment.Add("sword_fang");
+		OpenSheet();
+		View.ShowEquipmentStore(Equipment.Slot.WeaponHand);
+		Assert.Equal("Equipped", Choose("ChangeEquipment", "Basic Sword"));
+		Assert.Equal("Equip", Choose("ChangeEquipment", "Sword - the Fang"));
+		Assert.Equal(CharacterMainViewController.Section.Equipment, View.CurrentSection);
+		Assert.Contains("sword_fang", Character.selectedEquipment);
+		Assert.DoesNotContain("basicsword", Character.selectedEquipment);
+		Assert.Contains(Character.equipmentPerks, p => p.id == "eq_sword_fang");
+		Assert.Equal("sword_fang", HomeWarrior.weapon.GetComponent<Equipment>().id);
+		Assert.Equal(2, Object.FindObjectsOfType<Equipment>().Count(e => e.id == "sword_fang"));
+		Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "basicsword(Clone)");
+	}
+
+	[Fact] // S14: "None" takes the hood off the live home warrior too.
+	public void NoneTakesTheHatOffTheHomeWarrior() {
+		OpenSheet();
+		View.ShowEquipmentStore(Equipment.Slot.Hat);
+		Choose("ChangeEquipment", "None");
+		Assert.DoesNotContain("hat_hood", Character.selectedEquipment);
+		Assert.Null(HomeWarrior.GetEquipment(Equipment.Slot.Hat));
+		Assert.DoesNotContain(Object.FindObjectsOfType<Equipment>(), e => e.id == "hat_hood");
+	}
+
+	[Fact] // S13: a permanently unlocked item reads "Equip", sorts first after the equipped one, and equips without paying.
+	public void PermanentUnlockEquipsWithoutBuying() {
+		EquipmentPersistentData.Unlock("sword_hawk");
+		Player.GetPlayerData().epicPoints = 500;
+		OpenSheet();
+		View.ShowEquipmentStore(Equipment.Slot.WeaponHand);
+		Assert.Equal(new[] { "Basic Sword", "Sword - the Hawk" }, Titles("ChangeEquipment").Skip(1).Take(2));
+		Assert.Equal("Equip", Choose("ChangeEquipment", "Sword - the Hawk"));
+		Assert.Contains("sword_hawk", Character.selectedEquipment);
+		Assert.Equal(500, Player.GetPlayerData().epicPoints);
+	}
 }
