@@ -9,7 +9,7 @@ public abstract class SheetTest : EngineTest {
 		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
 		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
 		Player.Load();
-		CharacterData ylva = new CharacterData { name = "Ylva", level = 1, gender = Gender.Female };
+		CharacterData ylva = new CharacterData { name = "Ylva", level = 1, gender = Gender.Female, model = "BasicWarriorFemale" };
 		foreach (string perk in new[] { "elk_clan", "pagan", "loner" })
 			ylva.AddPerk(perk);
 		ylva.equipment.Add("hat_hood");
@@ -130,5 +130,45 @@ public class SheetTests : SheetTest {
 		Assert.Equal("Equip", Choose("ChangeEquipment", "Sword - the Hawk"));
 		Assert.Contains("sword_hawk", Character.selectedEquipment);
 		Assert.Equal(500, Player.GetPlayerData().epicPoints);
+	}
+
+	[Fact] // J22 (no purchase): the skin list offers her model's skins; a free one is put on and shown on the pose.
+	public void PutOnAFreeSkin() {
+		OpenSheet();
+		View.ShowSkinStore();
+		Assert.Equal(new[] { "Plain Outfit", "Ordinary Outfit", "Trader Outfit", "Dark Forest", "Bandit Outfit", "Unkept Outfit" }, Titles("ChangeSkin").Skip(1));
+		Assert.Equal("Free", Choose("ChangeSkin", "Plain Outfit"));
+		Assert.Equal("warrior_female_plain", Character.Texture);
+		Assert.Equal("warrior_female_plain", Sheet.transform.Find("Preview/Warrior").GetComponentInChildren<Warrior>().mainRenderer.sharedMaterial.name);
+		Assert.Equal(CharacterMainViewController.Section.Equipment, View.CurrentSection);
+	}
+
+	[Fact] // J23: the pose stands with weapon and shield on their stands; an opened item is previewed; a drag turns her.
+	public void PreviewAndTurnThePose() {
+		Character.equipment.Add("spear_war");
+		OpenSheet();
+		Transform preview = Sheet.transform.Find("Preview");
+		Assert.NotNull(preview.Find("Warrior").GetComponentInChildren<Warrior>());
+		Assert.Equal("basicsword", preview.Find("Weapon").GetComponentInChildren<Equipment>().id);
+		Assert.Equal("basicshield", preview.Find("Shield").GetComponentInChildren<Equipment>().id);
+
+		View.ShowEquipmentStore(Equipment.Slot.WeaponHand);
+		Choose("ChangeEquipment", "Spear of War");
+		Assert.Equal("spear_war", preview.Find("WeaponInverted").GetComponentInChildren<Equipment>().id);
+		View.ShowEquipmentStore(Equipment.Slot.WeaponHand);
+		Transform fang = Sheet.transform.Find("Main/Scroll/ChangeEquipment").Cast<Transform>().First(t => t.GetComponentInChildren<Text>(true).text == "Sword - the Fang");
+		fang.GetComponent<CharacterMenuDetailsPanel>().ToggleContentMode();
+		Equipment item = preview.Find("Item").GetComponentInChildren<Equipment>();
+		Assert.Equal("sword_fang", item.id);
+		Assert.Equal(preview.Find("Item").position, item.GetComponent<Renderer>().bounds.center);
+
+		CharacterRotator rotator = preview.GetComponentInChildren<CharacterRotator>();
+		Input.SetMouse(new Vector3(100, 100, 0), true);
+		EngineHost.Step();
+		rotator.OnPointerDown();
+		Input.SetMouse(new Vector3(160, 100, 0), true);
+		EngineHost.Step();
+		rotator.OnPointerUp();
+		Assert.Equal(330f, preview.Find("Warrior").eulerAngles.y, 2);
 	}
 }
