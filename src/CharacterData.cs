@@ -72,6 +72,8 @@ public class CharacterData
 
     public string texture { get { return Texture; } set { Texture = value; } }
 
+    public bool HasCustomTexture { get { return !string.IsNullOrEmpty(_texture); } }
+
     public int Tier
     {
         get

@@ -68,7 +68,7 @@ public class CharacterSkinManager : MonoBehaviour
 
 	public static Material GetMaterial(CharacterData characterData)
 	{
-		var texture = characterData.Texture;
+		var texture = characterData.HasCustomTexture ? characterData.Texture : string.Empty;
 		if (texture == string.Empty)
 		{
 			if (characterData.clan == Clan.Darkness)
@@ -128,7 +128,7 @@ public class CharacterSkinManager : MonoBehaviour
 				continue;
 			if (skins[iSkin].model == string.Empty && !string.IsNullOrEmpty(character.model) && character.model.ToLower() != "basicwarrior")
 				continue;
-			if (skins[iSkin].model != character.model)
+			if (skins[iSkin].model != string.Empty && skins[iSkin].model != character.model)
 				continue;
 
 			list.Add(skins[iSkin].id);

@@ -15,23 +15,22 @@ public static class EquipmentPersistentData
 
     public static void Unlock(string id)
     {
-        InitSyncV1();
+        InitSyncV2();
         if (!unlocked.Contains(id))
         {
-            // Only the in-memory list changes here; nothing is written to a save.
             unlocked.Add(id);
         }
     }
 
     public static bool IsUnlocked(string id)
     {
-        InitSyncV1();
+        InitSyncV2();
         return unlocked.Contains(id);
     }
 
     public static List<string> GetUnlocks()
     {
-        InitSyncV1();
+        InitSyncV2();
         // Returns the cached list itself, so edits made by the caller change the unlocks.
         return unlocked;
     }

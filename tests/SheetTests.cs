@@ -8,13 +8,13 @@ public abstract class SheetTest : EngineTest {
 	protected SheetTest() {
 		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
 		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
+		EquipmentPersistentData.InitSyncV2(true);
 		Player.Load();
 		CharacterData ylva = new CharacterData { name = "Ylva", level = 1, gender = Gender.Female, model = "BasicWarriorFemale" };
 		foreach (string perk in new[] { "elk_clan", "pagan", "loner" })
 			ylva.AddPerk(perk);
 		ylva.equipment.Add("hat_hood");
 		Player.SetNewCharacter(ylva);
-		EquipmentPersistentData.InitSyncV2(true);
 		AdventureFactory.Load();
 		Player.GetCareerData().choices.Add(1);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
