@@ -101,4 +101,41 @@ public class EquipmentTests : PlayerTest {
 		Player.Load();
 		Assert.True(EquipmentPersistentData.IsUnlocked("sword_gold"));
 	}
+
+	static CharacterFactory Factory() {
+		CharacterFactory factory = null;
+		EngineHost.Build(() => {
+			factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
+			factory.baseCharacterPrefab = Resources.Load<GameObject>("CharacterModels/BasicWarrior");
+			factory.spearGuard = new AnimationClip();
+			factory.altPower = new AnimationClip();
+		});
+		return factory;
+	}
+
+	[Fact] // J28: home, pose and combat warriors get their model, perk equipment, skin, and animations by style and weapon.
+	public void FactoryBuildsWarriors() {
+		CharacterData c = NewCharacter(Gender.Male, "", "bear_clan", "pagan");
+		c.Texture = "warrior_bandit";
+		CharacterFactory factory = Factory();
+		Warrior home = factory.GetHomeCharacter(c).GetComponent<Warrior>();
+		Assert.Contains("shield_bear_color", c.equipment);
+		Assert.Equal("warrior_bandit", home.mainRenderer.sharedMaterial.name);
+		Assert.True(home.GetComponent<CharacterController>().enabled);
+
+		Warrior pose = factory.GetPoseCharacter(new CharacterData { name = "Eira", gender = Gender.Female, model = "BasicWarriorFemale", perks = { "fighting_style_aggressive" } }).GetComponent<Warrior>();
+		Assert.StartsWith("BasicWarriorFemale", pose.name);
+		Assert.False(pose.enabled);
+		Assert.False(pose.GetComponent<CharacterController>().enabled);
+		Assert.Same(factory.altPower, pose.attackPower);
+
+		CharacterData spearman = new CharacterData { name = "Ulf" };
+		spearman.selectedEquipment.Add("spear_war");
+		Assert.Same(factory.spearGuard, factory.GetCombatCharacter(spearman).GetComponent<Warrior>().guard);
+		CharacterData generic = factory.GetCombatCharacter(new CharacterData { name = "_generic_random_hard_old" }).GetComponent<Warrior>().characterData;
+		Assert.NotEqual("_generic_random_hard_old", generic.name);
+		Assert.Equal(0.9f, CharacterFactory.GetEquipment("sword_fang", true, true).transform.localScale.x, 3);
+		Assert.Equal(1f, CharacterFactory.GetEquipment("basicshield", true, true).transform.localScale.x, 3);
+		Assert.Null(CharacterFactory.GetEquipment("cloak_red", true, false));
+	}
 }
