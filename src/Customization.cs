@@ -196,7 +196,7 @@ public class Customization : MonoBehaviour {
 			{"totalglory" , Player.Instance.totalStats.totalGlory.ToString()},
 			{"characterlevel" , Player.GetCharacterData().level.ToString()},
 		};
-		GameStats.Log(facebookText, facebookParameters);
+		GameStats.EndTimedEvent(facebookText, facebookParameters);
 		
 		Invoke("Close2",0.05f);
 	}
@@ -443,9 +443,10 @@ public class Customization : MonoBehaviour {
 			}
 
 			if (GUI.Button(new Rect(0,buttonHeight*i, buttonHeight*8, buttonHeight), btnText, eqButtonStyle)) {
+				EquipmentContainer pressed = currentPreviewEquipment;
 				RemovePreviewItem();
 				
-				if (currentPreviewEquipment == showList[i]) {
+				if (pressed == showList[i]) {
 					currentPreviewEquipment = null;
 				} else {
 					currentPreviewEquipment = showList[i];
@@ -1134,7 +1135,7 @@ public class Customization : MonoBehaviour {
 					Debug.LogWarning("Player equipment "+Player.GetCharacterData().equipment[i] + " has no prefab!");
 				}
 				
-				break;
+				continue;
 			}
 			eqC = eqGo.GetComponent<Equipment>();
 			if (eqC != null) {

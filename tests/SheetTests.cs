@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -172,3 +173,79 @@ public class SheetTests : SheetTest {
 		Assert.Equal(330f, preview.Find("Warrior").eulerAngles.y, 2);
 	}
 }
+
+public class CustomizationTests : SheetTest {
+	static Texture Icon(string name) {
+		Texture t = new Texture2D(1, 1);
+		t.name = name;
+		return t;
+	}
+
+	/// <summary>The legacy screen with a posed model, named category icons and a spot for each stand and camera.</summary>
+	static Customization Open() {
+		Customization screen = null;
+		EngineHost.Build(() => {
+			screen = new GameObject("Customization").AddComponent<Customization>();
+			screen.character = Object.Instantiate(Resources.Load<GameObject>("CharacterModels/BasicWarriorFemale")).GetComponent<Warrior>();
+			screen.character.enabled = false;
+			screen.categoryIcons = new[] { "weapons", "shields", "hats", "beards", "", "", "necklaces", "bracelets", "", "" }.Select(Icon).ToArray();
+			screen.skinsIcon = Icon("skins");
+			screen.customizationCamera = new GameObject("CustomizationCamera").AddComponent<Camera>();
+			foreach (FieldInfo f in typeof(Customization).GetFields().Where(f => f.FieldType == typeof(Transform)))
+				f.SetValue(screen, new GameObject(f.Name).transform);
+		});
+		screen.Activate();
+		EngineHost.Step();
+		return screen;
+	}
+
+	static void Press(string label) {
+		Assert.Contains(label, GUI.ButtonLabels());
+		GUI.QueuePress(label);
+		EngineHost.Step(2);
+	}
+
+	[Fact] // J24: the legacy screen hides the world camera, equips an owned item on her and the home warrior, and closes back to play.
+	public void EquipOwnedHairAndClose() {
+		Character.equipment.Add("hat_simple");
+		GameObject worldCamera = Camera.main.gameObject;
+		Customization screen = Open();
+		Assert.Equal(Gamestate.Uninteractive, Game.Instance.State);
+		Assert.False(worldCamera.activeSelf);
+		Press("hats");
+		Assert.Contains("Hood - Equipped", GUI.ButtonLabels());
+		Press("Old-Fashioned Hat - Owned");
+		Press("Equip");
+		Assert.Contains("hat_simple", Character.selectedEquipment);
+		Assert.DoesNotContain("hat_hood", Character.selectedEquipment);
+		Assert.Equal("hat_simple", HomeWarrior.GetEquipment(Equipment.Slot.Hat).id);
+		Press("Back");
+		Press("Exit");
+		EngineHost.Run(0.2f);
+		Assert.False(screen.isActive);
+		Assert.True(worldCamera.activeSelf);
+		Assert.Equal(Gamestate.Play, Game.Instance.State);
+		Assert.Contains(Debug.lines, l => l.EndsWith("end of timed event customizescreen")); // S20
+	}
+
+	[Fact] // S21: pressing the previewed item again closes its preview.
+	public void SecondPressClosesThePreview() {
+		Customization screen = Open();
+		Press("weapons");
+		Press("Hunting Spear $10");
+		Assert.NotNull(screen.tempObject);
+		Press("Hunting Spear $10");
+		Assert.Null(screen.currentPreviewEquipment);
+		Assert.True(screen.tempObject == null);
+	}
+
+	[Fact] // S22: an owned item without a prefab does not hide the owned items after it.
+	public void OwnedItemsAfterAMissingOneAreListed() {
+		Character.equipment.Add("cloak_red");
+		Character.equipment.Add("sword_va-castile");
+		Customization screen = Open();
+		Press("weapons");
+		Assert.Contains(screen.availableWeapons, e => e.id == "sword_va-castile");
+	}
+}
+
