@@ -7,6 +7,7 @@ public abstract class HomeTest : EngineTest {
 	protected HomeTest() {
 		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
 		EngineHost.RegisterScene("Arena", 2, () => new GameObject("ArenaMarker"));
+		Object.DontDestroyOnLoad(new GameObject("SaveManager").AddComponent<SaveManager>().gameObject);
 		Player.Load();
 		Player.SetNewCharacter(new CharacterData { name = "Ylva", level = 1, gender = Gender.Female });
 		AdventureFactory.Load();
