@@ -63,6 +63,50 @@ public static class HomeScene {
 		}
 		SetField(upgrade, "buildingSlotPositions", buildingSlots);
 
+		// A fishing spot and the hunt menu it opens: a page of 3D buttons far from the world, seen through its own camera.
+		HuntManager hunts = new GameObject("HuntManager").AddComponent<HuntManager>();
+		GameObject spot = Box("FishingSpot");
+		spot.transform.position = new Vector3(6, 0.5f, 2);
+		HuntingEntryPoint fishing = spot.AddComponent<HuntingEntryPoint>();
+		fishing.manager = hunts;
+		fishing.id = HuntId.Fishing;
+		fishing.activeMat = Resources.Load<Material>("Hunts/active");
+		fishing.inactiveMat = Resources.Load<Material>("Hunts/inactive");
+		fishing.symbolRenderer = Child(spot, "Symbol").gameObject.AddComponent<MeshRenderer>();
+		hunts.entryPointObjects = new[] { spot };
+		GameObject menu = new GameObject("HuntMenu");
+		menu.transform.position = new Vector3(0, -200, 0);
+		hunts.menuObject = menu;
+		hunts.huntCamera = Child(menu, "HuntCamera").gameObject.AddComponent<Camera>();
+		hunts.huntCamera.tag = "MainCamera";
+		hunts.huntCamera.transform.localPosition = new Vector3(0, 0, -10);
+		hunts.huntCamera.gameObject.AddComponent<TouchToMouseEvent>().touchCamera = hunts.huntCamera;
+		hunts.titleText = Text(menu, "Title", new Vector3(0, 3, 0));
+		hunts.descriptionText = Text(menu, "Description", new Vector3(-3, 1, 0));
+		hunts.availableTitle = Text(menu, "Available", new Vector3(3, 2, 0));
+		hunts.rewardObjectsPosition = Child(menu, "Rewards");
+		hunts.rewardObjectsPosition.localPosition = new Vector3(3, 1, 0);
+		hunts.okButtonRestPosition = Child(menu, "OkRest");
+		hunts.okButtonRestPosition.localPosition = new Vector3(0, -20, 0);
+		hunts.okButtonPosition = Child(menu, "OkShown");
+		hunts.okButtonPosition.localPosition = new Vector3(0, -3.5f, 0);
+		hunts.huntButton = Button(menu, "Hunt", new Vector3(-2, -3.5f, 0));
+		hunts.cancelButton = Button(menu, "Cancel", new Vector3(2, -3.5f, 0));
+		hunts.okButton = Button(menu, "OK", new Vector3(0, -20, 0));
+		hunts.unlockButton = Button(menu, "Unlock", new Vector3(-2, -2.5f, 0));
+		hunts.getMoreButton = Button(menu, "GetMore", new Vector3(2, -2.5f, 0));
+		hunts.rewardParticles = menu.AddComponent<ParticleSystem>();
+		GameObject templates = new GameObject("HuntTemplates");
+		templates.SetActive(false);
+		GameObject row = new GameObject("HuntReward");
+		row.transform.parent = templates.transform;
+		HuntRewardObject reward = row.AddComponent<HuntRewardObject>();
+		reward.titleText = Text(row, "Title", Vector3.zero);
+		reward.probabilityText = Text(row, "Chance", new Vector3(2, 0, 0));
+		reward.trophySpot = row.transform;
+		hunts.huntResultObjectPrefab = row;
+		menu.SetActive(false);
+
 		// The player's character.
 		PlayerController controller = new GameObject("PlayerController").AddComponent<PlayerController>();
 		GameObject character = new GameObject("PlayerCharacter");
@@ -84,10 +128,12 @@ public static class HomeScene {
 
 		// The HUD, seen through its own camera.
 		GameObject guiObject = new GameObject("HomeGUI");
+		guiObject.transform.position = new Vector3(0, 100, 0);
 		HomeGUI gui = guiObject.AddComponent<HomeGUI>();
 		gui.guiCamera = new GameObject("GUICamera").AddComponent<Camera>();
 		gui.guiCamera.orthographic = true;
 		gui.guiCamera.transform.parent = guiObject.transform;
+		gui.guiCamera.transform.localPosition = new Vector3(0, 0, -10);
 		gui.left = Child(guiObject, "Left");
 		gui.right = Child(guiObject, "Right");
 		gui.guiTouch = guiObject.AddComponent<TouchToMouseEvent>();
@@ -102,13 +148,13 @@ public static class HomeScene {
 		gui.healthDisplay.heartPrefab.AddComponent<MeshFilter>();
 		gui.healthDisplay.heartPrefab.transform.parent = guiObject.transform;
 		gui.healthDisplay.heartPrefab.SetActive(false);
-		gui.addEpicButton = Button(guiObject, "AddEpic");
-		gui.addSilverButton = Button(guiObject, "AddSilver");
-		gui.optionsButton = Button(guiObject, "Options");
-		gui.customizeButton = Button(guiObject, "Customize");
-		gui.viewModeButtonTopView = Button(guiObject, "TopView");
-		gui.viewModeButtonFollowMode = Button(guiObject, "FollowMode");
-		gui.healButton = Button(guiObject, "Heal");
+		gui.addEpicButton = Button(guiObject, "AddEpic", new Vector3(3, 4, 0));
+		gui.addSilverButton = Button(guiObject, "AddSilver", new Vector3(1, 4, 0));
+		gui.optionsButton = Button(guiObject, "Options", new Vector3(-6, 4, 0));
+		gui.customizeButton = Button(guiObject, "Customize", new Vector3(-6, -4, 0));
+		gui.viewModeButtonTopView = Button(guiObject, "TopView", new Vector3(6, -4, 0));
+		gui.viewModeButtonFollowMode = Button(guiObject, "FollowMode", new Vector3(6, -4, 0));
+		gui.healButton = Button(guiObject, "Heal", new Vector3(-4, 4, 0));
 	}
 
 	static GameObject Box(string name) {
@@ -127,6 +173,20 @@ public static class HomeScene {
 		Transform child = new GameObject(name).transform;
 		child.parent = parent.transform;
 		return child;
+	}
+
+	static TextMesh Text(GameObject parent, string name, Vector3 localPosition) {
+		Transform t = Child(parent, name);
+		t.localPosition = localPosition;
+		return t.gameObject.AddComponent<TextMesh>();
+	}
+
+	/// <summary>A 3D button with its label, at the given place on its page.</summary>
+	static GenericButton Button(GameObject parent, string name, Vector3 localPosition) {
+		GenericButton button = Button(parent, name);
+		button.transform.localPosition = localPosition;
+		Text(button.gameObject, "Label", Vector3.zero).text = name;
+		return button;
 	}
 
 	static GenericButton Button(GameObject parent, string name) {
