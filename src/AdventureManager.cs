@@ -5,7 +5,8 @@
  * pre-fight preview; "Fight" applies the choice and loads the arena, where the combat reads
  * LastChoice and currentEntryPointId; a won fight goes on at the choice's next screen when the home
  * loads again. When an adventure ends the level-up, aging and healing screens follow as needed,
- * then the world is shown again and the givers are placed anew. enabled is true while any of these
+ * then the world is shown again and the region's scene loads anew (givers, props and lists follow the
+ * career, and the home's arrival rules run again). enabled is true while any of these
  * screens runs; StateChanged reports each change of state.
  */
 using System;
@@ -277,18 +278,8 @@ public class AdventureManager : MonoBehaviour {
 		if (Game.Instance != null)
 			Game.Instance.State = Gamestate.Play;
 		SaveState(PlayerData.State.Home);
-		RefreshEntryPoints();
-	}
-
-	/// <summary>
-	/// Places the givers anew, so that an adventure played and not repeatable leaves its slot.
-	/// </summary>
-	void RefreshEntryPoints() {
-		if (GameObject.Find("AdventureEntryPointSlots") == null)
-			return;
-		foreach (AdventureSource source in FindObjectsOfType<AdventureSource>())
-			Destroy(source.gameObject);
-		AdventureFactory.CreateEntryPoints();
+		if (GameObject.Find("AdventureEntryPointSlots") != null)
+			Region.LoadRegion(Region.current);
 	}
 
 	/// <summary>

@@ -2,12 +2,18 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>A fresh player at level 1 with a new career, and the Home scene (with a stand-in arena) registered.</summary>
+/// <summary>The boot's lasting game object, a fresh player at level 1 with a new career, and the Home scene (with a stand-in arena) registered.</summary>
 public abstract class HomeTest : EngineTest {
 	protected HomeTest() {
 		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
 		EngineHost.RegisterScene("Arena", 2, () => new GameObject("ArenaMarker"));
-		Object.DontDestroyOnLoad(new GameObject("SaveManager").AddComponent<SaveManager>().gameObject);
+		EngineHost.Build(() => {
+			GameObject game = new GameObject("Game");
+			Object.DontDestroyOnLoad(game);
+			game.AddComponent<Game>();
+			game.AddComponent<SaveManager>();
+			game.AddComponent<LoadingScreen>();
+		});
 		Player.Load();
 		Player.SetNewCharacter(new CharacterData { name = "Ylva", level = 1, gender = Gender.Female });
 		AdventureFactory.Load();

@@ -52,6 +52,7 @@ public static class HomeScene {
 		Home home = homeObject.AddComponent<Home>();
 		home.playerSpawnPos = new GameObject("PlayerSpawn").transform;
 		home.playerSpawnPos.parent = homeObject.transform;
+		home.playerSpawnPos.position = new Vector3(0, 1, 0);
 		home.saunaObject = Box("Sauna");
 		home.saunaObject.transform.position = new Vector3(8, 0.5f, -4);
 		HomeUpgrade upgrade = homeObject.AddComponent<HomeUpgrade>();
@@ -90,11 +91,11 @@ public static class HomeScene {
 		hunts.okButtonRestPosition.localPosition = new Vector3(0, -20, 0);
 		hunts.okButtonPosition = Child(menu, "OkShown");
 		hunts.okButtonPosition.localPosition = new Vector3(0, -3.5f, 0);
-		hunts.huntButton = Button(menu, "Hunt", new Vector3(-2, -3.5f, 0));
-		hunts.cancelButton = Button(menu, "Cancel", new Vector3(2, -3.5f, 0));
-		hunts.okButton = Button(menu, "OK", new Vector3(0, -20, 0));
-		hunts.unlockButton = Button(menu, "Unlock", new Vector3(-2, -2.5f, 0));
-		hunts.getMoreButton = Button(menu, "GetMore", new Vector3(2, -2.5f, 0));
+		hunts.huntButton = Button(menu, "Hunt", new Vector3(-2, -3.5f, 0), "Hunt!");
+		hunts.cancelButton = Button(menu, "Cancel", new Vector3(2, -3.5f, 0), "Cancel");
+		hunts.okButton = Button(menu, "OK", new Vector3(0, -20, 0), "OK");
+		hunts.unlockButton = Button(menu, "Unlock", new Vector3(-2, -2.5f, 0), "Unlock");
+		hunts.getMoreButton = Button(menu, "GetMore", new Vector3(2, -2.5f, 0), "Get more");
 		hunts.rewardParticles = menu.AddComponent<ParticleSystem>();
 		GameObject templates = new GameObject("HuntTemplates");
 		templates.SetActive(false);
@@ -107,8 +108,17 @@ public static class HomeScene {
 		hunts.huntResultObjectPrefab = row;
 		menu.SetActive(false);
 
+		// The adventures drop-down: the customization spot and the guide particle that flies to a picked entry.
+		AdventureList list = new GameObject("AdventureList").AddComponent<AdventureList>();
+		list.customizationEntry = Box("CustomizeSpot").transform;
+		list.customizationEntry.position = new Vector3(-8, 0.5f, -2);
+		list.indicator = new GameObject("DirectionIndicator").AddComponent<DirectionIndicator>();
+		list.indicator.particles = list.indicator.gameObject.AddComponent<ParticleSystem>();
+
 		// The player's character.
+		// It stands on the ground at the spawn point (the controller's feet are one unit below its centre).
 		PlayerController controller = new GameObject("PlayerController").AddComponent<PlayerController>();
+		controller.transform.position = home.playerSpawnPos.position;
 		GameObject character = new GameObject("PlayerCharacter");
 		character.transform.parent = controller.transform;
 		character.AddComponent<CharacterController>();
@@ -144,6 +154,8 @@ public static class HomeScene {
 		gui.silverText = Child(guiObject, "Silver").gameObject.AddComponent<TextMesh>();
 		gui.epicText = Child(guiObject, "Epic").gameObject.AddComponent<TextMesh>();
 		gui.healthDisplay = Child(guiObject, "Hearts").gameObject.AddComponent<HealthDisplay>();
+		gui.healthDisplay.fullMesh = new Mesh { name = "heart_full" };
+		gui.healthDisplay.emptyMesh = new Mesh { name = "heart_empty" };
 		gui.healthDisplay.heartPrefab = new GameObject("Heart");
 		gui.healthDisplay.heartPrefab.AddComponent<MeshFilter>();
 		gui.healthDisplay.heartPrefab.transform.parent = guiObject.transform;
@@ -182,10 +194,11 @@ public static class HomeScene {
 	}
 
 	/// <summary>A 3D button with its label, at the given place on its page.</summary>
-	static GenericButton Button(GameObject parent, string name, Vector3 localPosition) {
+	static GenericButton Button(GameObject parent, string name, Vector3 localPosition, string label = null) {
 		GenericButton button = Button(parent, name);
 		button.transform.localPosition = localPosition;
-		Text(button.gameObject, "Label", Vector3.zero).text = name;
+		if (label != null)
+			Text(button.gameObject, "Label", Vector3.zero).text = label;
 		return button;
 	}
 
