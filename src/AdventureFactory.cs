@@ -145,27 +145,25 @@ public static class AdventureFactory
 					if (allEntryPoints[j].giverId - Region.entrypointOffsets[Region.current] == slotId)
 					{
 						eligibleEntrypoints.Add(allEntryPoints[j]);
-						// Reduce chances to show to be weighted
-						if (Player.GetCareerData().adventures.Contains(allEntryPoints[j].id)) totalWeight += Mathf.CeilToInt((float)allEntryPoints[j].weight * 0.25f);
-						else totalWeight += allEntryPoints[j].weight;  
+						totalWeight += GetPickWeight(allEntryPoints[j]);
 						allEntryPoints.RemoveAt(j); j--;
 					}
 				}
 
 				if (eligibleEntrypoints.Count > 0 && entryPointSlots[slotId] != null)
 				{
-					int rand = Random.Range(1, totalWeight);
+					int rand = Random.Range(1, totalWeight + 1);
 					totalWeight = 0;
 					for (int j = 0; j < eligibleEntrypoints.Count; j++)
 					{
-						if (rand <= eligibleEntrypoints[j].weight + totalWeight)
+						if (rand <= GetPickWeight(eligibleEntrypoints[j]) + totalWeight)
 						{
 							LoadEntryPoint(slotId, eligibleEntrypoints[j]);
 							availableAdventures.Add(eligibleEntrypoints[j]);
 							break;
 						}
 
-						totalWeight += eligibleEntrypoints[j].weight;
+						totalWeight += GetPickWeight(eligibleEntrypoints[j]);
 					}
 				}
 				
@@ -173,6 +171,12 @@ public static class AdventureFactory
 		}
 
 		if (OnInitReady != null) OnInitReady();
+	}
+
+	// Reduce chances to show to be weighted
+	private static int GetPickWeight(AdventureEntryPoint entrypoint)
+	{
+		return Player.GetCareerData().adventures.Contains(entrypoint.id) ? Mathf.CeilToInt((float)entrypoint.weight * 0.25f) : entrypoint.weight;
 	}
 
 	/// <summary>

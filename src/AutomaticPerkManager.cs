@@ -139,7 +139,7 @@ public class AutomaticPerkManager {
             Player.GetCareerData().defeatedClans[(int)Clan.Bear] > maxOwnClanKills - (Player.GetCareerData().CountTagInstances(motivation) - minMotivationTags)) {
             return false;
         } else if (motivation == Adventure.Tag.MotivationClanless &&
-            Player.GetCareerData().defeatedClans[(int)Clan.None] > maxOwnClanKills - (Player.GetCareerData().CountTagInstances(motivation) - minMotivationTags)) {
+            Player.GetCareerData().defeatedClans[(int)Clan.Clanless] > maxOwnClanKills - (Player.GetCareerData().CountTagInstances(motivation) - minMotivationTags)) {
             return false;
         }
 

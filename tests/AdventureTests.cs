@@ -28,6 +28,21 @@ public abstract class HomeTest : EngineTest {
 		EngineHost.Step(2);
 	}
 
+	/// <summary>The first-run adventure is behind the career, so the givers are picked by slot.</summary>
+	protected static void PlayedTheFirstAdventure() {
+		Career.choices.Add(4502);
+		Career.adventures.Add(45);
+	}
+
+	/// <summary>A tap on the object as the device gives it: press and release over it, seen through the main camera.</summary>
+	protected static void Tap(GameObject target) {
+		Vector3 point = Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
+		Input.SetMouse(point, true);
+		EngineHost.Step();
+		Input.SetMouse(point, false);
+		EngineHost.Step(2);
+	}
+
 	protected static void Press(string label) {
 		Assert.Contains(label, GUI.ButtonLabels());
 		GUI.QueuePress(label);
@@ -49,7 +64,7 @@ public class AdventureTests : HomeTest {
 		Assert.Equal(PlayerData.State.Adventure, Player.GetPlayerData().playerState);
 	}
 
-	[Fact] // J62, J64: a paid choice leads to its next screen; the last one ends the adventure and shows the world.
+	[Fact] // J62, J64: a paid choice leads to its next screen; the last one ends the adventure and loads the home anew.
 	public void PayingTheTollEndsTheAdventureAtHome() {
 		Career.money = 12;
 		LoadHome();
@@ -65,6 +80,8 @@ public class AdventureTests : HomeTest {
 		Assert.Equal(Gamestate.Play, Game.Instance.State);
 		Assert.Equal(PlayerData.State.Home, Player.GetPlayerData().playerState);
 		Assert.DoesNotContain(45, AdventureFactory.availableAdventures.Select(e => e.id));
+		Press("Adventures");
+		Assert.Contains(AdventureFactory.availableAdventures[0].adventureName, GUI.ButtonLabels());
 	}
 
 	[Fact] // J49, J59: a fight choice shows the preview; Fight loads the arena, and a won fight goes on at the next screen.
@@ -118,8 +135,7 @@ public class AdventureTests : HomeTest {
 
 	[Fact] // J58: once the first adventure is played the other givers are picked by slot.
 	public void LaterVisitsPlaceGiversBySlot() {
-		Career.choices.Add(4502);
-		Career.adventures.Add(45);
+		PlayedTheFirstAdventure();
 		LoadHome();
 		Assert.Equal(new[] { 46 }, AdventureFactory.availableAdventures.Select(e => e.id));
 		Assert.Equal(AdventureManager.State.Normal, Manager.state);
@@ -129,5 +145,74 @@ public class AdventureTests : HomeTest {
 	public void CauseComesFromTheMotivationTag() {
 		Assert.Null(AutomaticPerkManager.GetCauseString(new[] { Adventure.Tag.CombatForest }));
 		Assert.False(string.IsNullOrEmpty(AutomaticPerkManager.GetCauseString(new[] { Adventure.Tag.CombatForest, Adventure.Tag.MotivationGlory })));
+	}
+
+	[Fact] // J33, J59: a tap on a giver, routed by the HUD to the top-view camera, starts its adventure.
+	public void TapOnAGiverStartsItsAdventure() {
+		PlayedTheFirstAdventure();
+		LoadHome();
+		EngineHost.Run(0.2f);
+		Tap(Object.FindObjectOfType<AdventureSource>().textObject.gameObject);
+		Assert.Equal(AdventureManager.State.Adventure, Manager.state);
+		Assert.Equal(46, Manager.currentEntryPointId);
+		Assert.Equal("An old fisherman offers to sell you his catch.", Manager.currentScreen.text);
+	}
+
+	[Fact] // J64, J33: the drop-down lists the givers; a pick walks the character there and the adventure starts on arrival.
+	public void AdventureListWalksToTheGiver() {
+		PlayedTheFirstAdventure();
+		LoadHome();
+		Press("Adventures");
+		Assert.Equal(new[] { "Adventures", "Customize Character", "The Old Fisherman" }, GUI.ButtonLabels());
+		Press("The Old Fisherman");
+		Assert.True(EngineHost.RunUntil(() => Manager.state == AdventureManager.State.Adventure, 300));
+		Assert.Equal(46, Manager.currentEntryPointId);
+		Vector3 walked = PlayerController.Instance.character.transform.position;
+		Assert.True(CharacterMover.GetPlanarDistanceSqr(walked, AdventureFactory.entryPointSlots[1].position) < 9);
+	}
+
+	[Fact] // S1: a played adventure is picked at a quarter of its weight.
+	public void PlayedAdventureIsPickedLessOften() {
+		PlayedTheFirstAdventure();
+		Career.adventures.Add(46);
+		Career.memories.Add("SPARED_BANDIT");
+		LoadHome();
+		int fisherman = 0;
+		for (int i = 0; i < 40; i++) {
+			AdventureFactory.CreateEntryPoints();
+			if (AdventureFactory.availableAdventures.Any(e => e.id == 46)) fisherman++;
+		}
+		Assert.InRange(fisherman, 3, 16);
+	}
+
+	[Fact] // J65: an adventure's fighter comes with its buildings and the perks of its equipment.
+	public void AdventureCharacterHasItsBuildingsAndGearPerks() {
+		CharacterData bandit = AdventureFactory.GetCharacter(9001);
+		Assert.Equal(new[] { "home_main_0" }, bandit.homeUpgrades.Select(p => p.id));
+		Assert.NotEmpty(bandit.equipmentPerks);
+		Assert.Single(CharacterDataScriptableObject.Get(bandit).GetCharacter().homeUpgrades);
+	}
+
+	[Fact] // J67: the editor's ids count up per type; an equal generic opponent keeps its id.
+	public void EditorIdsCountUpAndGenericsAreShared() {
+		AdventureMetaDataScriptableObject meta = AdventureMetaDataScriptableObject.Instance();
+		int first = meta.GetNextId(typeof(AdventureScreen));
+		Assert.True(first > 10001);
+		Assert.Equal(first + 1, AdventureMetaDataScriptableObject.Instance().GetNextId(typeof(AdventureScreen)));
+		GenericCharactersScriptableObject generics = ScriptableObject.CreateInstance<GenericCharactersScriptableObject>();
+		int id = generics.AddCharacter(new GenericOpponentData());
+		Assert.Equal(id, generics.AddCharacter(new GenericOpponentData()));
+		Assert.NotNull(generics.GetCharacterData(id));
+	}
+
+	[Fact] // S11: kills of clanless men block the Clanless cause, as own-clan kills block a clan's.
+	public void ClanlessKillsBlockTheClanlessCause() {
+		AdventureChoice choice = AdventureFactory.GetChoice(45, 450, 4501);
+		choice.tags = new[] { Adventure.Tag.MotivationClanless };
+		for (int i = 0; i < AutomaticPerkManager.minMotivationTags; i++)
+			Career.tags.Add(Adventure.Tag.MotivationClanless);
+		Assert.Single(new AutomaticPerkManager(choice).rewards);
+		Career.defeatedClans[(int)Clan.Clanless] = AutomaticPerkManager.maxOwnClanKills + 1;
+		Assert.Empty(new AutomaticPerkManager(choice).rewards);
 	}
 }

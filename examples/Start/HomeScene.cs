@@ -64,17 +64,18 @@ public static class HomeScene {
 		}
 		SetField(upgrade, "buildingSlotPositions", buildingSlots);
 
-		// A fishing spot and the hunt menu it opens: a page of 3D buttons far from the world, seen through its own camera.
+		// Hunting spots and the hunt menu they open: a page of 3D buttons far from the world, seen through its own camera.
 		HuntManager hunts = new GameObject("HuntManager").AddComponent<HuntManager>();
 		GameObject spot = Box("FishingSpot");
 		spot.transform.position = new Vector3(6, 0.5f, 2);
-		HuntingEntryPoint fishing = spot.AddComponent<HuntingEntryPoint>();
-		fishing.manager = hunts;
-		fishing.id = HuntId.Fishing;
-		fishing.activeMat = Resources.Load<Material>("Hunts/active");
-		fishing.inactiveMat = Resources.Load<Material>("Hunts/inactive");
-		fishing.symbolRenderer = Child(spot, "Symbol").gameObject.AddComponent<MeshRenderer>();
-		hunts.entryPointObjects = new[] { spot };
+		HuntSpot(spot, hunts, HuntId.Fishing);
+		// A bear hunt, locked until the player's glory (or epic points) opens it, that costs silver.
+		GameObject bearSpot = Box("BearSpot");
+		bearSpot.transform.position = new Vector3(10, 0.5f, 2);
+		HuntingEntryPoint bear = HuntSpot(bearSpot, hunts, HuntId.Bear);
+		bear.requiredGlory = 500;
+		bear.costMoney = 20;
+		hunts.entryPointObjects = new[] { spot, bearSpot };
 		GameObject menu = new GameObject("HuntMenu");
 		menu.transform.position = new Vector3(0, -200, 0);
 		hunts.menuObject = menu;
@@ -185,6 +186,16 @@ public static class HomeScene {
 		Transform child = new GameObject(name).transform;
 		child.parent = parent.transform;
 		return child;
+	}
+
+	static HuntingEntryPoint HuntSpot(GameObject spot, HuntManager manager, HuntId id) {
+		HuntingEntryPoint entry = spot.AddComponent<HuntingEntryPoint>();
+		entry.manager = manager;
+		entry.id = id;
+		entry.activeMat = Resources.Load<Material>("Hunts/active");
+		entry.inactiveMat = Resources.Load<Material>("Hunts/inactive");
+		entry.symbolRenderer = Child(spot, "Symbol").gameObject.AddComponent<MeshRenderer>();
+		return entry;
 	}
 
 	static TextMesh Text(GameObject parent, string name, Vector3 localPosition) {
