@@ -55,7 +55,7 @@ public class AdventureList : MonoBehaviour {
         //Handle Special Entries
         if (saunaEntry == null && Player.GetCharacterData().wounds > 0)
         {
-            if (HealingScreen.Instance == null)
+            if (HealingScreen.Current == null)
             {
                 if (Debug.isDebugBuild) Debug.LogWarning("Sauna not found!");
             }

@@ -39,6 +39,11 @@ public class HealingScreen : MonoBehaviour {
     }
 	
 	/// <summary>
+	/// The open sauna, if any; unlike Instance it creates none.
+	/// </summary>
+	public static HealingScreen Current { get { return instance; } }
+	
+	/// <summary>
 	/// Camera that was main when the screen started, re-enabled on close.
 	/// </summary>
 	Camera lastCamera;

@@ -68,10 +68,10 @@ public class HealthDisplay : MonoBehaviour
 
 			for(int i = 0; i < maxHearts; i++)
 			{
+				startPos = startPos + (this.transform.right * (float)mult * xDiff);
+
 				heartFilters[i] = (Instantiate(heartPrefab, startPos, this.transform.rotation) as GameObject).GetComponent<MeshFilter>();
 				heartFilters[i].transform.parent = this.transform;
-
-				startPos = startPos + (this.transform.right * (float)mult * xDiff);
 
 				if(currentHearts > i)
 				{

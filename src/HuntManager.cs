@@ -145,6 +145,7 @@ public class HuntManager : MonoBehaviour
 		okButton.transform.position = okButtonRestPosition.position;
 		descriptionText.gameObject.SetActive(true);
 		cancelButton.gameObject.SetActive(true);
+		availableTitle.gameObject.SetActive(true);
 		
 		if(Debug.isDebugBuild) Debug.Log("Hunting screen opened.");
 	}

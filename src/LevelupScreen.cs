@@ -118,7 +118,7 @@ public class LevelupScreen
 		if (selected != null || available.Count == 0) {
 			string btnText = "Select";
 
-			int totalPrice = selected.epicCost +
+			int totalPrice = selected == null ? 0 : selected.epicCost +
 				UnlockManager
 					.GetPerkPrice (selected.id, Player.Instance.totalStats.totalGlory);
 
@@ -140,7 +140,7 @@ public class LevelupScreen
 					string eventName = "levelup";
 					Dictionary<string,string> eventParameters = new Dictionary<string, string>();
 					eventParameters.Add("newlevel", (Player.GetCharacterData().level + 1).ToString());
-					eventParameters.Add("perkId", selected.id);
+					eventParameters.Add("perkId", selected == null ? string.Empty : selected.id);
 
 					GameStats.Log(eventName, eventParameters, false);
 					// analytic end
@@ -191,9 +191,10 @@ public class LevelupScreen
 					Player.Instance.totalStats.maxLevel = Mathf.Max (Player.Instance.totalStats.maxLevel,
 					                                                 Player.GetCharacterData ().level);
 
-					Player.GetCharacterData ().AddPerk (selected.id);
+					if (selected != null)
+						Player.GetCharacterData ().AddPerk (selected.id);
 
-					if (selected.id == "flaming_passion") {
+					if (selected != null && selected.id == "flaming_passion") {
 						SocialManager.ReportAchievement (SocialManager.Achievement.FlamingPassion,
 						                                 100f);
 					}

@@ -46,6 +46,7 @@ public class WealthDisplay : MonoBehaviour
 
     public static void Draw(Rect area)
     {
+        WealthDisplay.area = area;
         GUI.Label(new Rect(area.x, area.y, area.width, area.height * 0.70588f), GetTextAdventureMode(), "smaller");
 
         if (GUI.Button(new Rect(area.x, area.y + area.height * 0.70588f, area.width, area.height * 0.2941176f), "Get More $/€", "button8x1white"))
@@ -63,7 +64,7 @@ public class WealthDisplay : MonoBehaviour
             {
                 origin = "aging";
             }
-            else if (HealingScreen.Instance != null && HealingScreen.Instance.isActive)
+            else if (HealingScreen.Current != null && HealingScreen.Current.isActive)
             {
                 origin = "healing";
             }

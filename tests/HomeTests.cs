@@ -52,4 +52,84 @@ public class HomeTests : HomeTest {
 		Assert.Contains(Character.homeUpgrades, b => b.id == "home_main_0");
 		Assert.NotNull(HomeUpgrade.Instance.GetCurrentBuildingObject(HomeUpgrade.UpgradeSlot.Gate));
 	}
+
+	[Fact] // S40: with no perk left to pick, Select still raises the level.
+	public void LevelUpWithNoPerkLeft() {
+		Character.perks.AddRange(Perk.perks.Keys);
+		Career.experience = Experience.GetExpForNextLevel(1, Career.version);
+		LoadHome();
+		Press("Select");
+		Assert.Equal(2, Character.level);
+		Assert.Equal(AdventureManager.State.Normal, Manager.state);
+	}
+
+	[Fact] // J40, S36: a heart per health, empty ones for wounds; more health rebuilds the row where it stood.
+	public void HeartsFollowHealthAndWounds() {
+		Career.choices.Add(1);
+		LoadHome();
+		EngineHost.Run(0.2f);
+		HealthDisplay hearts = Object.FindObjectOfType<HealthDisplay>();
+		Vector3 first = hearts.GetComponentsInChildren<MeshFilter>()[0].transform.position;
+		Assert.Equal(1, hearts.heartCount);
+		Character.perks.Add("bear_clan");
+		Character.wounds = 1;
+		EngineHost.Step(2);
+		MeshFilter[] row = hearts.GetComponentsInChildren<MeshFilter>();
+		Assert.Equal(new[] { "heart_full", "heart_empty" }, row.Select(f => f.sharedMesh.name));
+		Assert.Equal(first, row[0].transform.position);
+	}
+
+	class WealthPanel : MonoBehaviour {
+		void OnGUI() { WealthDisplay.Draw(); }
+	}
+
+	[Fact] // J40, S72, S3: the wealth panel shows the career and sees the mouse over it; Get More opens the store, not a sauna.
+	public void WealthPanelOpensTheStore() {
+		Career.choices.Add(1);
+		Career.money = 7;
+		LoadHome();
+		new GameObject("Wealth").AddComponent<WealthPanel>();
+		EngineHost.Step();
+		Assert.Contains("Level 1 (0/" + Experience.GetExpForNextLevel(1, Career.version) + ")\n$ 7 €0\nGlory: 0 Health 1/1", GUI.Record.Select(e => e.text));
+		Input.SetMouse(new Vector3(Screen.width - 5, Screen.height - 5, 0), false);
+		Assert.True(WealthDisplay.IsMouseOver());
+		Press("Get More $/€");
+		Assert.Null(Object.FindObjectOfType<HealingScreen>());
+		Assert.Equal("wealthdisplay", Prime31.FlurryAnalytics.loggedEvents.Last(e => e.Key == "store_open").Value["origin"]);
+	}
+
+	[Fact] // J41: the last prop option whose condition holds is spawned; a memory removes an object; the banner shows the Lynx.
+	public void PropsFollowTheCareer() {
+		Career.choices.Add(1);
+		Career.memories.Add("LYNX_BANNER");
+		Career.money = 50;
+		Material lynx = new Material { name = "lynx" };
+		EngineHost.RegisterScene("Home", 1, () => {
+			HomeScene.Build();
+			ConditionalSpawn props = new GameObject("Dock").AddComponent<ConditionalSpawn>();
+			props.conditionTypes = new[] { ConditionalSpawn.ConditionType.Memory, ConditionalSpawn.ConditionType.Money, ConditionalSpawn.ConditionType.Perk };
+			props.conditionValues = new[] { "LYNX_BANNER", "40", "social" };
+			props.spawnOptions = new[] { new GameObject("Raft"), new GameObject("Boat"), new GameObject("Ship") };
+			props.defaultSpawn = new GameObject("Nothing");
+			new GameObject("Ruin").AddComponent<SpawnIfMemory>().despawn = true;
+			Object.FindObjectOfType<SpawnIfMemory>().memory = "LYNX_BANNER";
+			BannerSwitcher banner = new GameObject("Banner").AddComponent<BannerSwitcher>();
+			banner.gameObject.AddComponent<MeshRenderer>();
+			banner.lynxMat = lynx;
+		});
+		LoadHome();
+		EngineHost.Run(0.3f);
+		Assert.Equal("Boat(Clone)", Object.FindObjectOfType<ConditionalSpawn>().objectInstance.name);
+		Assert.Null(GameObject.Find("Ruin"));
+		Assert.Same(lynx, GameObject.Find("Banner").GetComponent<Renderer>().sharedMaterial);
+	}
+
+	[Fact] // J42: first-game objects go once the career has moved past them.
+	public void FirstGameObjectsLeaveLater() {
+		Career.victories = 1;
+		foreach (OnlyOnGameStart.StartType type in System.Enum.GetValues(typeof(OnlyOnGameStart.StartType)))
+			new GameObject(type.ToString()).AddComponent<OnlyOnGameStart>().startType = type;
+		EngineHost.Step(2);
+		Assert.Equal(new[] { "FirstGame", "GameStart", "Level1", "Tier1" }, Object.FindObjectsOfType<OnlyOnGameStart>().Select(o => o.name).OrderBy(n => n));
+	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 using Xunit;
 
 public class HuntTests : HomeTest {
@@ -26,5 +27,46 @@ public class HuntTests : HomeTest {
 		EngineHost.Run(1f);
 		Assert.Equal(2, spawner.spawnCount);
 		Assert.Equal(1, stops);
+	}
+
+	[Fact] // J68, J69, S39: a tap on the fishing spot opens the hunt menu; Hunt! pays a catch and removes the spot; OK closes it.
+	public void FishingAtTheSpot() {
+		PlayedTheFirstAdventure();
+		LoadHome();
+		EngineHost.Run(0.2f);
+		Tap(GameObject.Find("FishingSpot"));
+		HuntManager hunts = Object.FindObjectOfType<HuntManager>();
+		Assert.True(hunts.isOpen);
+		Assert.Equal("Fishing", hunts.titleText.text);
+		Tap(hunts.huntButton.gameObject);
+		Assert.Contains("HUNTED_FISHING", Career.memories);
+		Assert.Equal(1, Career.GetHuntCount("Fishing"));
+		Assert.True(EngineHost.RunUntil(() => hunts.state == HuntManager.HuntState.ShowRewards, 600));
+		Assert.True(Career.money >= 5);
+		EngineHost.Run(1.2f);
+		Tap(hunts.okButton.gameObject);
+		Assert.False(hunts.isOpen);
+		Assert.Null(GameObject.Find("FishingSpot"));
+		Assert.Equal(Gamestate.Play, Game.Instance.State);
+		Tap(GameObject.Find("BearSpot"));
+		Assert.True(hunts.availableTitle.gameObject.activeSelf);
+	}
+
+	[Fact] // J68, J70: the bear spot asks for glory and silver; epic points unlock it, and Hunt! shows its price.
+	public void LockedBearHuntOpensForEpicPoints() {
+		PlayedTheFirstAdventure();
+		LoadHome();
+		EngineHost.Run(0.2f);
+		HuntingEntryPoint bear = GameObject.Find("BearSpot").GetComponent<HuntingEntryPoint>();
+		Assert.False(bear.isActive);
+		Assert.Equal("This hunt requires:\n 500 total Glory (You have 0)\n $20", bear.GetRequirementsText());
+		Player.GetPlayerData().epicPoints = 7;
+		Career.money = 25;
+		Tap(bear.gameObject);
+		Assert.Equal("Unlock now €5", bear.manager.unlockButton.GetComponentInChildren<TextMesh>().text);
+		Tap(bear.manager.unlockButton.gameObject);
+		Assert.Equal(2, Player.GetPlayerData().epicPoints);
+		Assert.True(bear.isActive);
+		Assert.Equal("Hunt! $20", bear.manager.huntButton.GetComponentInChildren<TextMesh>().text);
 	}
 }

@@ -64,6 +64,10 @@ public static class HomeScene {
 		}
 		SetField(upgrade, "buildingSlotPositions", buildingSlots);
 
+		// Templates the scripts copy, kept out of sight under an inactive holder.
+		GameObject templates = new GameObject("Templates");
+		templates.SetActive(false);
+
 		// Hunting spots and the hunt menu they open: a page of 3D buttons far from the world, seen through its own camera.
 		HuntManager hunts = new GameObject("HuntManager").AddComponent<HuntManager>();
 		GameObject spot = Box("FishingSpot");
@@ -98,8 +102,6 @@ public static class HomeScene {
 		hunts.unlockButton = Button(menu, "Unlock", new Vector3(-2, -2.5f, 0), "Unlock");
 		hunts.getMoreButton = Button(menu, "GetMore", new Vector3(2, -2.5f, 0), "Get more");
 		hunts.rewardParticles = menu.AddComponent<ParticleSystem>();
-		GameObject templates = new GameObject("HuntTemplates");
-		templates.SetActive(false);
 		GameObject row = new GameObject("HuntReward");
 		row.transform.parent = templates.transform;
 		HuntRewardObject reward = row.AddComponent<HuntRewardObject>();
@@ -159,8 +161,7 @@ public static class HomeScene {
 		gui.healthDisplay.emptyMesh = new Mesh { name = "heart_empty" };
 		gui.healthDisplay.heartPrefab = new GameObject("Heart");
 		gui.healthDisplay.heartPrefab.AddComponent<MeshFilter>();
-		gui.healthDisplay.heartPrefab.transform.parent = guiObject.transform;
-		gui.healthDisplay.heartPrefab.SetActive(false);
+		gui.healthDisplay.heartPrefab.transform.parent = templates.transform;
 		gui.addEpicButton = Button(guiObject, "AddEpic", new Vector3(3, 4, 0));
 		gui.addSilverButton = Button(guiObject, "AddSilver", new Vector3(1, 4, 0));
 		gui.optionsButton = Button(guiObject, "Options", new Vector3(-6, 4, 0));
@@ -185,6 +186,7 @@ public static class HomeScene {
 	static Transform Child(GameObject parent, string name) {
 		Transform child = new GameObject(name).transform;
 		child.parent = parent.transform;
+		child.localPosition = Vector3.zero;
 		return child;
 	}
 
