@@ -68,6 +68,11 @@ public abstract class ServerTest : EngineTest {
 
 	internal static BrivoVexAccountAuthenticationProvider Account { get { return Authenticator.GetProvider<BrivoVexAccountAuthenticationProvider>(); } }
 
+	protected static void NewPlayer() {
+		new GameObject("SaveManager").AddComponent<SaveManager>();
+		Player.Load();
+	}
+
 	protected static void Wait(Func<bool> condition) { Assert.True(EngineHost.RunUntil(condition)); }
 
 	/// <summary>Signs up through the game, opens the link of the verification mail, and signs in again.</summary>
@@ -203,5 +208,72 @@ public class AccountTests : ServerTest {
 		bool ok = false;
 		Account.LoginSilent(true, false, s => ok = true, null);
 		Wait(() => ok);
+	}
+
+	[Fact]
+	public void J90_RichPlayerIsAskedOnceToSignInForCloudSave() {
+		Authenticator.Init();
+		NewPlayer();
+		Player.Instance.totalStats.totalGlory = 60000;
+		new GameObject("AdventureManager").AddComponent<AdventureManager>();
+		Game game = MakeGame();
+		SignInForm form = Make<SignInForm>(game.transform);
+		form.gameObject.SetActive(false);
+		Make<SignInPromter>();
+		Assert.Equal("Cloud save", Popup());
+		PressPopup("Sign in");
+		Assert.True(form.gameObject.activeSelf);
+		Make<SignInPromter>();
+		Assert.Null(Popup());
+		Assert.Equal(1, PlayerPrefs.GetInt("PromptForSignInCount"));
+	}
+
+	[Fact]
+	public void J91_UnverifiedAccountIsRemindedAndCanResendOrSignOut() {
+		Authenticator.Init();
+		bool created = false;
+		Account.CreateAccount(email, password, t => created = true, null);
+		Wait(() => created);
+		new GameObject("AdventureManager").AddComponent<AdventureManager>();
+		Game game = MakeGame();
+		SignInForm form = Make<SignInForm>(game.transform);
+		form.gameObject.SetActive(false);
+		Make<VerifyEmailPrompter>();
+		Assert.Equal("Email not verified", Popup());
+		PressPopup("Resend email");
+		Wait(() => Popup() == "Verification email sent");
+		Assert.Equal(2, server.Outbox.Count);
+		PlayerPrefs.DeleteKey("VerifyEmailPrompter_LastPrompt");
+		PressPopup("OK");
+		Make<VerifyEmailPrompter>();
+		PressPopup("Sign out");
+		Assert.False(Authenticator.HasLoggedIn);
+		Assert.True(form.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void J92_PauseMenuShowsTheAccountStateAndSignsOut() {
+		Authenticator.Init();
+		NewPlayer();
+		Game game = MakeGame();
+		PauseMenu menu = Make<PauseMenu>(game.transform);
+		Text synced = menu.GetComponentsInChildren<Text>(true).First(t => t.gameObject.name == "syncedLabel");
+		menu.Show();
+		Assert.Equal("Log in to enable cloud save.", synced.text);
+		bool created = false;
+		Account.CreateAccount(email, password, t => created = true, null);
+		Wait(() => created);
+		menu.Hide();
+		menu.Show();
+		Assert.Equal("Account is unverified.", synced.text);
+		OpenVerificationLink();
+		menu.Sync();
+		Wait(() => Authenticator.IsVerified && !SaveManager.Instance.IsSyncing && SaveManager.Instance.GetLastSynced() != null);
+		menu.Hide();
+		menu.Show();
+		Assert.StartsWith("Synced ", synced.text);
+		menu.LogOut();
+		PressPopup("Sign out");
+		Assert.False(Authenticator.HasLoggedIn);
 	}
 }
