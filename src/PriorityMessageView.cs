@@ -48,7 +48,7 @@ public class PriorityMessageView : MonoBehaviour {
 
 		actionButton.gameObject.SetActive(message.actionType != PriorityMessage.ActionType.None
 		                                  && !(message.isActionConsumed && message.actionIsSingleUse));
-		actionButton.GetComponentInChildren<Text>().text = message.actionText;
+		actionButton.GetComponentInChildren<Text>(true).text = message.actionText;
 		gameObject.SetActive(true);
 
 		int message_index = PriorityMessageManager.Instance.CurrentMessageIndex;

@@ -35,6 +35,7 @@ public abstract class ServerTest : EngineTest {
 		for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 				if (f.GetValue(c) as UnityEngine.Object != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+				if (typeof(ScriptableObject).IsAssignableFrom(f.FieldType)) { f.SetValue(c, ScriptableObject.CreateInstance(f.FieldType)); continue; }
 				GameObject child = new GameObject(f.Name);
 				child.transform.SetParent(c.transform);
 				if (f.FieldType == typeof(GameObject)) f.SetValue(c, child);

@@ -124,7 +124,7 @@ public class SaveTests : ServerTest {
 		Assert.Null(Saves.IdentityId);
 		Assert.False(PlayerPrefs.HasKey("CognityIdentityId"));
 		Assert.True(PlayerPrefs.HasKey("GameStateLocal"));
-		Account.Login(email, password, null, null);
+		Account.Login(email, password, t => { }, null);
 		Wait(() => Saves.IdentityId == identity);
 		Saves.DestroySaves();
 		Assert.False(PlayerPrefs.HasKey("GameStateLocal"));
