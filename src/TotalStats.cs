@@ -21,7 +21,7 @@ public class TotalStats {
 	public int bestDeath;
 	public int bestWin;
 	public string bestCharacter;
-	public string bestCharacterDeath;
+	public string bestCharacterDeath = "";
 
 	public int[] charactersClan = new int[Enum.GetValues(typeof(Clan)).Length];
 	public List<string> purchases = new List<string>();

@@ -18,6 +18,9 @@ public static class Program {
 	public static int Main(string[] args) {
 		Debug.echo = false;
 		Debug.logged += line => Console.WriteLine("log: " + line);
+		// The accounts, messages and leaderboard servers: a local stand-in on this machine (the game's URL settings point at it).
+		Servers.LocalServer server = new Servers.LocalServer(8642, System.IO.Path.Combine(Application.persistentDataPath, "local-server.json")).SetEnvironment();
+		server.MailSent += m => Console.WriteLine("mail to " + m.to + ": " + m.subject + " " + m.link);
 		Scenes.RegisterAll();
 		SceneManager.LoadScene(0);
 		Settle();
