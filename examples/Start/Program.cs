@@ -40,11 +40,11 @@ public static class Program {
 		return 0;
 	}
 
-	/// <summary>Runs frames until the screen stops changing for a second (or 20 s pass), then prints it.</summary>
+	/// <summary>Runs frames until the screen stops changing for three seconds (or 20 s pass), then prints it.</summary>
 	static void Settle() {
 		string last = null;
 		int still = 0;
-		for (int i = 0; i < 600 && still < 30 && !Application.quitRequested; i++) {
+		for (int i = 0; i < 600 && still < 90 && !Application.quitRequested; i++) {
 			EngineHost.Step();
 			string screen = Screen();
 			still = screen == last ? still + 1 : 0;
@@ -57,19 +57,27 @@ public static class Program {
 	static string Screen() {
 		List<string> lines = new List<string> { "== scene " + SceneManager.GetActiveScene().name };
 		foreach (GUI.Entry e in GUI.Record) if (e.kind != "Texture") lines.Add("  gui " + e.kind + " \"" + e.text + "\"");
-		foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) if (!string.IsNullOrEmpty(t.text)) lines.Add("  3d \"" + t.text.Replace("\n", " / ") + "\" (" + t.gameObject.name + ")");
+		// 3D texts in view of the main camera or of a camera that takes taps (a HUD camera).
+		List<Camera> cams = Object.FindObjectsOfType<TouchToMouseEvent>().Select(x => x.touchCamera ?? x.GetComponent<Camera>()).Append(Camera.main).Where(c => c != null).ToList();
+		foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) if (!string.IsNullOrEmpty(t.text) && (cams.Count == 0 || cams.Any(c => OnScreen(c.WorldToScreenPoint(t.transform.position))))) lines.Add("  3d \"" + t.text.Replace("\n", " / ") + "\" (" + t.gameObject.name + ")");
 		foreach (UnityEngine.UI.Text t in Object.FindObjectsOfType<UnityEngine.UI.Text>()) if (!string.IsNullOrEmpty(t.text)) lines.Add("  ui \"" + t.text.Replace("\n", " / ") + "\" (" + t.gameObject.name + ")");
 		return string.Join("\n", lines);
 	}
 
+	// The object is named by its name or by the text it shows; one on the screen comes first.
 	static void Tap(string name) {
-		GameObject go = Object.FindObjectsOfType<Collider>().Select(c => c.gameObject).FirstOrDefault(g => g.name == name);
-		if (go == null || Camera.main == null) { Console.WriteLine("nothing to tap named " + name); return; }
-		Vector3 point = Camera.main.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
+		Camera cam = Camera.main;
+		Collider c = cam == null ? null : Object.FindObjectsOfType<Collider>()
+			.Where(x => x.gameObject.name == name || x.GetComponentsInChildren<TextMesh>().Any(t => t.text == name))
+			.OrderBy(x => OnScreen(cam.WorldToScreenPoint(x.bounds.center)) ? 0 : 1).FirstOrDefault();
+		if (c == null) { Console.WriteLine("nothing to tap named " + name); return; }
+		Vector3 point = cam.WorldToScreenPoint(c.bounds.center);
 		Input.SetMouse(point, true);
 		EngineHost.Step();
 		Input.SetMouse(point, false);
 	}
+
+	static bool OnScreen(Vector3 p) { return p.z >= 0 && p.x >= 0 && p.y >= 0 && p.x <= UnityEngine.Screen.width && p.y <= UnityEngine.Screen.height; }
 
 	static void Press(string label) {
 		foreach (UnityEngine.UI.Button b in Object.FindObjectsOfType<UnityEngine.UI.Button>()) {

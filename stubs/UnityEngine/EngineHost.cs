@@ -198,13 +198,10 @@ namespace UnityEngine {
 		static void FlushDeferred() {
 			Component[] list = deferred.ToArray();
 			deferred.Clear();
+			// As in a scene load: each script gets Awake and then OnEnable before the next script's Awake.
 			foreach (Component c in list) {
 				Behaviour b = c as Behaviour;
-				if (b != null && !b.destroyed && b.go.activeInHierarchy && !b.awoken) { b.awoken = true; Call(b, "Awake"); }
-			}
-			foreach (Component c in list) {
-				Behaviour b = c as Behaviour;
-				if (b != null && !b.destroyed && b.awoken && b.enabled && b.go.activeInHierarchy && !b.enableCalled) CallEnable(b);
+				if (b != null && !b.destroyed && b.go.activeInHierarchy) Awaken(b);
 			}
 		}
 		static void Awaken(Behaviour b) {
