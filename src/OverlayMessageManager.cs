@@ -91,7 +91,7 @@ public class OverlayMessageManager : MonoBehaviour
 		{
 			current = messages[0];
 			messageTimer = 0f;
-			messagePos.y = -messageSize.y;
+			messagePos.y = -messageSize.y * sizeFactor;
 		}
 	}
 
@@ -181,7 +181,7 @@ public class OverlayMessageManager : MonoBehaviour
 			current = messages[0];
 
 			messageTimer = 0f;
-			messagePos.y = -messageSize.y;
+			messagePos.y = -messageSize.y * sizeFactor;
 		}
 	}
 
