@@ -1013,7 +1013,10 @@ public class Perk
 				text += " when fighting for the Old Ways";
 				break;
 			case Condition.ForWorldly:
-				text += " when fighting for wolrdliness";
+				text += " when fighting for worldliness";
+				break;
+			case Condition.ForSurvival:
+				text += " when fighting for Survival";
 				break;
 			case Condition.VsDarkness:
 				text += " against Darkness";

@@ -38,24 +38,15 @@ public class PerkButton : GenericButton {
 		}
 		
 		message = id;
-		
-		if(id != null && id != string.Empty && Perk.Get(id).epicCost > 0){
-			
-			textObject.text = Perk.Get(id).name + " €" + Perk.Get(id).epicCost;
-		}
 	}
 	
 	public void Init(string id){
 		this.id = id;
-		if(Perk.Get(id).epicCost > 0){
-			
-			textObject.text = Perk.Get(id).name + " €" + Perk.Get(id).epicCost;
-		}
-		
 		if(UnlockManager.IsLockedPerk(id, Player.Instance.totalStats.totalGlory))
 			Lock();
 		else 
-			textObject.text = Perk.Get(id).name;
+			Unlock();
+		textObject.text = (isLocked ? "¨ " : "") + Perk.Get(id).name + (Perk.Get(id).epicCost > 0 ? " €" + Perk.Get(id).epicCost : "");
 	}
 	
 	public void Lock(){

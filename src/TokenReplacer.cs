@@ -34,7 +34,7 @@ public class TokenReplacer {
         } ),
         new Token<Gender>("son", new Dictionary<Gender, string>() {
             { Gender.Male, "son" },
-            { Gender.Female, "daugther" },
+            { Gender.Female, "daughter" },
         } ),
         new Token<Gender>("king", new Dictionary<Gender, string>() {
             { Gender.Male, "king" },
