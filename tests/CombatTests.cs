@@ -94,7 +94,8 @@ public abstract class ArenaTest : EngineTest {
 		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
 	}
 
-	protected void StartFight() {
+	protected void StartFight(bool ai = true) {
+		combat.warriorTwo.GetComponent<AIWarrior>().isActive = ai;
 		Assert.True(EngineHost.RunUntil(() => Combat.state == Gamestate.Play, 200));
 		EngineHost.Run(0.2f);
 	}
@@ -119,8 +120,7 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void J45_J44_TapAttacksFastAndTheHitLandsOnTheOpponent() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
-		combat.warriorTwo.GetComponent<AIWarrior>().isActive = false;
+		StartFight(false);
 		Input.PressKey(KeyCode.Alpha2);
 		EngineHost.Step(3);
 		Assert.Equal(Warrior.State.Attacking, combat.warriorOne.state);
@@ -135,7 +135,7 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void J46_HoldGuardsAndQuickReleaseBashes() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		Input.SetKey(KeyCode.Alpha1, true);
 		EngineHost.Step(2);
 		Assert.True(combat.warriorOne.IsGuardUp);
@@ -148,9 +148,8 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void J53_J56_WinningByKillAppliesVictoryExperienceAndGlory() {
 		BuildArena(Character("Hero", 1), Character("Foe", 3));
-		StartFight();
+		StartFight(false);
 		Warrior foe = combat.warriorTwo;
-		foe.GetComponent<AIWarrior>().isActive = false;
 		for (int i = 0; i < 2 && foe.IsAlive; i++) {
 			foe.combatData.defense = 0;
 			combat.warriorOne.state = Warrior.State.Idle;
@@ -173,9 +172,8 @@ public class CombatTests : ArenaTest {
 		bool funeral = false;
 		EngineHost.RegisterScene("Funeral-1", 5, () => funeral = true);
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
-		foe.GetComponent<AIWarrior>().isActive = false;
 		for (int i = 0; i < 2 && hero.IsAlive; i++) {
 			hero.combatData.defense = 0;
 			foe.state = Warrior.State.Idle;
@@ -192,7 +190,7 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void J118_WinFightCheatEndsTheFightForThePlayer() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		combat.EndCombat();
 		Assert.Equal(Gamestate.Over, Combat.state);
 		Assert.Equal(1, Player.GetCareerData().victories);
@@ -201,9 +199,8 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void PowerBeatsFastWhenBothLandAtOnce() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
-		foe.GetComponent<AIWarrior>().isActive = false;
 		hero.state = foe.state = Warrior.State.Idle;
 		hero.PowerAttack();
 		foe.FastAttack();
@@ -217,9 +214,8 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void EqualAttacksWithEqualDominanceParry() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
-		foe.GetComponent<AIWarrior>().isActive = false;
 		hero.state = foe.state = Warrior.State.Idle;
 		hero.FastAttack();
 		foe.FastAttack();
@@ -233,8 +229,7 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void AnAttackOutOfReachMisses() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
-		combat.warriorTwo.GetComponent<AIWarrior>().isActive = false;
+		StartFight(false);
 		combat.warriorTwo.transform.position = new Vector3(0, 0, 9f);
 		combat.warriorOne.state = Warrior.State.Idle;
 		combat.warriorOne.FastAttack();
