@@ -11,27 +11,8 @@ public abstract class ArenaTest : EngineTest {
 	protected ShieldButton shieldButton;
 	protected CombatStatusDisplayText statusText;
 
-	const string warriorJson = @"{""name"":""Warrior"",""components"":[{""type"":""CharacterController""},{""type"":""Animation""},{""type"":""MeshRenderer""},{""type"":""OutlineColorManager""},
-		{""type"":""Warrior"",""fields"":{""mainRenderer"":{""$ref"":""""},""hitBox"":{""$ref"":""HitBox""},""weaponPosHome"":{""$ref"":""WeaponHome""},""weaponPosCombat"":{""$ref"":""WeaponCombat""},
-		""shieldPos"":{""$ref"":""Shield""},""beardPos"":{""$ref"":""Beard""},""headGearPos"":{""$ref"":""Head""},""chestPos"":{""$ref"":""Chest""},""rightHandPos"":{""$ref"":""RightHand""},""leftHandPos"":{""$ref"":""LeftHand""}}}],
-		""children"":[{""name"":""HitBox"",""components"":[{""type"":""BoxCollider""}]},{""name"":""Model"",""components"":[{""type"":""WarriorAnimationMessageForwarder"",""fields"":{""target"":{""$ref"":""""}}}]},
-		{""name"":""WeaponHome""},{""name"":""WeaponCombat""},{""name"":""Shield""},{""name"":""Beard""},{""name"":""Head""},{""name"":""Chest""},{""name"":""RightHand""},{""name"":""LeftHand""}]}";
-
 	protected static GameObject WarriorPrefab() {
-		GameObject prefab = AssetJson.BuildPrefab(JObject.Parse(warriorJson), "Warrior");
-		Warrior w = prefab.GetComponent<Warrior>();
-		w.ragdollPrefab = AssetJson.BuildPrefab(JObject.Parse(@"{""name"":""Ragdoll"",""children"":[{""name"":""lower_spine"",""components"":[{""type"":""Rigidbody""}]}]}"), "Ragdoll");
-		w.salute = Clip("salute", 2f); w.idleBattle = Clip("idle", 1f); w.attackFast = Clip("fast", 0.8f); w.attackCarefulFast = Clip("careful", 0.8f);
-		w.attackPower = Clip("power", 1.2f); w.bash = Clip("bash", 0.8f); w.guard = Clip("guard", 1f); w.recoil = Clip("recoil", 0.6f);
-		w.advance = Clip("advance", 1f); w.block = Clip("block", 0.5f); w.retreat = Clip("retreat", 1f);
-		return prefab;
-	}
-
-	static AnimationClip Clip(string name, float length) {
-		AnimationClip clip = new AnimationClip();
-		clip.name = name;
-		clip.length = length;
-		return clip;
+		return Resources.Load<GameObject>("CharacterModels/Warrior");
 	}
 
 	protected static CharacterData Character(string name, int level) {

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's art assets (Material, Texture, Texture2D, Sprite, Mesh, AudioClip, AnimationClip),
-// written from the callers in src/ and /work/shared/surface.md A.3. Nothing is rendered or decoded beyond image sizes;
+// Stand-in for the Unity engine's art assets (Material, Texture, Texture2D, Sprite, Mesh, AudioClip, AnimationClip with its
+// AnimationEvents), written from the callers in src/ and /work/shared/surface.md A.3. Nothing is rendered or decoded beyond image sizes;
 // a material is a list of named shader properties (a .mat JSON may list them: {"properties":[{"name":"_Color",
 // "color":{"r":1,"g":1,"b":1,"a":1}}]}), and HasProperty answers whether a property is in that list.
 using System;
@@ -84,5 +84,11 @@ namespace UnityEngine {
 	public sealed class AnimationClip : Object {
 		public float length = 1f;
 		public WrapMode wrapMode = WrapMode.Once;
+		/// <summary>Sent by name to the Animation's GameObject when the playing clip crosses their time.</summary>
+		public AnimationEvent[] events = new AnimationEvent[0];
+	}
+	public sealed class AnimationEvent {
+		public float time { get; set; }
+		public string functionName { get; set; }
 	}
 }

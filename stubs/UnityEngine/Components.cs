@@ -152,11 +152,15 @@ namespace UnityEngine {
 		public bool loops { get { return clip != null && (clip.wrapMode == WrapMode.Loop || clip.wrapMode == WrapMode.PingPong); } }
 		internal float RawTime { get { return playing ? baseTime + (Time.time - anchor) * _speed : baseTime; } }
 		internal void Rebase(float t, float at) { baseTime = t; anchor = at; }
+		/// <summary>Starts or moves the state: events before t are skipped, one at t is still sent.</summary>
+		internal void Jump(float t, float at) { Rebase(t, at); firedTo = t; fireAtStart = true; }
+		internal float firedTo;	// the clip time up to which its events were sent
+		internal bool fireAtStart;	// an event exactly at firedTo is still due (the state was just started or moved)
 		/// <summary>Clock time at which a non-looping state reaches its end, or +inf.</summary>
 		internal float EndsAt { get { return loops || _speed <= 0f ? float.PositiveInfinity : anchor + (length - baseTime) / _speed; } }
 		public float time {
 			get { owner.Sync(); return RawTime; }
-			set { owner.Sync(); Rebase(value, Time.time); }
+			set { owner.Sync(); Jump(value, Time.time); }
 		}
 		public float normalizedTime { get { return length > 0f ? time / length : 0f; } }
 		public float speed {
@@ -208,7 +212,7 @@ namespace UnityEngine {
 				foreach (AnimationState s in all) {
 					if (!s.playing) continue;
 					float e = s.EndsAt;
-					if (e <= Time.time) { s.playing = false; s.Rebase(0f, Time.time); end = Math.Max(end, e); } else any = true;
+					if (e <= Time.time) { ended.Add(new Due { state = s, from = s.firedTo, atStart = s.fireAtStart, to = s.length }); s.playing = false; s.Rebase(0f, Time.time); end = Math.Max(end, e); } else any = true;
 				}
 				if (any || queue.Count == 0 || float.IsNegativeInfinity(end)) break;
 				AnimationState next = queue[0];
@@ -223,7 +227,7 @@ namespace UnityEngine {
 		}
 		void Start(AnimationState s, float at) {
 			foreach (AnimationState o in States) if (o != s && o.playing) { o.playing = false; o.Rebase(0f, at); }
-			if (!s.playing) s.Rebase(0f, at);
+			if (!s.playing) s.Jump(0f, at);
 			s.playing = true;
 		}
 		AnimationState Get(string name) {
@@ -266,6 +270,32 @@ namespace UnityEngine {
 			added.Add(new KeyValuePair<string, AnimationClip>(newName, clip));
 		}
 		public int GetClipCount() { return States.Count; }
+
+		/// <summary>The animation update of a frame (after Update, before LateUpdate): sends the events of each
+		/// playing clip whose time was crossed since the last update (every loop of a looping clip), also those of
+		/// a clip that reached its end; a state stopped or moved by a script skips the events it jumped over.</summary>
+		internal void SendEvents() {
+			Sync();
+			List<Due> due = new List<Due>(ended);
+			ended.Clear();
+			foreach (AnimationState s in states) if (s.playing) due.Add(new Due { state = s, from = s.firedTo, atStart = s.fireAtStart, to = s.RawTime });
+			foreach (Due d in due) {
+				if (d.state.playing) { d.state.firedTo = d.to; d.state.fireAtStart = false; }
+				AnimationEvent[] events = d.state.clip != null && d.state.clip.events != null ? (AnimationEvent[])d.state.clip.events.Clone() : new AnimationEvent[0];
+				Array.Sort(events, (a, b) => a.time.CompareTo(b.time));
+				float length = d.state.length;
+				int first = 0, last = 0;
+				if (d.state.loops && length > 0f) { first = (int)Math.Floor(d.from / length); last = Math.Min((int)Math.Floor(d.to / length), first + 100); }
+				for (int k = first; k <= last; k++)
+					foreach (AnimationEvent e in events) {
+						float t = e.time + k * length;
+						if ((t > d.from || (d.atStart && t == d.from)) && t <= d.to && this && gameObject.activeInHierarchy)
+							gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+					}
+			}
+		}
+		class Due { public AnimationState state; public float from, to; public bool atStart; }
+		readonly List<Due> ended = new List<Due>();	// states that reached their end since the last animation update
 	}
 
 	/// <summary>Counts particles: each Emit burst lives main.startLifetime seconds; while playing the system also

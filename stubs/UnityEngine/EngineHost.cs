@@ -1,6 +1,6 @@
 // Stand-in for the Unity player's frame loop: message delivery (Awake, OnEnable, Start, Update, LateUpdate,
-// FixedUpdate, OnGUI, OnDisable, OnDestroy, application messages), coroutines, Invoke, Time, deferred Destroy and
-// scene loading. EngineHost is the small host API that the start example and the tests use to build scenes and
+// FixedUpdate, OnGUI, OnDisable, OnDestroy, application messages), coroutines, Invoke, animation events, Time,
+// deferred Destroy and scene loading. EngineHost is the small host API that the start example and the tests use to build scenes and
 // step frames. Not Unity's code; written from the callers in src/.
 using System;
 using System.Collections;
@@ -138,6 +138,7 @@ namespace UnityEngine {
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "Update");
 			StepCoroutines(false);
 			StepInvokes();
+			foreach (Behaviour b in Live()) if (b.started && b is Animation) ((Animation)b).SendEvents();
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "LateUpdate");
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "OnGUI");
 			StepCoroutines(true);
