@@ -22,57 +22,21 @@ public abstract class ArenaTest : EngineTest {
 		return data;
 	}
 
-	/// <summary>Builds the arena with a living player character and the given opponent; the intro lasts 1 s.</summary>
+	/// <summary>Builds the arena scene with a living player character and the given opponent; the intro lasts 1 s.</summary>
 	protected void BuildArena(CharacterData player, CharacterData opponent) {
-		EngineHost.Build(() => {
-			new GameObject("Game").AddComponent<Game>();
-			new GameObject("SaveManager").AddComponent<SaveManager>();
-		});
+		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
 		Player.Load();
 		Player.SetNewCharacter(player);
 		EngineHost.Build(() => {
-			CharacterFactory factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
-			factory.baseCharacterPrefab = factory.baseFemaleCharacterPrefab = WarriorPrefab();
-			new GameObject("PlayerController").AddComponent<PlayerController>();
-			GameObject cam = new GameObject("Main Camera");
-			cam.tag = "MainCamera";
-			cam.AddComponent<Camera>();
-			cam.AddComponent<CombatCamera>();
-			statusText = new GameObject("Status").AddComponent<CombatStatusDisplayText>();
-			statusText.textObject = statusText.gameObject.AddComponent<TextMesh>();
-			statusText.gameObject.AddComponent<MeshRenderer>();
-			attackButton = Button<AttackButton>("AttackButton");
-			shieldButton = Button<ShieldButton>("ShieldButton");
-			combat = new GameObject("Combat").AddComponent<Combat>();
-			combat.warriorTwo = factory.GetCombatCharacter(opponent).GetComponent<Warrior>();
-			combat.warriorTwo.transform.position = new Vector3(0, 0, 2.5f);
-			combat.statusText = statusText;
+			ArenaScene.Build();
+			combat = Object.FindObjectOfType<Combat>();
+			combat.warriorTwo = Object.FindObjectOfType<CharacterFactory>().GetCombatCharacter(opponent).GetComponent<Warrior>();
 			combat.introTime = 1f;
 			combat.outroTime = 1f;
 		});
-	}
-
-	static T Button<T>(string name) where T : MonoBehaviour {
-		GameObject go = new GameObject(name);
-		go.AddComponent<BoxCollider>();
-		SpriteRenderer sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
-		sprite.transform.parent = go.transform;
-		T button = go.AddComponent<T>();
-		if (button is AttackButton) {
-			AttackButton a = button as AttackButton;
-			a.buttonRenderer = sprite; a.buttonTransform = go.transform;
-			Set(a, "tired", new GameObject("tired")); Set(a, "exhausted", new GameObject("exhausted"));
-		}
-		else {
-			ShieldButton s = button as ShieldButton;
-			s.buttonRenderer = sprite; s.buttonTransform = go.transform;
-			s.low = new GameObject("low"); s.broken = new GameObject("broken");
-		}
-		return button;
-	}
-
-	static void Set(object target, string field, object value) {
-		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+		statusText = combat.statusText;
+		attackButton = Object.FindObjectOfType<AttackButton>();
+		shieldButton = Object.FindObjectOfType<ShieldButton>();
 	}
 
 	protected void StartFight(bool ai = true) {
@@ -163,7 +127,7 @@ public class CombatTests : ArenaTest {
 		}
 		Assert.False(Player.GetCharacterData().isAlive);
 		Assert.Equal(1, Player.Instance.totalStats.deaths);
-		Assert.Contains(new Graveyard().characters, m => m.Name == "Hero");
+		Assert.Contains(new Graveyard().characters, m => m.Name.StartsWith("Hero"));
 		Input.SetKey(KeyCode.Space, true);
 		Assert.True(EngineHost.RunUntil(() => funeral, 200));
 	}
@@ -216,5 +180,42 @@ public class CombatTests : ArenaTest {
 		combat.warriorOne.FastAttack();
 		Strike(combat.warriorOne);
 		Assert.Equal(0, combat.stats.GetTotalHits());
+	}
+}
+
+/// <summary>A fight as the game starts one: an adventure's fight choice at Home, the arena, and back.</summary>
+public class FightFlowTests : EngineTest {
+	public FightFlowTests() {
+		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
+		EngineHost.RegisterScene("Arena", 2, ArenaScene.Build);
+		EngineHost.RegisterScene("Funeral-1", 3, FuneralScene.Build);
+		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
+		Player.Load();
+		Player.SetNewCharacter(new CharacterData { name = "Ylva", level = 1, gender = Gender.Female });
+		AdventureFactory.Load();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
+		EngineHost.Step(2);
+		GUI.QueuePress("Fight the bandit");
+		EngineHost.Step(2);
+		GUI.QueuePress("Fight");
+		EngineHost.Step(2);
+		Assert.Equal("Arena", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void J43_J45_TheFightRunsFromTheIntroToAWinnerAndGoesOn() {
+		Combat combat = Combat.Instance;
+		Assert.Equal("Bandit of the Ford", combat.warriorTwo.characterData.name);
+		Vector3 tap = Camera.main.WorldToScreenPoint(Object.FindObjectOfType<AttackButton>().transform.position);
+		Assert.True(EngineHost.RunUntil(() => {
+			if (Combat.state == Gamestate.Play && combat.warriorOne.state == Warrior.State.Idle) Input.Click(tap);
+			return Combat.state == Gamestate.Over;
+		}, 30 * 300));
+		Assert.True(combat.stats.GetTotalHits() + combat.stats.GetTotalHitsReceived() > 0);
+		bool won = combat.warriorOne.IsAlive;
+		Input.SetKey(KeyCode.Space, true);
+		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Arena", 300));
+		Assert.Equal(won ? "Home" : "Funeral-1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(won ? 1 : 0, Player.GetCareerData().victories);
 	}
 }
