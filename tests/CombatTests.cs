@@ -19,6 +19,8 @@ public abstract class ArenaTest : EngineTest {
 		CharacterData data = new CharacterData();
 		data.name = name;
 		data.level = level;
+		data.AddPerk("elk_clan");
+		data.AddPerk("pagan");
 		return data;
 	}
 
