@@ -47,6 +47,10 @@ public abstract class ArenaTest : EngineTest {
 		EngineHost.Run(0.2f);
 	}
 
+	protected static string UiText(string name) {
+		return System.Array.Find(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.name == name).text;
+	}
+
 	/// <summary>The attack's animation event: the attack becomes lethal and Combat lands it if in reach.</summary>
 	protected static void Strike(Warrior warrior) {
 		warrior.GetComponentInChildren<WarriorAnimationMessageForwarder>().StartAttack();
@@ -132,6 +136,94 @@ public class CombatTests : ArenaTest {
 		Assert.Contains(new Graveyard().characters, m => m.Name.StartsWith("Hero"));
 		Input.SetKey(KeyCode.Space, true);
 		Assert.True(EngineHost.RunUntil(() => funeral, 200));
+	}
+
+	[Fact]
+	public void J47_AccuracyCountsMissesAndTheCareerSumsTheFight() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight(false);
+		Warrior hero = combat.warriorOne;
+		hero.FastAttack();
+		Strike(hero);
+		EngineHost.RunUntil(() => hero.state == Warrior.State.Idle, 60);
+		combat.warriorTwo.transform.position += Vector3.forward * 9;
+		hero.FastAttack();
+		Strike(hero);
+		Assert.Equal(0.5f, combat.stats.GetAccuracy());
+		combat.EndCombat();
+		Assert.Equal(2, Player.GetCareerData().combatStats.attacksFast);
+		Assert.Equal(1, Player.GetCareerData().combatStats.hitsFast);
+	}
+
+	[Fact]
+	public void J48_AFirstSecondsPerkRaisesDominanceAndShowsItsTimerUntilItEnds() {
+		CharacterData hero = Character("Hero", 5);
+		hero.AddPerk("evil_eye");
+		BuildArena(hero, Character("Foe", 5));
+		StartFight(false);
+		Assert.True(combat.warriorOne.combatData.dominance > combat.warriorTwo.combatData.dominance);
+		PerkTimerDisplay timer = GameObject.Find("PerkTimersPlayerOne").GetComponentInChildren<PerkTimerDisplay>();
+		Assert.Contains("Dominance", timer.GetComponentInChildren<TextMesh>().text);
+		EngineHost.Run(15);
+		Assert.Equal(combat.warriorTwo.combatData.dominance, combat.warriorOne.combatData.dominance);
+	}
+
+	[Fact]
+	public void J51_AHitShowsBothAttacksAndTheStatusLine() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		Player.GetPlayerData().enableCombatInfo = true;
+		StartFight(false);
+		combat.warriorTwo.combatData.defense = 0;
+		combat.warriorOne.FastAttack();
+		Strike(combat.warriorOne);
+		Assert.Equal(Attack.GetShortName(Attack.Type.Fast), UiText("playerOneAttackLabel"));
+		Assert.Equal("You wounded the enemy with Fast Attack!", statusText.textObject.text);
+	}
+
+	[Fact]
+	public void J52_TheHudFollowsStaminaWoundsAndTheGameState() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		PauseButton pause = Object.FindObjectOfType<PauseButton>();
+		StartFight(false);
+		Assert.True(pause.buttonRenderer.enabled);
+		combat.warriorOne.UseStamina(combat.warriorOne.combatData.stamina);
+		EngineHost.Step();
+		Assert.Equal("Exhausted", UiText("Label"));
+		combat.warriorOne.combatData.defense = 0;
+		combat.warriorTwo.FastAttack();
+		Strike(combat.warriorTwo);
+		Assert.Contains(GUI.Record, e => e.kind == "Texture");
+		combat.EndCombat();
+		Assert.False(pause.buttonRenderer.enabled);
+	}
+
+	[Fact]
+	public void J54_J53_TheDeadFallsAsARagdollWhereHeStood() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight(false);
+		Warrior foe = combat.warriorTwo;
+		foe.Die("fell");
+		RagdollMaker ragdoll = Object.FindObjectOfType<RagdollMaker>();
+		Assert.True(ragdoll.gameObject.activeSelf);
+		Assert.Equal(foe.transform.position, ragdoll.transform.position);
+		Assert.False(ragdoll.GetComponentInChildren<Rigidbody>().isKinematic);
+		Assert.Equal(Gamestate.Over, Combat.state);
+	}
+
+	[Fact]
+	public void J120_TheCameraCirclesInTheIntroAndShakes() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		EngineHost.Step(2);
+		Transform cam = Camera.main.transform;
+		Vector3 at = cam.position;
+		EngineHost.Step(10);
+		Assert.NotEqual(at, cam.position);
+		StartFight(false);
+		EngineHost.Run(2);
+		at = cam.position;
+		cam.GetComponent<CombatCamera>().Shake(0.5f);
+		EngineHost.Step();
+		Assert.NotEqual(at, cam.position);
 	}
 
 	[Fact]

@@ -25,6 +25,17 @@ public static class ArenaScene {
 		edge.transform.localScale = new Vector3(100, 1, 100);
 		edge.AddComponent<CollisionDeath>();
 
+		// The forest clearing, where the fights of choices tagged CombatForest take place.
+		CombatLocation forest = new GameObject("Forest").AddComponent<CombatLocation>();
+		forest.id = Adventure.Tag.CombatForest;
+		forest.transform.position = new Vector3(10, 0, 0);
+		forest.playerOnePos = Child(forest.gameObject, "PlayerOnePos").transform;
+		forest.playerTwoPos = Child(forest.gameObject, "PlayerTwoPos").transform;
+		forest.playerTwoPos.localPosition = twoPos.position;
+		forest.playerTwoPos.rotation = twoPos.rotation;
+		forest.details = Child(forest.gameObject, "Trees");
+		forest.details.SetActive(false);
+
 		CharacterFactory factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
 		factory.baseCharacterPrefab = factory.baseFemaleCharacterPrefab = Resources.Load<GameObject>("CharacterModels/Warrior");
 		factory.altGuard = factory.spearGuard = Resources.Load<AnimationClip>("Animations/guard");
@@ -84,11 +95,7 @@ public static class ArenaScene {
 
 		StyleRewardManager rewards = Child(hud, "StyleRewardManager").AddComponent<StyleRewardManager>();
 		rewards.titlePosition = Child(rewards.gameObject, "Title").transform;
-		rewards.rewardObjectPrefab = new GameObject("Reward");
-		rewards.rewardObjectPrefab.AddComponent<TextMesh>();
-		rewards.rewardObjectPrefab.AddComponent<MeshRenderer>();
-		rewards.rewardObjectPrefab.transform.parent = rewards.transform;
-		rewards.rewardObjectPrefab.SetActive(false);
+		rewards.rewardObjectPrefab = Prefab(@"{""name"":""Reward"",""components"":[{""type"":""MeshRenderer""},{""type"":""TextMesh""}]}");
 
 		Combat combat = new GameObject("Combat").AddComponent<Combat>();
 		combat.playerOnePos = onePos;
@@ -125,17 +132,14 @@ public static class ArenaScene {
 		PerkTimerDisplayManager manager = Child(hud, name).AddComponent<PerkTimerDisplayManager>();
 		Set(manager, "warriorNumber", warrior);
 		Set(manager, "yInterval", 0.3f);
-		GameObject prefab = Child(manager.gameObject, "PerkTimer");
-		prefab.AddComponent<ScreenAnchor>();
-		PerkTimerDisplay display = prefab.AddComponent<PerkTimerDisplay>();
-		GameObject root = Child(prefab, "Root");
-		Set(display, "root", root);
-		Set(display, "fill", Child(root, "Fill").transform);
-		GameObject text = Child(root, "Text");
-		text.AddComponent<MeshRenderer>();
-		Set(display, "text", text.AddComponent<TextMesh>());
-		prefab.SetActive(false);
-		Set(manager, "displayPrefab", display);
+		Set(manager, "displayPrefab", Prefab(@"{""name"":""PerkTimer"",""components"":[{""type"":""ScreenAnchor""},{""type"":""PerkTimerDisplay"",""fields"":{
+			""root"":{""$ref"":""Root""},""fill"":{""$ref"":""Root/Fill""},""text"":{""$ref"":""Root/Text""}}}],
+			""children"":[{""name"":""Root"",""children"":[{""name"":""Fill""},{""name"":""Text"",""components"":[{""type"":""MeshRenderer""},{""type"":""TextMesh""}]}]}]}").GetComponent<PerkTimerDisplay>());
+	}
+
+	/// <summary>A prefab the scene refers to (a template outside the scene), in the Resources prefab JSON form.</summary>
+	static GameObject Prefab(string json) {
+		return AssetJson.BuildPrefab(Newtonsoft.Json.Linq.JObject.Parse(json), "Prefab");
 	}
 
 	static GameObject Child(GameObject parent, string name) {
