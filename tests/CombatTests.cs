@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -47,7 +48,7 @@ public abstract class ArenaTest : EngineTest {
 		EngineHost.Run(0.2f);
 	}
 
-	protected static string UiText(string name) {
+	internal static string UiText(string name) {
 		return System.Array.Find(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.name == name).text;
 	}
 
@@ -291,22 +292,32 @@ public class FightFlowTests : EngineTest {
 		EngineHost.Step(2);
 		GUI.QueuePress("Fight the bandit");
 		EngineHost.Step(2);
+		AdventureChoice choice = AdventureManager.Instance.LastChoice;
+		choice.tags = choice.tags.Concat(new[] { Adventure.Tag.MotivationGlory }).ToArray();
 		GUI.QueuePress("Fight");
 		EngineHost.Step(2);
 		Assert.Equal("Arena", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]
-	public void J43_J45_TheFightRunsFromTheIntroToAWinnerAndGoesOn() {
+	public void J43_J45_J50_J55_J56_TheFightRunsFromTheIntroToAWinnerAndGoesOn() {
 		Combat combat = Combat.Instance;
 		Assert.Equal("Bandit of the Ford", combat.warriorTwo.characterData.name);
+		EngineHost.Step();
+		Assert.Equal(Adventure.Tag.CombatForest, combat.currentLocation.id);
+		Assert.True(GameObject.Find("Trees").activeSelf);
+		Assert.Equal(10f, combat.warriorOne.transform.position.x, 2);
+		Assert.Equal(AutomaticPerkManager.GetCauseString(AdventureManager.Instance.LastChoice.tags), ArenaTest.UiText("Cause"));
 		Vector3 tap = Camera.main.WorldToScreenPoint(Object.FindObjectOfType<AttackButton>().transform.position);
 		Assert.True(EngineHost.RunUntil(() => {
 			if (Combat.state == Gamestate.Play && combat.warriorOne.state == Warrior.State.Idle) Input.Click(tap);
 			return Combat.state == Gamestate.Over;
 		}, 30 * 300));
+		Assert.Null(Object.FindObjectOfType<CombatSceneNameRenderer>());
 		Assert.True(combat.stats.GetTotalHits() + combat.stats.GetTotalHitsReceived() > 0);
 		bool won = combat.warriorOne.IsAlive;
+		EngineHost.Run(4);
+		Assert.Contains(Object.FindObjectsOfType<TextMesh>(), t => t.text.Contains(" Glory from "));
 		Input.SetKey(KeyCode.Space, true);
 		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Arena", 300));
 		Assert.Equal(won ? "Home" : "Funeral-1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);

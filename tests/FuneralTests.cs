@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -61,5 +62,62 @@ public class FuneralTests : EngineTest {
 		Assert.False(first.name.StartsWith("_"));
 		GenericOpponent.RemoveOpponent(first);
 		Assert.NotSame(first, GenericOpponent.GetOpponent(7, baseData));
+	}
+	/// <summary>The funeral of Olaf (Elk Clan, pagan), with Sigrid (Bear Clan) already in the graveyard.</summary>
+	void Funeral() {
+		EngineHost.RegisterScene("Funeral-1", 3, FuneralScene.Build);
+		EngineHost.RegisterScene("MainMenu", 0, () => new GameObject("MainMenuMarker"));
+		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
+		Player.Load();
+		CharacterData sigrid = Dead("Sigrid");
+		sigrid.AddPerk("bear_clan");
+		new Graveyard().AddCharacter(sigrid, Career(300));
+		CharacterData olaf = Dead("Olaf");
+		olaf.AddPerk("elk_clan");
+		olaf.AddPerk("pagan");
+		Player.SetNewCharacter(olaf);
+		Player.GetCareerData().AddGlory(120);
+		new Graveyard().AddCharacter(olaf, Player.GetCareerData());
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Funeral-1");
+		EngineHost.Step(2);
+	}
+
+	static string Text(string name) {
+		return GameObject.Find(name).GetComponent<TextMesh>().text;
+	}
+
+	[Fact]
+	public void J72_TheFuneralTellsTheLifeAndLeadsToANewGame() {
+		Funeral();
+		Assert.Equal("Olaf the Mundane", Text("Name"));
+		Assert.StartsWith("Level 2 Elk Clan Pagan\nhas joined the company of his ancestors.", Text("Stats"));
+		GUI.QueuePress("Show Stats");
+		EngineHost.Step(2);
+		Assert.Contains(GUI.Record, e => e.text == "Olaf the Mundane");
+		GUI.QueuePress("Back");
+		EngineHost.Run(4);
+		GUI.QueuePress("New Game");
+		EngineHost.Step(8);
+		Assert.Equal(PlayerData.State.GameOver, Player.GetPlayerData().playerState);
+		Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void J73_TheScreenshotIsSavedWithTheTitle() {
+		Funeral();
+		GUI.QueuePress("Take Screenshot");
+		EngineHost.Run(1.5f);
+		Assert.Contains(GUI.Record, e => e.text == "Screenshot saved!");
+		Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(dataPath, "SwordAndGlory"), "Olaf_theMundane_*"));
+	}
+
+	[Fact]
+	public void J75_TheGraveyardBoardListsTheDeadByClan() {
+		Funeral();
+		GraveyardView board = Object.FindObjectOfType<GraveyardView>();
+		Assert.Equal(new[] { "Sigrid", "Olaf" }, board.textObj.text.Split('\n').Select(l => l.Split(' ', ',')[0]));
+		board.elkButton.SendMessage("OnMouseUpAsButtonCustom");
+		Assert.Equal("Best Elk Characters", board.titleObj.text);
+		Assert.StartsWith("Olaf - 120 - ", board.textObj.text);
 	}
 }
