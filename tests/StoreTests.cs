@@ -130,3 +130,41 @@ public class StoreTests : EngineTest {
 		Assert.Equal(0, Player.GetPlayerData().epicPoints);
 	}
 }
+
+public class StoreFromPlayTests : EngineTest {
+	static CharacterData Character { get { return Player.GetCharacterData(); } }
+
+	public StoreFromPlayTests() {
+		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
+		new GameObject("SaveManager").AddComponent<SaveManager>();
+		Player.Load();
+		Player.SetNewCharacter(new CharacterData { name = "Ylva", level = 1, gender = Gender.Female });
+		Player.GetCareerData().choices.Add(1);
+		AdventureFactory.Load();
+	}
+
+	static void LoadHome() {
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
+		EngineHost.Step(2);
+	}
+
+	static void Press(string label) {
+		GUI.QueuePress(label);
+		EngineHost.Step(2);
+	}
+
+	[Fact] // J94: short of points in the sauna, the heal button opens the epic page; the sauna returns when the store closes.
+	public void SaunaShortfallOpensTheEpicStore() {
+		Character.wounds = 1;
+		LoadHome();
+		Press("Heal 1 wound €5");
+		StoreInstanceManager screen = Object.FindObjectOfType<StoreInstanceManager>();
+		Assert.True(Store.Instance.isOpen);
+		Assert.Equal(screen.toEpicMenuButton.target.position + screen.toEpicMenuButton.offset, screen.toEpicMenuButton.moveObject.transform.position);
+		Assert.DoesNotContain("Heal 1 wound €5", GUI.ButtonLabels());
+		screen.Close();
+		EngineHost.Step(2);
+		Assert.Equal(1, Character.wounds);
+		Assert.Contains("Heal 1 wound €5", GUI.ButtonLabels());
+	}
+}
