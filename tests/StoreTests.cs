@@ -167,4 +167,79 @@ public class StoreFromPlayTests : EngineTest {
 		Assert.Equal(1, Character.wounds);
 		Assert.Contains("Heal 1 wound €5", GUI.ButtonLabels());
 	}
+
+	static T Make<T>(string name, Transform parent = null) where T : Component {
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		return go.AddComponent<T>();
+	}
+
+	static GenericButton Button(string name, Transform parent) {
+		GenericButton button = Make<GenericButton>(name, parent);
+		Make<TextMesh>("Label", button.transform);
+		return button;
+	}
+
+	// A hunt menu as HuntManager's fields ask for it, with one spot of the given glory and silver cost.
+	static HuntManager HuntMenu(HuntId id, int glory, int cost, out HuntingEntryPoint spot) {
+		Make<Camera>("Main Camera").tag = "MainCamera";
+		if (Game.Instance == null) Make<Game>("Game");
+		GameObject huntObject = new GameObject("Hunting");
+		huntObject.SetActive(false);
+		HuntManager hunts = huntObject.AddComponent<HuntManager>();
+		Transform menu = new GameObject("Menu").transform;
+		hunts.menuObject = menu.gameObject;
+		hunts.cancelButton = Button("Cancel", menu);
+		hunts.huntButton = Button("Hunt", menu);
+		hunts.okButton = Button("Ok", menu);
+		hunts.unlockButton = Button("Unlock", menu);
+		hunts.getMoreButton = Button("GetMore", menu);
+		hunts.titleText = Make<TextMesh>("Title", menu);
+		hunts.descriptionText = Make<TextMesh>("Description", menu);
+		hunts.availableTitle = Make<TextMesh>("Available", menu);
+		hunts.rewardObjectsPosition = hunts.okButtonPosition = hunts.okButtonRestPosition = menu;
+		HuntRewardObject reward = Make<HuntRewardObject>("Reward");
+		reward.titleText = Make<TextMesh>("Title", reward.transform);
+		reward.probabilityText = Make<TextMesh>("Chance", reward.transform);
+		hunts.huntResultObjectPrefab = reward.gameObject;
+		spot = Make<HuntingEntryPoint>("Spot");
+		spot.manager = hunts;
+		spot.id = id;
+		spot.requiredGlory = glory;
+		spot.costMoney = cost;
+		spot.symbolRenderer = spot.gameObject.AddComponent<MeshRenderer>();
+		hunts.entryPointObjects = new[] { spot.gameObject };
+		huntObject.SetActive(true);
+		EngineHost.Step(2);
+		hunts.Activate(spot);
+		return hunts;
+	}
+
+	[Fact] // J70: a glory-locked hunt spot is unlocked for its epic price.
+	public void UnlockingAHuntSpotCostsEpicPoints() {
+		Player.GetPlayerData().epicPoints = 1000;
+		HuntingEntryPoint spot;
+		HuntManager hunts = HuntMenu(HuntId.RuinedVillage2, 5000, 0, out spot);
+		int price = UnlockManager.GetHuntPrice("RuinedVillage2", 0);
+		Assert.Equal("Unlock now €" + price, hunts.unlockButton.GetComponentInChildren<TextMesh>().text);
+		hunts.unlockButton.SendMessage("OnMouseUpAsButtonCustom");
+		Assert.Equal(1000 - price, Player.GetPlayerData().epicPoints);
+		Assert.True(spot.isActive);
+		Assert.True(hunts.huntButton.gameObject.activeSelf);
+	}
+
+	[Fact] // J70, J94: short of silver, "get more" opens the store; silver bought there makes the hunt ready on return.
+	public void SilverFromTheStoreReadiesTheHunt() {
+		Player.GetPlayerData().epicPoints = 25;
+		HuntingEntryPoint spot;
+		HuntManager hunts = HuntMenu(HuntId.Beaver, 0, 300, out spot);
+		Assert.True(hunts.getMoreButton.gameObject.activeSelf);
+		hunts.getMoreButton.SendMessage("OnMouseUpAsButtonCustom");
+		Assert.True(Store.Instance.isOpen);
+		Store.GetSilverWithEpic(500);
+		Store.Close();
+		Assert.Equal(500, Player.GetCareerData().money);
+		Assert.Equal("Hunt! $300", hunts.huntButton.GetComponentInChildren<TextMesh>().text);
+		Assert.False(hunts.getMoreButton.gameObject.activeSelf);
+	}
 }
