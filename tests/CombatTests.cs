@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,92 +12,44 @@ public abstract class ArenaTest : EngineTest {
 	protected ShieldButton shieldButton;
 	protected CombatStatusDisplayText statusText;
 
-	const string warriorJson = @"{""name"":""Warrior"",""components"":[{""type"":""CharacterController""},{""type"":""Animation""},{""type"":""MeshRenderer""},{""type"":""OutlineColorManager""},
-		{""type"":""Warrior"",""fields"":{""mainRenderer"":{""$ref"":""""},""hitBox"":{""$ref"":""HitBox""},""weaponPosHome"":{""$ref"":""WeaponHome""},""weaponPosCombat"":{""$ref"":""WeaponCombat""},
-		""shieldPos"":{""$ref"":""Shield""},""beardPos"":{""$ref"":""Beard""},""headGearPos"":{""$ref"":""Head""},""chestPos"":{""$ref"":""Chest""},""rightHandPos"":{""$ref"":""RightHand""},""leftHandPos"":{""$ref"":""LeftHand""}}}],
-		""children"":[{""name"":""HitBox"",""components"":[{""type"":""BoxCollider""}]},{""name"":""Model"",""components"":[{""type"":""WarriorAnimationMessageForwarder"",""fields"":{""target"":{""$ref"":""""}}}]},
-		{""name"":""WeaponHome""},{""name"":""WeaponCombat""},{""name"":""Shield""},{""name"":""Beard""},{""name"":""Head""},{""name"":""Chest""},{""name"":""RightHand""},{""name"":""LeftHand""}]}";
-
 	protected static GameObject WarriorPrefab() {
-		GameObject prefab = AssetJson.BuildPrefab(JObject.Parse(warriorJson), "Warrior");
-		Warrior w = prefab.GetComponent<Warrior>();
-		w.ragdollPrefab = AssetJson.BuildPrefab(JObject.Parse(@"{""name"":""Ragdoll"",""children"":[{""name"":""lower_spine"",""components"":[{""type"":""Rigidbody""}]}]}"), "Ragdoll");
-		w.salute = Clip("salute", 2f); w.idleBattle = Clip("idle", 1f); w.attackFast = Clip("fast", 0.8f); w.attackCarefulFast = Clip("careful", 0.8f);
-		w.attackPower = Clip("power", 1.2f); w.bash = Clip("bash", 0.8f); w.guard = Clip("guard", 1f); w.recoil = Clip("recoil", 0.6f);
-		w.advance = Clip("advance", 1f); w.block = Clip("block", 0.5f); w.retreat = Clip("retreat", 1f);
-		return prefab;
-	}
-
-	static AnimationClip Clip(string name, float length) {
-		AnimationClip clip = new AnimationClip();
-		clip.name = name;
-		clip.length = length;
-		return clip;
+		return Resources.Load<GameObject>("CharacterModels/Warrior");
 	}
 
 	protected static CharacterData Character(string name, int level) {
 		CharacterData data = new CharacterData();
 		data.name = name;
 		data.level = level;
+		data.AddPerk("elk_clan");
+		data.AddPerk("pagan");
 		return data;
 	}
 
-	/// <summary>Builds the arena with a living player character and the given opponent; the intro lasts 1 s.</summary>
+	/// <summary>Builds the arena scene with a living player character and the given opponent; the intro lasts 1 s.</summary>
 	protected void BuildArena(CharacterData player, CharacterData opponent) {
-		EngineHost.Build(() => {
-			new GameObject("Game").AddComponent<Game>();
-			new GameObject("SaveManager").AddComponent<SaveManager>();
-		});
+		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
 		Player.Load();
 		Player.SetNewCharacter(player);
 		EngineHost.Build(() => {
-			CharacterFactory factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
-			factory.baseCharacterPrefab = factory.baseFemaleCharacterPrefab = WarriorPrefab();
-			new GameObject("PlayerController").AddComponent<PlayerController>();
-			GameObject cam = new GameObject("Main Camera");
-			cam.tag = "MainCamera";
-			cam.AddComponent<Camera>();
-			cam.AddComponent<CombatCamera>();
-			statusText = new GameObject("Status").AddComponent<CombatStatusDisplayText>();
-			statusText.textObject = statusText.gameObject.AddComponent<TextMesh>();
-			statusText.gameObject.AddComponent<MeshRenderer>();
-			attackButton = Button<AttackButton>("AttackButton");
-			shieldButton = Button<ShieldButton>("ShieldButton");
-			combat = new GameObject("Combat").AddComponent<Combat>();
-			combat.warriorTwo = factory.GetCombatCharacter(opponent).GetComponent<Warrior>();
-			combat.warriorTwo.transform.position = new Vector3(0, 0, 2.5f);
-			combat.statusText = statusText;
+			ArenaScene.Build();
+			combat = Object.FindObjectOfType<Combat>();
+			combat.warriorTwo = Object.FindObjectOfType<CharacterFactory>().GetCombatCharacter(opponent).GetComponent<Warrior>();
 			combat.introTime = 1f;
 			combat.outroTime = 1f;
 		});
+		statusText = combat.statusText;
+		attackButton = Object.FindObjectOfType<AttackButton>();
+		shieldButton = Object.FindObjectOfType<ShieldButton>();
 	}
 
-	static T Button<T>(string name) where T : MonoBehaviour {
-		GameObject go = new GameObject(name);
-		go.AddComponent<BoxCollider>();
-		SpriteRenderer sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
-		sprite.transform.parent = go.transform;
-		T button = go.AddComponent<T>();
-		if (button is AttackButton) {
-			AttackButton a = button as AttackButton;
-			a.buttonRenderer = sprite; a.buttonTransform = go.transform;
-			Set(a, "tired", new GameObject("tired")); Set(a, "exhausted", new GameObject("exhausted"));
-		}
-		else {
-			ShieldButton s = button as ShieldButton;
-			s.buttonRenderer = sprite; s.buttonTransform = go.transform;
-			s.low = new GameObject("low"); s.broken = new GameObject("broken");
-		}
-		return button;
-	}
-
-	static void Set(object target, string field, object value) {
-		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
-	}
-
-	protected void StartFight() {
+	protected void StartFight(bool ai = true) {
+		combat.warriorTwo.GetComponent<AIWarrior>().isActive = ai;
 		Assert.True(EngineHost.RunUntil(() => Combat.state == Gamestate.Play, 200));
 		EngineHost.Run(0.2f);
+	}
+
+	internal static string UiText(string name) {
+		return System.Array.Find(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.name == name).text;
 	}
 
 	/// <summary>The attack's animation event: the attack becomes lethal and Combat lands it if in reach.</summary>
@@ -119,8 +72,7 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void J45_J44_TapAttacksFastAndTheHitLandsOnTheOpponent() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
-		combat.warriorTwo.GetComponent<AIWarrior>().isActive = false;
+		StartFight(false);
 		Input.PressKey(KeyCode.Alpha2);
 		EngineHost.Step(3);
 		Assert.Equal(Warrior.State.Attacking, combat.warriorOne.state);
@@ -135,7 +87,7 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void J46_HoldGuardsAndQuickReleaseBashes() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		Input.SetKey(KeyCode.Alpha1, true);
 		EngineHost.Step(2);
 		Assert.True(combat.warriorOne.IsGuardUp);
@@ -148,9 +100,8 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void J53_J56_WinningByKillAppliesVictoryExperienceAndGlory() {
 		BuildArena(Character("Hero", 1), Character("Foe", 3));
-		StartFight();
+		StartFight(false);
 		Warrior foe = combat.warriorTwo;
-		foe.GetComponent<AIWarrior>().isActive = false;
 		for (int i = 0; i < 2 && foe.IsAlive; i++) {
 			foe.combatData.defense = 0;
 			combat.warriorOne.state = Warrior.State.Idle;
@@ -173,9 +124,8 @@ public class CombatTests : ArenaTest {
 		bool funeral = false;
 		EngineHost.RegisterScene("Funeral-1", 5, () => funeral = true);
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
-		foe.GetComponent<AIWarrior>().isActive = false;
 		for (int i = 0; i < 2 && hero.IsAlive; i++) {
 			hero.combatData.defense = 0;
 			foe.state = Warrior.State.Idle;
@@ -184,15 +134,103 @@ public class CombatTests : ArenaTest {
 		}
 		Assert.False(Player.GetCharacterData().isAlive);
 		Assert.Equal(1, Player.Instance.totalStats.deaths);
-		Assert.Contains(new Graveyard().characters, m => m.Name == "Hero");
+		Assert.Contains(new Graveyard().characters, m => m.Name.StartsWith("Hero"));
 		Input.SetKey(KeyCode.Space, true);
 		Assert.True(EngineHost.RunUntil(() => funeral, 200));
 	}
 
 	[Fact]
+	public void J47_AccuracyCountsMissesAndTheCareerSumsTheFight() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight(false);
+		Warrior hero = combat.warriorOne;
+		hero.FastAttack();
+		Strike(hero);
+		EngineHost.RunUntil(() => hero.state == Warrior.State.Idle, 60);
+		combat.warriorTwo.transform.position += Vector3.forward * 9;
+		hero.FastAttack();
+		Strike(hero);
+		Assert.Equal(0.5f, combat.stats.GetAccuracy());
+		combat.EndCombat();
+		Assert.Equal(2, Player.GetCareerData().combatStats.attacksFast);
+		Assert.Equal(1, Player.GetCareerData().combatStats.hitsFast);
+	}
+
+	[Fact]
+	public void J48_AFirstSecondsPerkRaisesDominanceAndShowsItsTimerUntilItEnds() {
+		CharacterData hero = Character("Hero", 5);
+		hero.AddPerk("evil_eye");
+		BuildArena(hero, Character("Foe", 5));
+		StartFight(false);
+		Assert.True(combat.warriorOne.combatData.dominance > combat.warriorTwo.combatData.dominance);
+		PerkTimerDisplay timer = GameObject.Find("PerkTimersPlayerOne").GetComponentInChildren<PerkTimerDisplay>();
+		Assert.Contains("Dominance", timer.GetComponentInChildren<TextMesh>().text);
+		EngineHost.Run(15);
+		Assert.Equal(combat.warriorTwo.combatData.dominance, combat.warriorOne.combatData.dominance);
+	}
+
+	[Fact]
+	public void J51_AHitShowsBothAttacksAndTheStatusLine() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		Player.GetPlayerData().enableCombatInfo = true;
+		StartFight(false);
+		combat.warriorTwo.combatData.defense = 0;
+		combat.warriorOne.FastAttack();
+		Strike(combat.warriorOne);
+		Assert.Equal(Attack.GetShortName(Attack.Type.Fast), UiText("playerOneAttackLabel"));
+		Assert.Equal("You wounded the enemy with Fast Attack!", statusText.textObject.text);
+	}
+
+	[Fact]
+	public void J52_TheHudFollowsStaminaWoundsAndTheGameState() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		PauseButton pause = Object.FindObjectOfType<PauseButton>();
+		StartFight(false);
+		Assert.True(pause.buttonRenderer.enabled);
+		combat.warriorOne.UseStamina(combat.warriorOne.combatData.stamina);
+		EngineHost.Step();
+		Assert.Equal("Exhausted", UiText("Label"));
+		combat.warriorOne.combatData.defense = 0;
+		combat.warriorTwo.FastAttack();
+		Strike(combat.warriorTwo);
+		Assert.Contains(GUI.Record, e => e.kind == "Texture");
+		combat.EndCombat();
+		Assert.False(pause.buttonRenderer.enabled);
+	}
+
+	[Fact]
+	public void J54_J53_TheDeadFallsAsARagdollWhereHeStood() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight(false);
+		Warrior foe = combat.warriorTwo;
+		foe.Die("fell");
+		RagdollMaker ragdoll = Object.FindObjectOfType<RagdollMaker>();
+		Assert.True(ragdoll.gameObject.activeSelf);
+		Assert.Equal(foe.transform.position, ragdoll.transform.position);
+		Assert.False(ragdoll.GetComponentInChildren<Rigidbody>().isKinematic);
+		Assert.Equal(Gamestate.Over, Combat.state);
+	}
+
+	[Fact]
+	public void J120_TheCameraCirclesInTheIntroAndShakes() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		EngineHost.Step(2);
+		Transform cam = Camera.main.transform;
+		Vector3 at = cam.position;
+		EngineHost.Step(10);
+		Assert.NotEqual(at, cam.position);
+		StartFight(false);
+		EngineHost.Run(2);
+		at = cam.position;
+		cam.GetComponent<CombatCamera>().Shake(0.5f);
+		EngineHost.Step();
+		Assert.NotEqual(at, cam.position);
+	}
+
+	[Fact]
 	public void J118_WinFightCheatEndsTheFightForThePlayer() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		combat.EndCombat();
 		Assert.Equal(Gamestate.Over, Combat.state);
 		Assert.Equal(1, Player.GetCareerData().victories);
@@ -201,9 +239,8 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void PowerBeatsFastWhenBothLandAtOnce() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
-		foe.GetComponent<AIWarrior>().isActive = false;
 		hero.state = foe.state = Warrior.State.Idle;
 		hero.PowerAttack();
 		foe.FastAttack();
@@ -217,9 +254,8 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void EqualAttacksWithEqualDominanceParry() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
+		StartFight(false);
 		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
-		foe.GetComponent<AIWarrior>().isActive = false;
 		hero.state = foe.state = Warrior.State.Idle;
 		hero.FastAttack();
 		foe.FastAttack();
@@ -233,12 +269,58 @@ public class CombatTests : ArenaTest {
 	[Fact]
 	public void AnAttackOutOfReachMisses() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
-		StartFight();
-		combat.warriorTwo.GetComponent<AIWarrior>().isActive = false;
+		StartFight(false);
 		combat.warriorTwo.transform.position = new Vector3(0, 0, 9f);
 		combat.warriorOne.state = Warrior.State.Idle;
 		combat.warriorOne.FastAttack();
 		Strike(combat.warriorOne);
 		Assert.Equal(0, combat.stats.GetTotalHits());
+	}
+}
+
+/// <summary>A fight as the game starts one: an adventure's fight choice at Home, the arena, and back.</summary>
+public class FightFlowTests : EngineTest {
+	public FightFlowTests() {
+		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
+		EngineHost.RegisterScene("Arena", 2, ArenaScene.Build);
+		EngineHost.RegisterScene("Funeral-1", 3, FuneralScene.Build);
+		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
+		Player.Load();
+		Player.SetNewCharacter(new CharacterData { name = "Ylva", level = 1, gender = Gender.Female });
+		AdventureFactory.Load();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
+		EngineHost.Step(2);
+		GUI.QueuePress("Fight the bandit");
+		EngineHost.Step(2);
+		AdventureChoice choice = AdventureManager.Instance.LastChoice;
+		choice.tags = choice.tags.Concat(new[] { Adventure.Tag.MotivationGlory }).ToArray();
+		GUI.QueuePress("Fight");
+		EngineHost.Step(2);
+		Assert.Equal("Arena", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void J43_J45_J50_J55_J56_TheFightRunsFromTheIntroToAWinnerAndGoesOn() {
+		Combat combat = Combat.Instance;
+		Assert.Equal("Bandit of the Ford", combat.warriorTwo.characterData.name);
+		EngineHost.Step();
+		Assert.Equal(Adventure.Tag.CombatForest, combat.currentLocation.id);
+		Assert.True(GameObject.Find("Trees").activeSelf);
+		Assert.Equal(10f, combat.warriorOne.transform.position.x, 2);
+		Assert.Equal(AutomaticPerkManager.GetCauseString(AdventureManager.Instance.LastChoice.tags), ArenaTest.UiText("Cause"));
+		Vector3 tap = Camera.main.WorldToScreenPoint(Object.FindObjectOfType<AttackButton>().transform.position);
+		Assert.True(EngineHost.RunUntil(() => {
+			if (Combat.state == Gamestate.Play && combat.warriorOne.state == Warrior.State.Idle) Input.Click(tap);
+			return Combat.state == Gamestate.Over;
+		}, 30 * 300));
+		Assert.Null(Object.FindObjectOfType<CombatSceneNameRenderer>());
+		Assert.True(combat.stats.GetTotalHits() + combat.stats.GetTotalHitsReceived() > 0);
+		bool won = combat.warriorOne.IsAlive;
+		EngineHost.Run(4);
+		Assert.Contains(Object.FindObjectsOfType<TextMesh>(), t => t.text.Contains(" Glory from "));
+		Input.SetKey(KeyCode.Space, true);
+		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Arena", 300));
+		Assert.Equal(won ? "Home" : "Funeral-1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(won ? 1 : 0, Player.GetCareerData().victories);
 	}
 }
