@@ -56,6 +56,7 @@ public class Player : MonoBehaviour {
 		Instance.characterData = CharacterData.LoadSyncV2();
 		Instance.playerData = save.playerData ?? new PlayerData();
 		Instance.totalStats = save.totalStats ?? new TotalStats();
+		EquipmentPersistentData.InitSyncV2(true);
 		Region.current = Instance.careerData.lastRegion;
 		Instance.IsLoaded = true;
 	}

@@ -12,6 +12,7 @@ public abstract class HomeTest : EngineTest {
 			Object.DontDestroyOnLoad(game);
 			game.AddComponent<Game>();
 			game.AddComponent<SaveManager>();
+			game.AddComponent<ScreenManager>();
 			game.AddComponent<LoadingScreen>();
 		});
 		Player.Load();

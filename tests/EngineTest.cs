@@ -19,6 +19,8 @@ public abstract class EngineTest : IDisposable {
 		Prime31.FlurryAnalytics.loggedEvents.Clear();
 		EngineHost.Reset();
 		PlayerPrefs.Reload();
+		while (!ScreenManager.RenderOnGUI) ScreenManager.RenderOnGUI = true; // a new process draws IMGUI: no lock left by an earlier test
+		Game.IsPaused = false;
 		UnityEngine.Random.InitState(12345);
 	}
 

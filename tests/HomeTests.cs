@@ -132,4 +132,15 @@ public class HomeTests : HomeTest {
 		EngineHost.Step(2);
 		Assert.Equal(new[] { "FirstGame", "GameStart", "Level1", "Tier1" }, Object.FindObjectsOfType<OnlyOnGameStart>().Select(o => o.name).OrderBy(n => n));
 	}
+
+	[Fact] // S23: an item unlocked for good is still unlocked when the game starts again.
+	public void UnlockedItemSurvivesARestart() {
+		EquipmentPersistentData.Unlock("sword_bandit");
+		Player.Save();
+		EngineHost.Reset();
+		typeof(EquipmentPersistentData).GetField("unlocked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); // a new process
+		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
+		Player.Load();
+		Assert.True(EquipmentPersistentData.IsUnlocked("sword_bandit"));
+	}
 }
