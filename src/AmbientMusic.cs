@@ -73,7 +73,7 @@ public class AmbientMusic : MonoBehaviour
 		if (audioSource.clip == null || !audioSource.isPlaying) {
 			if (isOn) {
 				if (!AudioListener.pause && AudioListener.volume > 0) {
-					if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameLoader" && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu" || UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Splash") {
+					if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameLoader" || UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu" || UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Splash") {
 						GetComponent<AudioSource>().clip = menuMusic;
 						GetComponent<AudioSource>().Play();
 					}

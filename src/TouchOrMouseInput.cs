@@ -28,7 +28,7 @@ public class TouchOrMouseInput {
 
     public TouchOrMouseInput(int mouseOrTouchIndex) {
         this.mouseOrTouchIndex = mouseOrTouchIndex;
-        this.isTouch = true;
+        this.isTouch = Input.touchSupported;
     }
 
     public TouchPhase phase {
@@ -102,7 +102,7 @@ public class TouchOrMouseInput {
         } else {
             _isTouching = false;
             _phase = TouchPhase.Canceled;
-            _deltaPosition = (Vector2)Input.mousePosition - _position;
+            _deltaPosition = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height) - _position;
         }
     }
 }

@@ -268,7 +268,7 @@ public class BootTests : BootTest {
 	public void SceneryCameraCyclesShots() {
 		Boot();
 		MainMenuCamera scenery = MainMenuCamera.Instance;
-		Assert.Equal(2, scenery._positions.Count); // the village of its list and the lake that joined
+		Assert.Equal(new[] { "LakeShot", "VillageShot" }, scenery._positions.Select(p => p.name)); // the lake joined at its start
 		Assert.Equal(30f, Flat(GameObject.Find("LakeShot").transform.position - scenery.transform.position), 1);
 		EngineHost.Run(6f);
 		Assert.Equal(30f, Flat(GameObject.Find("VillageShot").transform.position - scenery.transform.position), 1);

@@ -10,6 +10,8 @@ namespace UnityEngine {
 		static Touch[] touchList = new Touch[0];
 
 		public static Vector3 mousePosition;
+		// A phone or tablet has a touch screen; the desktop player does not.
+		public static bool touchSupported { get { return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer; } }
 
 		// Host API.
 		public static void PressKey(KeyCode key) { pulses.Add((int)key); }
