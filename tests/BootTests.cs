@@ -9,7 +9,10 @@ using Xunit;
 public abstract class BootTest : EngineTest {
 	protected BootTest() {
 		Scenes.RegisterAll();
+		// The game's statics that outlive a run: unlocks cached from the last save, the sound setting read once, the pause.
 		typeof(UnlockManager).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+		typeof(SoundManager).GetField("soundsOnLoaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+		Game.IsPaused = false;
 	}
 
 	/// <summary>Starts at build index 0 and runs until the scene is up.</summary>
@@ -118,18 +121,14 @@ public class BootTests : BootTest {
 	[Fact] // J5: the previous-character card of a living character.
 	public void PreviousCharacterCardShowsTheCharacter() {
 		SaveLivingCharacter(7);
-		Scenes.BuildGame();
-		Player.Load();
-		QualitySettings.SetQualityLevel(1);
-		PreviousCharacterView view = null;
-		EngineHost.Build(() => {
-			view = new GameObject("PreviousCharacter").AddComponent<PreviousCharacterView>();
-			view.nameTextObject = new GameObject("Name").AddComponent<TextMesh>();
-			view.statsObject = new GameObject("Stats").AddComponent<TextMesh>();
-		});
-		EngineHost.Step();
-		Assert.Equal("Sigrid", view.nameTextObject.text);
-		Assert.Equal("Level 1 Eagle Clan Pagan\nGlory: 0 " + Glory.GetGloryDescription(0) + "\nWealth: $0\nEpic Points: €7\nAge: " + Aging.GetAgeTitle(0), view.statsObject.text);
+		Boot("Home");
+		SceneManager.LoadScene("MainMenu");
+		EngineHost.Run(1f);
+		Assert.Equal("Sigrid", Shown("CharacterName"));
+		Assert.Equal("Level 1 Eagle Clan Pagan\nGlory: 0 Mundane\nWealth: $0\nEpic Points: €7\nAge: " + Aging.GetAgeTitle(0), Shown("CharacterStats"));
+		Warrior posed = GameObject.Find("Pose").GetComponentInChildren<Warrior>();
+		Assert.Equal("Sigrid", posed.characterData.name);
+		Assert.Same(GameObject.Find("Weapon").transform, posed.weapon.transform.parent);
 	}
 
 	[Fact] // J6: the stats board lists the lifetime totals, characters per clan in the board's order.

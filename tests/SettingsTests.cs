@@ -33,6 +33,7 @@ public class SettingsTests : BootTest {
 		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 		Game.IsPaused = true;
 		Assert.Null(GameObject.Find("Root"));
+		Game.IsPaused = false;
 	}
 
 	[Fact] // J117: contact the developers by mail with the device in the body.

@@ -130,6 +130,14 @@ public static class Scenes {
 		menu.continueButton = continueButton.gameObject;
 		Move<MoveCameraFrontButton>(Button<GenericButton>(playPage, "New Character", 0, 0), cam, creationPage);
 		Move<MoveCameraFrontButton>(Button<GenericButton>(playPage, "Back", 0, -3), cam, titlePage);
+		CharacterFactory factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
+		factory.baseCharacterPrefab = factory.baseFemaleCharacterPrefab = Resources.Load<GameObject>("CharacterModels/Warrior");
+		PreviousCharacterView card = Point(playPage, "CharacterCard", 5, 0).gameObject.AddComponent<PreviousCharacterView>();
+		card.warriorPos = Point(card.transform, "Pose", 0, -3);
+		card.shieldPos = Point(card.transform, "Shield", -1, -2);
+		card.weaponPos = Point(card.transform, "Weapon", 1, -2);
+		card.nameTextObject = TextAt(card.transform, "CharacterName", 0, 3);
+		card.statsObject = TextAt(card.transform, "CharacterStats", 0, 2);
 
 		// Stats page.
 		MainMenuStatDisplay stats = statsPage.gameObject.AddComponent<MainMenuStatDisplay>();
