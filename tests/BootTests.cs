@@ -9,10 +9,6 @@ using Xunit;
 public abstract class BootTest : EngineTest {
 	protected BootTest() {
 		Scenes.RegisterAll();
-		// The game's statics that outlive a run: unlocks cached from the last save, the sound setting read once, the pause.
-		typeof(UnlockManager).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-		typeof(SoundManager).GetField("soundsOnLoaded", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-		Game.IsPaused = false;
 	}
 
 	/// <summary>Starts at build index 0 and runs until the scene is up.</summary>

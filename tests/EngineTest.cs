@@ -20,6 +20,17 @@ public abstract class EngineTest : IDisposable {
 		EngineHost.Reset();
 		PlayerPrefs.Reload();
 		UnityEngine.Random.InitState(12345);
+		// The game's statics that would outlive a run: each test starts the program afresh.
+		Reset(typeof(Game), "isPaused", false);
+		Reset(typeof(ScreenManager), "_renderOnGUI", true);
+		Reset(typeof(ScreenManager), "_renderOnGUILockCount", 0);
+		Reset(typeof(SoundManager), "soundsOnLoaded", false);
+		Reset(typeof(UnlockManager), "instance", null);
+		Reset(typeof(LoadingScreen), "<loading>k__BackingField", false);
+	}
+
+	static void Reset(Type type, string field, object value) {
+		type.GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, value);
 	}
 
 	public virtual void Dispose() {
