@@ -168,6 +168,9 @@ public class StyleRewardManager : MonoBehaviour {
 		if(perkGloryFactor > 0 && rewardGlory+combatGlory > 0)
 			AddReward("bonuses",Mathf.RoundToInt(gloryFactor*perkGloryFactor*(rewardGlory+combatGlory)),false);
 		
+		if(!playerWon && lifeTitle.glory > 0)
+			AddReward("\""+lifeTitle.title+"\"",lifeTitle.glory,true);
+		
 		int endGlory = Mathf.RoundToInt((1+perkGloryFactor)*gloryFactor*(rewardGlory+combatGlory))+Player.GetCareerData().glory;
 		
 		if(playerWon)
@@ -178,9 +181,6 @@ public class StyleRewardManager : MonoBehaviour {
 		{
 			
 	
-			if(lifeTitle.glory > 0)
-				AddReward("\""+lifeTitle.title+"\"",lifeTitle.glory,true);
-			
 			int epic = Epic.GetEpicPointsForCareer(endGlory);
 			if(epic > 0)
 			{	

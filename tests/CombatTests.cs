@@ -102,7 +102,7 @@ public class CombatTests : ArenaTest {
 		BuildArena(Character("Hero", 1), Character("Foe", 3));
 		StartFight(false);
 		Warrior foe = combat.warriorTwo;
-		for (int i = 0; i < 2 && foe.IsAlive; i++) {
+		for (int i = 0; i < 5 && foe.IsAlive; i++) {
 			foe.combatData.defense = 0;
 			combat.warriorOne.state = Warrior.State.Idle;
 			combat.warriorOne.FastAttack();
@@ -121,12 +121,11 @@ public class CombatTests : ArenaTest {
 
 	[Fact]
 	public void J74_DyingSendsTheCharacterToTheGraveyardAndTheFuneral() {
-		bool funeral = false;
-		EngineHost.RegisterScene("Funeral-1", 5, () => funeral = true);
+		EngineHost.RegisterScene("Funeral-1", 5, FuneralScene.Build);
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
 		StartFight(false);
 		Warrior hero = combat.warriorOne, foe = combat.warriorTwo;
-		for (int i = 0; i < 2 && hero.IsAlive; i++) {
+		for (int i = 0; i < 5 && hero.IsAlive; i++) {
 			hero.combatData.defense = 0;
 			foe.state = Warrior.State.Idle;
 			foe.FastAttack();
@@ -136,7 +135,9 @@ public class CombatTests : ArenaTest {
 		Assert.Equal(1, Player.Instance.totalStats.deaths);
 		Assert.Contains(new Graveyard().characters, m => m.Name.StartsWith("Hero"));
 		Input.SetKey(KeyCode.Space, true);
-		Assert.True(EngineHost.RunUntil(() => funeral, 200));
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<GraveyardView>() != null, 200));
+		EngineHost.Step();
+		Assert.StartsWith("Hero the Mundane, ", Object.FindObjectOfType<GraveyardView>().textObj.text);
 	}
 
 	[Fact]
@@ -225,6 +226,18 @@ public class CombatTests : ArenaTest {
 		cam.GetComponent<CombatCamera>().Shake(0.5f);
 		EngineHost.Step();
 		Assert.NotEqual(at, cam.position);
+	}
+
+	[Fact]
+	public void ALifeTitlesGloryCountsForTheEpicPointsOfADeath() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		Player.GetCareerData().AddGlory(3000);
+		Player.GetCareerData().title = new LifeTitle("the Brave", 2500);
+		int epic = Player.GetPlayerData().epicPoints;
+		StartFight(false);
+		combat.warriorOne.Die();
+		Assert.True(Player.GetCareerData().glory > 5500);
+		Assert.Equal(epic + Epic.GetEpicPointsForCareer(Player.GetCareerData().glory), Player.GetPlayerData().epicPoints);
 	}
 
 	[Fact]

@@ -20,6 +20,10 @@ public abstract class EngineTest : IDisposable {
 		EngineHost.Reset();
 		PlayerPrefs.Reload();
 		UnityEngine.Random.InitState(12345);
+		// The game's own statics that a fresh start has at their defaults.
+		Game.IsPaused = false;
+		while (!ScreenManager.RenderOnGUI) ScreenManager.RenderOnGUI = true;
+		LoadingScreen.SetLoading(false);
 	}
 
 	public virtual void Dispose() {
