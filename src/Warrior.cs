@@ -833,7 +833,7 @@ public class Warrior : MonoBehaviour, IWarrior
             if (state == State.Idle && !IsGuardUp && distance < maxMoveDistance && DoRetreat())
             {
                 animator.CrossFade(retreat.name, 0.25f);
-                dirModifier -= moveSpeedRetreat / speedScale;
+                dirModifier -= moveSpeedRetreat * speedScale;
             }
             else if (distance > minMoveDistance)
             {

@@ -241,6 +241,21 @@ public class CombatTests : ArenaTest {
 	}
 
 	[Fact]
+	public void AnExhaustedFighterRetreatsSlowerInASlowingZone() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight(false);
+		Warrior hero = combat.warriorOne;
+		combat.warriorTwo.transform.position = new Vector3(0, 0, 4);
+		CombatZone mud = new GameObject("Mud").AddComponent<CombatZone>();
+		mud.MoveSpeed = 0.5f;
+		hero.AddZone(mud);
+		hero.UseStamina(hero.combatData.stamina);
+		float z = hero.transform.position.z;
+		EngineHost.Run(1);
+		Assert.Equal(hero.moveSpeedRetreat * hero.combatData.speed * 0.5f, z - hero.transform.position.z, 1);
+	}
+
+	[Fact]
 	public void J118_WinFightCheatEndsTheFightForThePlayer() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
 		StartFight(false);
