@@ -13,6 +13,8 @@ public static class Scenes {
 		EngineHost.RegisterScene("GameLoader", 1, BuildGameLoader);
 		EngineHost.RegisterScene("MainMenu", 2, BuildMainMenu);
 		EngineHost.RegisterScene("Home", 3, HomeScene.Build);
+		EngineHost.RegisterScene("Arena", 4, ArenaScene.Build);
+		EngineHost.RegisterScene("Funeral-1", 5, FuneralScene.Build);
 	}
 
 	public static void BuildSplash() {
