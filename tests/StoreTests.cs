@@ -135,6 +135,7 @@ public class StoreFromPlayTests : EngineTest {
 	static CharacterData Character { get { return Player.GetCharacterData(); } }
 
 	public StoreFromPlayTests() {
+		while (!ScreenManager.RenderOnGUI) ScreenManager.RenderOnGUI = true; // GUI locks that earlier tests left
 		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
 		new GameObject("SaveManager").AddComponent<SaveManager>();
 		Player.Load();
@@ -157,6 +158,7 @@ public class StoreFromPlayTests : EngineTest {
 	public void SaunaShortfallOpensTheEpicStore() {
 		Character.wounds = 1;
 		LoadHome();
+		Assert.True(EngineHost.RunUntil(() => GUI.ButtonLabels().Contains("Heal 1 wound €5"), 60));
 		Press("Heal 1 wound €5");
 		StoreInstanceManager screen = Object.FindObjectOfType<StoreInstanceManager>();
 		Assert.True(Store.Instance.isOpen);
