@@ -89,11 +89,17 @@ public static class GameVersion
 			{
 				// Prefers the saved record and builds a new one only when none exists; the result
 				// is cached for later reads.
-				_versionInfo = SaveManager.Instance.GetSerializable<VersionInfo>("VersionInfo") ?? CreateVersionInfo();
+				_versionInfo = Saved() ?? CreateVersionInfo();
 			}
 			
 			return _versionInfo;
         }
+	}
+	
+	static VersionInfo Saved()
+	{
+		var local = SaveManager.Instance.LocalSave.versionInfo;
+		return local != null && !string.IsNullOrEmpty(local.versionCode) ? local : SaveManager.Instance.GetSerializable<VersionInfo>("VersionInfo");
 	}
 	
 	static VersionInfo CreateVersionInfo()
@@ -147,7 +153,7 @@ public static class GameVersion
 		Init();
 		
 		// Backwards comp, read from file, create version info and save
-		var loadedVersionInfo = SaveManager.Instance.GetSerializable<VersionInfo>("VersionInfo");
+		var loadedVersionInfo = Saved();
 		
 		if (loadedVersionInfo == null)
 		{

@@ -1376,8 +1376,8 @@ public class Perk
 				    perk.condition != Perk.Condition.NonCombat) {
 
 					if (opponent == null) {
-						value += (perk.tier);
-					} else if (perk.IsActiveBeforeCombat (data, opponent, perFight)) {
+						value += (perk.tier * effectConditionFactors [perk.condition]);
+					} else if (perFight ? perk.IsActiveBeforeCombat (data, opponent, false) : !perk.IsActiveBeforeCombat (data, opponent, false) && perk.IsActiveBeforeCombat (data, opponent, true)) {
 						value += (perk.tier * effectConditionFactors [perk.condition]);
 					}
 				}

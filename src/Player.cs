@@ -57,6 +57,7 @@ public class Player : MonoBehaviour {
 		Instance.playerData = save.playerData ?? new PlayerData();
 		Instance.totalStats = save.totalStats ?? new TotalStats();
 		Region.current = Instance.careerData.lastRegion;
+		GameVersion.Update();
 		Instance.IsLoaded = true;
 	}
 

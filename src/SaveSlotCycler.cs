@@ -28,6 +28,7 @@ public static class SaveSlotCycler
 				SaveSlotCycler.currentSlotIndex = 0;
 			}
 			PlayerPrefs.SetInt("SaveSlotCycler_currentSlotIndex", SaveSlotCycler.currentSlotIndex);
+			PlayerPrefs.DeleteKey("SaveSlotCycler_Removed");
 		}
 	}
 
