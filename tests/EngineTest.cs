@@ -1,36 +1,45 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // The engine stand-in keeps global state (objects, time, scenes, PlayerPrefs): tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Base of the tests: a fresh engine and an empty persistentDataPath for each test.</summary>
+/// <summary>Base of the tests: a fresh engine, the program's statics as a new run has them, and an empty persistentDataPath.</summary>
 public abstract class EngineTest : IDisposable {
 	protected readonly string dataPath;
+	// The static fields of the game and the stand-ins as the program starts: plain values, strings and nulls.
+	static List<KeyValuePair<FieldInfo, object>> startStatics;
 
 	protected EngineTest() {
+		EngineHost.Reset();
+		RestoreStatics();
 		dataPath = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
 		Amazon.CognitoIdentity.CognitoCloud.Folder = Path.Combine(dataPath, "cloud");
 		UnityEngine.Analytics.Analytics.loggedEvents.Clear();
 		Prime31.FlurryAnalytics.loggedEvents.Clear();
-		EngineHost.Reset();
 		PlayerPrefs.Reload();
 		UnityEngine.Random.InitState(12345);
-		// The game's statics that would outlive a run: each test starts the program afresh.
-		Reset(typeof(Game), "isPaused", false);
-		Reset(typeof(ScreenManager), "_renderOnGUI", true);
-		Reset(typeof(ScreenManager), "_renderOnGUILockCount", 0);
-		Reset(typeof(SoundManager), "soundsOnLoaded", false);
-		Reset(typeof(UnlockManager), "instance", null);
-		Reset(typeof(LoadingScreen), "<loading>k__BackingField", false);
 	}
 
-	static void Reset(Type type, string field, object value) {
-		type.GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, value);
+	static void RestoreStatics() {
+		if (startStatics == null) {
+			startStatics = new List<KeyValuePair<FieldInfo, object>>();
+			foreach (Assembly a in new[] { typeof(Player).Assembly, typeof(EngineHost).Assembly })
+				foreach (Type t in a.GetTypes().Where(t => !t.ContainsGenericParameters))
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+						if (f.IsLiteral || f.IsInitOnly) continue;
+						object v = f.GetValue(null);
+						if (v == null || v is string || v.GetType().IsValueType) startStatics.Add(new KeyValuePair<FieldInfo, object>(f, v));
+					}
+		}
+		foreach (var pair in startStatics) pair.Key.SetValue(null, pair.Value);
 	}
 
 	public virtual void Dispose() {

@@ -9,7 +9,8 @@ public class LeaderboardTests : ServerTest {
 		NewPlayer();
 		CustomLeaderboard board = CustomLeaderboard.Instance;
 		board.SubmitDeath("Bjorn", "Slain by a bear", 1000, 500, 300);
-		Wait(() => board.bestDeathScores != null && board.totalScores != null && board.bestDeathScores.Count > 0);
+		Wait(() => board.bestDeathScores != null && board.totalScores != null && board.bestDeathScores.Count > 0
+			&& board.bestCharacterScores != null && board.bestCharacterScores.Count > 0);
 		return board;
 	}
 

@@ -1,22 +1,8 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class RecordTests : ServerTest {
 	static SaveManager Saves { get { return SaveManager.Instance; } }
-
-	public RecordTests() { ResetCaches(); }
-
-	public override void Dispose() {
-		ResetCaches();
-		base.Dispose();
-	}
-
-	// Static caches that a new run of the program starts without (a blocked version must not reach later tests).
-	static void ResetCaches() {
-		typeof(GameVersion).GetField("_versionInfo", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		typeof(SaveSlotCycler).GetField("initDone", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-	}
 
 	// A local save as a build of another version left it.
 	static void StoredSave(string versionCode, string firstVersion, string minVersion) {

@@ -72,7 +72,7 @@ public class SaveTests : ServerTest {
 		SignedInPlayer();
 		Player.Instance.totalStats.victories = 5;
 		Player.Instance.totalStats.deaths = 1;
-		Saves.Save(false);
+		Saves.Save(true);
 		PutRemote(r => r.totalStats.victories = 1);
 		Saves.Sync();
 		WaitForSync();
