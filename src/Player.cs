@@ -58,6 +58,7 @@ public class Player : MonoBehaviour {
 		Instance.totalStats = save.totalStats ?? new TotalStats();
 		EquipmentPersistentData.InitSyncV2(true);
 		Region.current = Instance.careerData.lastRegion;
+		GameVersion.Update();
 		Instance.IsLoaded = true;
 	}
 

@@ -9,7 +9,6 @@ using Xunit;
 public abstract class BootTest : EngineTest {
 	protected BootTest() {
 		Scenes.RegisterAll();
-		typeof(UnlockManager).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	/// <summary>Starts at build index 0 and runs until the scene is up.</summary>
@@ -118,18 +117,14 @@ public class BootTests : BootTest {
 	[Fact] // J5: the previous-character card of a living character.
 	public void PreviousCharacterCardShowsTheCharacter() {
 		SaveLivingCharacter(7);
-		Scenes.BuildGame();
-		Player.Load();
-		QualitySettings.SetQualityLevel(1);
-		PreviousCharacterView view = null;
-		EngineHost.Build(() => {
-			view = new GameObject("PreviousCharacter").AddComponent<PreviousCharacterView>();
-			view.nameTextObject = new GameObject("Name").AddComponent<TextMesh>();
-			view.statsObject = new GameObject("Stats").AddComponent<TextMesh>();
-		});
-		EngineHost.Step();
-		Assert.Equal("Sigrid", view.nameTextObject.text);
-		Assert.Equal("Level 1 Eagle Clan Pagan\nGlory: 0 " + Glory.GetGloryDescription(0) + "\nWealth: $0\nEpic Points: €7\nAge: " + Aging.GetAgeTitle(0), view.statsObject.text);
+		Boot("Home");
+		SceneManager.LoadScene("MainMenu");
+		EngineHost.Run(1f);
+		Assert.Equal("Sigrid", Shown("CharacterName"));
+		Assert.Equal("Level 1 Eagle Clan Pagan\nGlory: 0 Mundane\nWealth: $0\nEpic Points: €7\nAge: " + Aging.GetAgeTitle(0), Shown("CharacterStats"));
+		Warrior posed = GameObject.Find("Pose").GetComponentInChildren<Warrior>();
+		Assert.Equal("Sigrid", posed.characterData.name);
+		Assert.Same(GameObject.Find("Weapon").transform, posed.weapon.transform.parent);
 	}
 
 	[Fact] // J6: the stats board lists the lifetime totals, characters per clan in the board's order.
@@ -268,7 +263,7 @@ public class BootTests : BootTest {
 	public void SceneryCameraCyclesShots() {
 		Boot();
 		MainMenuCamera scenery = MainMenuCamera.Instance;
-		Assert.Equal(2, scenery._positions.Count); // the village of its list and the lake that joined
+		Assert.Equal(new[] { "LakeShot", "VillageShot" }, scenery._positions.Select(p => p.name)); // the lake joined at its start
 		Assert.Equal(30f, Flat(GameObject.Find("LakeShot").transform.position - scenery.transform.position), 1);
 		EngineHost.Run(6f);
 		Assert.Equal(30f, Flat(GameObject.Find("VillageShot").transform.position - scenery.transform.position), 1);
