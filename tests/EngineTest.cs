@@ -25,8 +25,6 @@ public abstract class EngineTest : IDisposable {
 		UnityEngine.Analytics.Analytics.loggedEvents.Clear();
 		Prime31.FlurryAnalytics.loggedEvents.Clear();
 		PlayerPrefs.Reload();
-		while (!ScreenManager.RenderOnGUI) ScreenManager.RenderOnGUI = true; // a new process draws IMGUI: no lock left by an earlier test
-		Game.IsPaused = false;
 		UnityEngine.Random.InitState(12345);
 	}
 
