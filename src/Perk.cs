@@ -1013,7 +1013,10 @@ public class Perk
 				text += " when fighting for the Old Ways";
 				break;
 			case Condition.ForWorldly:
-				text += " when fighting for wolrdliness";
+				text += " when fighting for worldliness";
+				break;
+			case Condition.ForSurvival:
+				text += " when fighting for Survival";
 				break;
 			case Condition.VsDarkness:
 				text += " against Darkness";
@@ -1373,8 +1376,8 @@ public class Perk
 				    perk.condition != Perk.Condition.NonCombat) {
 
 					if (opponent == null) {
-						value += (perk.tier);
-					} else if (perk.IsActiveBeforeCombat (data, opponent, perFight)) {
+						value += (perk.tier * effectConditionFactors [perk.condition]);
+					} else if (perFight ? perk.IsActiveBeforeCombat (data, opponent, false) : !perk.IsActiveBeforeCombat (data, opponent, false) && perk.IsActiveBeforeCombat (data, opponent, true)) {
 						value += (perk.tier * effectConditionFactors [perk.condition]);
 					}
 				}

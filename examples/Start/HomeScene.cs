@@ -55,6 +55,7 @@ public static class HomeScene {
 		Home home = homeObject.AddComponent<Home>();
 		home.playerSpawnPos = new GameObject("PlayerSpawn").transform;
 		home.playerSpawnPos.parent = homeObject.transform;
+		home.playerSpawnPos.position = new Vector3(0, 1, 0);
 		home.saunaObject = Box("Sauna");
 		home.saunaObject.transform.position = new Vector3(8, 0.5f, -4);
 		HomeUpgrade upgrade = homeObject.AddComponent<HomeUpgrade>();
@@ -66,8 +67,64 @@ public static class HomeScene {
 		}
 		SetField(upgrade, "buildingSlotPositions", buildingSlots);
 
+		// Templates the scripts copy, kept out of sight under an inactive holder.
+		GameObject templates = new GameObject("Templates");
+		templates.SetActive(false);
+
+		// Hunting spots and the hunt menu they open: a page of 3D buttons far from the world, seen through its own camera.
+		HuntManager hunts = new GameObject("HuntManager").AddComponent<HuntManager>();
+		GameObject spot = Box("FishingSpot");
+		spot.transform.position = new Vector3(6, 0.5f, 2);
+		HuntSpot(spot, hunts, HuntId.Fishing);
+		// A bear hunt, locked until the player's glory (or epic points) opens it, that costs silver.
+		GameObject bearSpot = Box("BearSpot");
+		bearSpot.transform.position = new Vector3(10, 0.5f, 2);
+		HuntingEntryPoint bear = HuntSpot(bearSpot, hunts, HuntId.Bear);
+		bear.requiredGlory = 500;
+		bear.costMoney = 20;
+		hunts.entryPointObjects = new[] { spot, bearSpot };
+		GameObject menu = new GameObject("HuntMenu");
+		menu.transform.position = new Vector3(0, -200, 0);
+		hunts.menuObject = menu;
+		hunts.huntCamera = Child(menu, "HuntCamera").gameObject.AddComponent<Camera>();
+		hunts.huntCamera.tag = "MainCamera";
+		hunts.huntCamera.transform.localPosition = new Vector3(0, 0, -10);
+		hunts.huntCamera.gameObject.AddComponent<TouchToMouseEvent>().touchCamera = hunts.huntCamera;
+		hunts.titleText = Text(menu, "Title", new Vector3(0, 3, 0));
+		hunts.descriptionText = Text(menu, "Description", new Vector3(-3, 1, 0));
+		hunts.availableTitle = Text(menu, "Available", new Vector3(3, 2, 0));
+		hunts.rewardObjectsPosition = Child(menu, "Rewards");
+		hunts.rewardObjectsPosition.localPosition = new Vector3(3, 1, 0);
+		hunts.okButtonRestPosition = Child(menu, "OkRest");
+		hunts.okButtonRestPosition.localPosition = new Vector3(0, -20, 0);
+		hunts.okButtonPosition = Child(menu, "OkShown");
+		hunts.okButtonPosition.localPosition = new Vector3(0, -3.5f, 0);
+		hunts.huntButton = Button(menu, "Hunt", new Vector3(-2, -3.5f, 0), "Hunt!");
+		hunts.cancelButton = Button(menu, "Cancel", new Vector3(2, -3.5f, 0), "Cancel");
+		hunts.okButton = Button(menu, "OK", new Vector3(0, -20, 0), "OK");
+		hunts.unlockButton = Button(menu, "Unlock", new Vector3(-2, -2.5f, 0), "Unlock");
+		hunts.getMoreButton = Button(menu, "GetMore", new Vector3(2, -2.5f, 0), "Get more");
+		hunts.rewardParticles = menu.AddComponent<ParticleSystem>();
+		GameObject row = new GameObject("HuntReward");
+		row.transform.parent = templates.transform;
+		HuntRewardObject reward = row.AddComponent<HuntRewardObject>();
+		reward.titleText = Text(row, "Title", Vector3.zero);
+		reward.probabilityText = Text(row, "Chance", new Vector3(2, 0, 0));
+		reward.trophySpot = row.transform;
+		hunts.huntResultObjectPrefab = row;
+		menu.SetActive(false);
+
+		// The adventures drop-down: the customization spot and the guide particle that flies to a picked entry.
+		AdventureList list = new GameObject("AdventureList").AddComponent<AdventureList>();
+		list.customizationEntry = Box("CustomizeSpot").transform;
+		list.customizationEntry.position = new Vector3(-8, 0.5f, -2);
+		list.indicator = new GameObject("DirectionIndicator").AddComponent<DirectionIndicator>();
+		list.indicator.particles = list.indicator.gameObject.AddComponent<ParticleSystem>();
+
 		// The player's character.
+		// It stands on the ground at the spawn point (the controller's feet are one unit below its centre).
 		PlayerController controller = new GameObject("PlayerController").AddComponent<PlayerController>();
+		controller.transform.position = home.playerSpawnPos.position;
 		GameObject character = new GameObject("PlayerCharacter");
 		character.transform.parent = controller.transform;
 		character.AddComponent<CharacterController>();
@@ -87,10 +144,12 @@ public static class HomeScene {
 
 		// The HUD, seen through its own camera.
 		GameObject guiObject = new GameObject("HomeGUI");
+		guiObject.transform.position = new Vector3(0, 100, 0);
 		HomeGUI gui = guiObject.AddComponent<HomeGUI>();
 		gui.guiCamera = new GameObject("GUICamera").AddComponent<Camera>();
 		gui.guiCamera.orthographic = true;
 		gui.guiCamera.transform.parent = guiObject.transform;
+		gui.guiCamera.transform.localPosition = new Vector3(0, 0, -10);
 		gui.left = Child(guiObject, "Left");
 		gui.right = Child(guiObject, "Right");
 		gui.guiTouch = guiObject.AddComponent<TouchToMouseEvent>();
@@ -101,17 +160,18 @@ public static class HomeScene {
 		gui.silverText = Child(guiObject, "Silver").gameObject.AddComponent<TextMesh>();
 		gui.epicText = Child(guiObject, "Epic").gameObject.AddComponent<TextMesh>();
 		gui.healthDisplay = Child(guiObject, "Hearts").gameObject.AddComponent<HealthDisplay>();
+		gui.healthDisplay.fullMesh = new Mesh { name = "heart_full" };
+		gui.healthDisplay.emptyMesh = new Mesh { name = "heart_empty" };
 		gui.healthDisplay.heartPrefab = new GameObject("Heart");
 		gui.healthDisplay.heartPrefab.AddComponent<MeshFilter>();
-		gui.healthDisplay.heartPrefab.transform.parent = guiObject.transform;
-		gui.healthDisplay.heartPrefab.SetActive(false);
-		gui.addEpicButton = Button(guiObject, "AddEpic");
-		gui.addSilverButton = Button(guiObject, "AddSilver");
-		gui.optionsButton = Button(guiObject, "Options");
-		gui.customizeButton = Button(guiObject, "Customize");
-		gui.viewModeButtonTopView = Button(guiObject, "TopView");
-		gui.viewModeButtonFollowMode = Button(guiObject, "FollowMode");
-		gui.healButton = Button(guiObject, "Heal");
+		gui.healthDisplay.heartPrefab.transform.parent = templates.transform;
+		gui.addEpicButton = Button(guiObject, "AddEpic", new Vector3(3, 4, 0));
+		gui.addSilverButton = Button(guiObject, "AddSilver", new Vector3(1, 4, 0));
+		gui.optionsButton = Button(guiObject, "Options", new Vector3(-6, 4, 0));
+		gui.customizeButton = Button(guiObject, "Customize", new Vector3(-6, -4, 0));
+		gui.viewModeButtonTopView = Button(guiObject, "TopView", new Vector3(6, -4, 0));
+		gui.viewModeButtonFollowMode = Button(guiObject, "FollowMode", new Vector3(6, -4, 0));
+		gui.healButton = Button(guiObject, "Heal", new Vector3(-4, 4, 0));
 	}
 
 	static GameObject Box(string name) {
@@ -129,7 +189,33 @@ public static class HomeScene {
 	static Transform Child(GameObject parent, string name) {
 		Transform child = new GameObject(name).transform;
 		child.parent = parent.transform;
+		child.localPosition = Vector3.zero;
 		return child;
+	}
+
+	static HuntingEntryPoint HuntSpot(GameObject spot, HuntManager manager, HuntId id) {
+		HuntingEntryPoint entry = spot.AddComponent<HuntingEntryPoint>();
+		entry.manager = manager;
+		entry.id = id;
+		entry.activeMat = Resources.Load<Material>("Hunts/active");
+		entry.inactiveMat = Resources.Load<Material>("Hunts/inactive");
+		entry.symbolRenderer = Child(spot, "Symbol").gameObject.AddComponent<MeshRenderer>();
+		return entry;
+	}
+
+	static TextMesh Text(GameObject parent, string name, Vector3 localPosition) {
+		Transform t = Child(parent, name);
+		t.localPosition = localPosition;
+		return t.gameObject.AddComponent<TextMesh>();
+	}
+
+	/// <summary>A 3D button with its label, at the given place on its page.</summary>
+	static GenericButton Button(GameObject parent, string name, Vector3 localPosition, string label = null) {
+		GenericButton button = Button(parent, name);
+		button.transform.localPosition = localPosition;
+		if (label != null)
+			Text(button.gameObject, "Label", Vector3.zero).text = label;
+		return button;
 	}
 
 	static GenericButton Button(GameObject parent, string name) {
