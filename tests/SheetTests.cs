@@ -172,6 +172,17 @@ public class SheetTests : SheetTest {
 		rotator.OnPointerUp();
 		Assert.Equal(330f, preview.Find("Warrior").eulerAngles.y, 2);
 	}
+
+	[Fact] // J30: the older info sheet lists name, level, perks and gear; tapping a line shows its details.
+	public void OlderInfoSheetListsPerksAndGear() {
+		CharacterInfoDisplay info = new CharacterInfoDisplay(HomeWarrior, new Rect(0, 0, 400, 600));
+		GUI.QueuePress("perkButtonInvisible");
+		info.DrawStatic();
+		info.DrawStatic();
+		string[] labels = GUI.Record.Where(e => e.kind == "Label").Select(e => e.text).ToArray();
+		Assert.Contains("Ylva\nLevel 1\n\nElk Clan\nPagan\nLoner\n\nBasic Sword\nBasic Shield\nHood", labels);
+		Assert.Contains(labels, l => l.StartsWith(Perk.Get("elk_clan").description));
+	}
 }
 
 public class CustomizationTests : SheetTest {
