@@ -116,13 +116,6 @@ namespace Amazon.CognitoIdentity {
 			d.Records[key] = new CognitoSync.SyncManager.StoredRecord { Value = value, SyncCount = ++d.SyncCount };
 			d.Save(file);
 		}
-
-		// Deletes the cloud copy of a dataset, as another device would.
-		public static void DeleteDataset(string identityId, string dataset) {
-			string file = DatasetFile(identityId, dataset);
-			var d = CognitoSync.SyncManager.StoredDataset.Load(file);
-			new CognitoSync.SyncManager.StoredDataset { Deleted = true, SyncCount = d.SyncCount + 1 }.Save(file);
-		}
 	}
 
 	public class CognitoAWSCredentials {

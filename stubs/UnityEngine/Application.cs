@@ -21,7 +21,6 @@ namespace UnityEngine {
 			}
 			set { dataFolder = value; }
 		}
-		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 		public static bool isEditor = Env("UNITY_IS_EDITOR") == "1";
 		public static RuntimePlatform platform = Enum.TryParse(Env("UNITY_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.LinuxPlayer;
 		public static NetworkReachability internetReachability = Env("UNITY_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;

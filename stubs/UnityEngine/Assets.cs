@@ -36,7 +36,6 @@ namespace UnityEngine {
 		public void SetColor(string name, Color value) { Get(name, true).color = value; }
 		public Texture GetTexture(string name) { Property p = Get(name, false); return p != null ? p.texture : null; }
 		public void SetTexture(string name, Texture value) { Get(name, true).texture = value; }
-		public Vector2 GetTextureOffset(string name) { Property p = Get(name, false); return p != null ? p.offset : Vector2.zero; }
 		public void SetTextureOffset(string name, Vector2 value) { Get(name, true).offset = value; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
@@ -60,8 +59,6 @@ namespace UnityEngine {
 			if (colors == null || colors.Length != w * h) throw new ArgumentException("Texture2D.SetPixels: array size does not match " + w + "x" + h);
 			pixels = (Color[])colors.Clone();
 		}
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
 		public void Apply() { }
 		/// <summary>New size; the pixels become black.</summary>
 		public bool Resize(int width, int height) {
@@ -72,9 +69,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public sealed class Sprite : Object {
-		public Texture2D texture { get; set; }
-	}
+	public sealed class Sprite : Object { }
 	public sealed class Mesh : Object { }
 
 	/// <summary>Marker files hold no audio, so a clip's length is 1 s unless its asset says otherwise.</summary>

@@ -46,7 +46,6 @@ namespace UnityEngine {
 			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
 		}
 		public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
 		public Ray ScreenPointToRay(Vector3 s) {
 			Vector3 v = ScreenToViewportPoint(s);
 			Vector3 o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
@@ -103,7 +102,6 @@ namespace UnityEngine {
 	public sealed class TextMesh : Component {
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
-		public int fontSize { get; set; }
 	}
 
 	public class GUIElement : Behaviour { }
@@ -123,7 +121,6 @@ namespace UnityEngine {
 		bool playing;
 		float played, lastClock;
 		public bool loop, ignoreListenerPause, playOnAwake = true;
-		public float volume = 1f;
 		public AudioClip clip { get { return _clip; } set { _clip = value; } }
 		void Advance() {
 			float now = Time.unscaledTime;
@@ -132,7 +129,6 @@ namespace UnityEngine {
 			if (playing && !loop && (_clip == null || played >= _clip.length)) playing = false;
 		}
 		public bool isPlaying { get { Advance(); return playing; } }
-		public float time { get { Advance(); return played; } }
 		public void Play() { Advance(); playing = _clip != null; played = 0f; }
 		public void Stop() { Advance(); playing = false; played = 0f; }
 		void Awake() { if (playOnAwake) Play(); }
@@ -162,12 +158,10 @@ namespace UnityEngine {
 			get { owner.Sync(); return RawTime; }
 			set { owner.Sync(); Jump(value, Time.time); }
 		}
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } }
 		public float speed {
 			get { return _speed; }
 			set { owner.Sync(); Rebase(RawTime, Time.time); _speed = value; }
 		}
-		public bool enabled { get { owner.Sync(); return playing; } }
 	}
 
 	/// <summary>Legacy animation player. States come from `clips` (named by clip name) plus AddClip; playback is
@@ -239,7 +233,6 @@ namespace UnityEngine {
 
 		public AnimationState this[string name] { get { Sync(); return Find(name, null); } }
 		public bool isPlaying { get { Sync(); return states.Exists(s => s.playing); } }
-		public bool IsPlaying(string name) { Sync(); AnimationState s = Find(name, null); return s != null && s.playing; }
 		public IEnumerator GetEnumerator() { Sync(); return states.ToArray().GetEnumerator(); }
 		public bool Play() { return clip != null && Play(clip.name); }
 		public bool Play(string name) {
@@ -269,7 +262,6 @@ namespace UnityEngine {
 			Find(newName, clip);
 			added.Add(new KeyValuePair<string, AnimationClip>(newName, clip));
 		}
-		public int GetClipCount() { return States.Count; }
 
 		/// <summary>The animation update of a frame (after Update, before LateUpdate): sends the events of each
 		/// playing clip whose time was crossed since the last update (every loop of a looping clip), also those of
@@ -298,8 +290,7 @@ namespace UnityEngine {
 		readonly List<Due> ended = new List<Due>();	// states that reached their end since the last animation update
 	}
 
-	/// <summary>Counts particles: each Emit burst lives main.startLifetime seconds; while playing the system also
-	/// emits emission.rateOverTime per second.</summary>
+	/// <summary>Nothing is emitted: the system only keeps whether it plays and the values set on its modules.</summary>
 	public sealed class ParticleSystem : Component {
 		public struct MinMaxCurve {
 			public float constant;
@@ -309,8 +300,7 @@ namespace UnityEngine {
 		public struct EmissionModule {
 			readonly ParticleSystem ps;
 			internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-			public MinMaxCurve rateOverTime { get { return ps.rate; } set { ps.Advance(); ps.rate = value; } }
-			public bool enabled { get { return ps.emitting; } set { ps.Advance(); ps.emitting = value; } }
+			public MinMaxCurve rateOverTime { get { return ps.rate; } set { ps.rate = value; } }
 		}
 		public struct MainModule {
 			readonly ParticleSystem ps;
@@ -318,32 +308,14 @@ namespace UnityEngine {
 			public MinMaxCurve startLifetime { get { return ps.lifetime; } set { ps.lifetime = value; } }
 		}
 		public MinMaxCurve rate = new MinMaxCurve(10f), lifetime = new MinMaxCurve(5f);
-		public bool emitting = true;
 		bool playing;
-		float continuousFrom;
-		readonly List<KeyValuePair<float, int>> bursts = new List<KeyValuePair<float, int>>();
 
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 		public MainModule main { get { return new MainModule(this); } }
 		public bool isPlaying { get { return playing; } }
-		void Advance() {
-			if (!playing || !emitting) return;
-			int n = (int)(rate.constant * (Time.time - continuousFrom));
-			if (n > 0) { bursts.Add(new KeyValuePair<float, int>(Time.time, n)); continuousFrom = Time.time; }
-		}
-		public int particleCount {
-			get {
-				Advance();
-				bursts.RemoveAll(b => Time.time - b.Key >= lifetime.constant);
-				int n = 0;
-				foreach (var b in bursts) n += b.Value;
-				return n;
-			}
-		}
-		public void Emit(int count) { if (count > 0) bursts.Add(new KeyValuePair<float, int>(Time.time, count)); }
-		public void Play() { if (!playing) { playing = true; continuousFrom = Time.time; } }
-		public void Stop() { Advance(); playing = false; }
-		public void Clear() { bursts.Clear(); }
+		public void Emit(int count) { }
+		public void Play() { playing = true; }
+		public void Stop() { playing = false; }
 	}
 
 	public sealed class Cloth : Component {
@@ -353,7 +325,5 @@ namespace UnityEngine {
 	public sealed class Canvas : Behaviour { }
 	public sealed class CanvasGroup : Behaviour {
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 }

@@ -27,22 +27,14 @@ namespace UnityEngine {
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public abstract class CustomYieldInstruction : IEnumerator {
 		public abstract bool keepWaiting { get; }
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
 	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction {
-		float until;
-		public WaitForSecondsRealtime(float time) { until = Time.unscaledTime + time; }
-		public override bool keepWaiting { get { return Time.unscaledTime < until; } }
-	}
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
 	}
 	public class ResourceRequest : AsyncOperation {
 		internal Object loaded;
@@ -341,7 +333,6 @@ namespace UnityEngine {
 			if (target == null) return;
 			invokes.RemoveAll(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
 		}
-		internal static bool IsInvoking(MonoBehaviour target, string method) { return invokes.Any(i => ReferenceEquals(i.target, target) && i.method == method); }
 		static void StepInvokes() {
 			foreach (InvokeEntry e in invokes.ToArray()) {
 				if (e.at > Time.time + 1e-5f || !invokes.Contains(e)) continue;

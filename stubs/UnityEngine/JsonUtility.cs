@@ -43,11 +43,6 @@ namespace UnityEngine {
 			Fill(jo, obj, 0);
 			return obj;
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) {
-			if (string.IsNullOrEmpty(json)) return;
-			if (objectToOverwrite == null) throw new ArgumentNullException("objectToOverwrite");
-			Fill(Parse(json), objectToOverwrite, 0);
-		}
 
 		static JObject Parse(string json) {
 			JToken tok;

@@ -96,7 +96,6 @@ namespace UnityEngine {
 		public bool isKinematic, useGravity = true;
 		public float drag, angularDrag = 0.05f, mass = 1f, maxAngularVelocity = 7f, maxDepenetrationVelocity = 1e10f;
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		Vector3 Change(Vector3 f, ForceMode mode) {
 			switch (mode) {
 				case ForceMode.Force: return f / mass * Time.fixedDeltaTime;
@@ -105,7 +104,6 @@ namespace UnityEngine {
 				default: return f;
 			}
 		}
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode) { if (!isKinematic) velocity += Change(force, mode); }
 		public void AddRelativeForce(Vector3 force) { AddRelativeForce(force, ForceMode.Force); }
 		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.rotation * force, mode); }
@@ -117,16 +115,12 @@ namespace UnityEngine {
 		}
 		public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.rotation * torque, mode); }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-		public void MovePosition(Vector3 pos) { transform.position = pos; }
 	}
 
 	/// <summary>Argument of OnCollisionEnter/Stay/Exit; whoever simulates a contact fills it.</summary>
 	public class Collision {
 		public Collider collider { get; set; }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Vector3 relativeVelocity { get; set; }
 	}
 	public class ControllerColliderHit {
 		public CharacterController controller { get; set; }
@@ -134,7 +128,6 @@ namespace UnityEngine {
 		public Vector3 point { get; set; }
 		public Vector3 moveDirection { get; set; }
 		public float moveLength { get; set; }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 	}
 
 	public static class Physics {
@@ -188,7 +181,6 @@ namespace UnityEngine {
 
 	/// <summary>Editor-only drawing; nothing is drawn.</summary>
 	public static class Gizmos {
-		public static Color color { get; set; } = Color.white;
 		public static void DrawSphere(Vector3 center, float radius) { }
 	}
 

@@ -6,25 +6,20 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement {
-	public enum LoadSceneMode { Single = 0, Additive = 1 }
+	public enum LoadSceneMode { Single = 0 }
 
 	public struct Scene {
 		internal string sceneName;
-		internal int index;
 		public string name { get { return sceneName; } }
-		public int buildIndex { get { return index; } }
-		public bool isLoaded { get { return sceneName != null && sceneName == SceneManager.GetActiveScene().name; } }
-		public bool IsValid() { return sceneName != null; }
 	}
 
 	public class SceneManager {
 		class Entry { public string name; public int index; public Action build; }
 		static readonly List<Entry> scenes = new List<Entry>();
-		static Scene active = new Scene { sceneName = "", index = -1 };
+		static Scene active = new Scene { sceneName = "" };
 		static Entry pending;
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
-		public static int sceneCountInBuildSettings { get { return scenes.Count; } }
 
 		internal static void Register(string name, int index, Action build) {
 			scenes.RemoveAll(e => e.name == name || e.index == index);
@@ -33,20 +28,14 @@ namespace UnityEngine.SceneManagement {
 		internal static void ResetAll() {
 			scenes.Clear();
 			pending = null;
-			active = new Scene { sceneName = "", index = -1 };
+			active = new Scene { sceneName = "" };
 			sceneLoaded = null;
 			activeSceneChanged = null;
 		}
 
 		public static Scene GetActiveScene() { return active; }
-		public static Scene GetSceneByName(string name) {
-			Entry e = scenes.Find(s => s.name == name);
-			return e == null ? new Scene { sceneName = name, index = -1 } : new Scene { sceneName = e.name, index = e.index };
-		}
 		public static void LoadScene(string sceneName) { Queue(scenes.Find(s => s.name == sceneName), sceneName); }
 		public static void LoadScene(int sceneBuildIndex) { Queue(scenes.Find(s => s.index == sceneBuildIndex), "#" + sceneBuildIndex); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadScene(sceneName); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { LoadScene(sceneName); return new AsyncOperation { isDone = true }; }
 		static void Queue(Entry e, string what) {
 			if (e == null) { Debug.LogError("Scene '" + what + "' couldn't be loaded because it has not been added to the build settings."); return; }
 			pending = e;
@@ -59,7 +48,7 @@ namespace UnityEngine.SceneManagement {
 			pending = null;
 			EngineHost.UnloadSceneObjects();
 			Scene old = active;
-			active = new Scene { sceneName = e.name, index = e.index };
+			active = new Scene { sceneName = e.name };
 			EngineHost.ActiveSceneName = e.name;
 			EngineHost.levelLoadTime = Time.time;
 			Debug.Log("[Scene] loading " + e.name);

@@ -16,14 +16,11 @@ namespace UnityEngine {
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }
 		public void SetSiblingIndex(int index) {
 			if (_parent == null) return;
 			_parent.children.Remove(this);
 			_parent.children.Insert(Mathf.Clamp(index, 0, _parent.children.Count), this);
 		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
@@ -57,7 +54,6 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-		public Transform FindChild(string n) { return Find(n); }
 		internal string PathName() { return _parent == null ? name : _parent.PathName() + "/" + name; }
 
 		public Vector3 position {
@@ -87,17 +83,10 @@ namespace UnityEngine {
 			Vector3 v = Quaternion.Inverse(localRotation) * (local - localPosition);
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 translation) { position += rotation * translation; }
-		public void Translate(Vector3 translation, Space relativeTo) { position += relativeTo == Space.World ? translation : rotation * translation; }
 		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
-		public void Rotate(Vector3 eulers, Space relativeTo) {
-			if (relativeTo == Space.Self) Rotate(eulers); else rotation = Quaternion.Euler(eulers) * rotation;
-		}
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
@@ -112,6 +101,5 @@ namespace UnityEngine {
 		public Vector2 offsetMin, offsetMax;
 		public Vector2 anchoredPosition { get { return new Vector2(localPosition.x, localPosition.y); } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 	}
 }

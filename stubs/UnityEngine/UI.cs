@@ -5,13 +5,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	public class UnityEvent {
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		// Calls every listener, in the order added; a listener added or removed during the call takes effect next time.
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
 	}

@@ -16,7 +16,6 @@ namespace UnityEngine {
 		volatile bool done;
 		byte[] data;
 		string failure;
-		Dictionary<string, string> received = new Dictionary<string, string>();
 
 		public readonly string url;
 		// Host: requests still running in the background (a frame loop may wait in real time while this is > 0).
@@ -43,7 +42,6 @@ namespace UnityEngine {
 				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 			}
 		}
-		public Dictionary<string, string> responseHeaders => done ? received : new Dictionary<string, string>();
 
 		void ReadFile(string path) {
 			// "file:///" + "/abs/path" leaves extra leading slashes; keep one (or none before a drive letter).
@@ -65,11 +63,6 @@ namespace UnityEngine {
 						}
 				using (HttpResponseMessage response = await client.SendAsync(request, cancel.Token)) {
 					data = await response.Content.ReadAsByteArrayAsync(cancel.Token);
-					var all = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-					all["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-					foreach (var h in response.Headers) all[h.Key] = string.Join(", ", h.Value);
-					foreach (var h in response.Content.Headers) all[h.Key] = string.Join(", ", h.Value);
-					received = all;
 					if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
 			} catch (Exception e) {
