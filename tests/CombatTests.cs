@@ -304,6 +304,16 @@ public class CombatTests : ArenaTest {
 		Strike(combat.warriorOne);
 		Assert.Equal(0, combat.stats.GetTotalHits());
 	}
+
+	[Fact]
+	public void AFighterPushedOffTheGroundFallsIntoTheRingOutAndLoses() {
+		BuildArena(Character("Hero", 1), Character("Foe", 1));
+		StartFight(false);
+		combat.warriorTwo.transform.position = new Vector3(0, 0, 15.6f);
+		Assert.True(EngineHost.RunUntil(() => Combat.state == Gamestate.Over, 300));
+		Assert.False(combat.warriorTwo.IsAlive);
+		Assert.Equal(1, Player.GetCareerData().victories);
+	}
 }
 
 /// <summary>A fight as the game starts one: an adventure's fight choice at Home, the arena, and back.</summary>
@@ -314,7 +324,7 @@ public class FightFlowTests : EngineTest {
 		EngineHost.RegisterScene("Funeral-1", 3, FuneralScene.Build);
 		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
 		Player.Load();
-		Player.SetNewCharacter(new CharacterData { name = "Ylva", level = 1, gender = Gender.Female });
+		Player.SetNewCharacter(new CharacterData { name = "Ylva", level = 1, gender = Gender.Female, model = "BasicWarriorFemale" });
 		AdventureFactory.Load();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
 		EngineHost.Step(2);

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's physics parts (Collider, BoxCollider, CharacterController, Rigidbody, Collision,
 // ControllerColliderHit, Physics) plus Gizmos and ScreenCapture, written from the callers in src/ and
 // /work/shared/surface.md A.2 and A.5. There is no simulation: colliders are world-axis boxes used for ray casts and
-// for the character controller's ground contact; rigidbodies only keep the velocities their forces give them.
+// for the character controller's ground contact and triggers; rigidbodies only keep the velocities their forces give them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,7 +33,7 @@ namespace UnityEngine {
 	}
 
 	/// <summary>Moves its transform; lands on the highest collider top below its feet (isGrounded) and reports the
-	/// colliders it touches with OnControllerColliderHit. Horizontal motion is not blocked.</summary>
+	/// colliders it touches with OnControllerColliderHit, and triggers it enters or leaves. Horizontal motion is not blocked.</summary>
 	public class CharacterController : Collider {
 		public float height = 2f, radius = 0.5f, skinWidth = 0.08f, stepOffset = 0.3f;
 		public Vector3 center = Vector3.zero;
@@ -79,6 +79,18 @@ namespace UnityEngine {
 			velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (Collider o in touched)
 				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { controller = this, collider = o, point = transform.position, moveDirection = motion.normalized, moveLength = motion.magnitude }, SendMessageOptions.DontRequireReceiver);
+			// Triggers met on the way (the swept box, so a fast fall does not skip a thin one) or left: OnTriggerEnter/Exit on both sides.
+			Vector3 d = transform.position - start;
+			Bounds swept = new Bounds(b.center + d * 0.5f, b.size + new Vector3(Math.Abs(d.x), Math.Abs(d.y), Math.Abs(d.z)));
+			foreach (Object o in Object.FindObjectsOfType(typeof(Collider))) {
+				Collider t = (Collider)o;
+				if (!t.Live || !t.isTrigger || t.transform.IsChildOf(transform)) continue;
+				bool was = Physics.Overlap(b, t.bounds);
+				string message = !was && Physics.Overlap(swept, t.bounds) ? "OnTriggerEnter" : was && !Physics.Overlap(bounds, t.bounds) ? "OnTriggerExit" : null;
+				if (message == null) continue;
+				t.SendMessage(message, this, SendMessageOptions.DontRequireReceiver);
+				SendMessage(message, t, SendMessageOptions.DontRequireReceiver);
+			}
 			return flags;
 		}
 		/// <summary>Moves at `speed` (per second) sideways, ignoring its y, with gravity; returns isGrounded.</summary>
