@@ -114,6 +114,9 @@ namespace UnityEngine {
 		public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutine(routine); }
 		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutine(this, routine); }
 		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
+		public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
 	}
 
 	public class ScriptableObject : Object {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: keys and mouse as the host feeds them (no touches). The frame loop calls NewFrame()
+// Stand-in for UnityEngine.Input: keys, mouse and touches as the host feeds them. The frame loop calls NewFrame()
 // at the start of each frame; it turns the host's requests into this frame's held/down/up states.
 using System.Collections.Generic;
 
@@ -16,6 +16,7 @@ namespace UnityEngine {
 		// Host API.
 		public static void PressKey(KeyCode key) { pulses.Add((int)key); }
 		public static void SetKey(KeyCode key, bool pressed) { Want((int)key, pressed); }
+		public static void SetTouches(Touch[] touches) { touchList = touches ?? new Touch[0]; }
 		public static void SetMouse(Vector3 position, bool button0) { mousePosition = position; Want(-1, button0); }
 		public static void Click(Vector3 position) { mousePosition = position; pulses.Add(-1); }
 		public static void Clear() {
