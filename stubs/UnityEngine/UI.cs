@@ -7,6 +7,7 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+	[System.Serializable]
 	public class UnityEvent {
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
@@ -61,6 +62,7 @@ namespace UnityEngine.UI {
 		public void Select() { }
 	}
 	public class Button : Selectable {
+		[System.Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
 		ButtonClickedEvent clicked = new ButtonClickedEvent();
 		public ButtonClickedEvent onClick { get { return clicked; } set { clicked = value; } }
