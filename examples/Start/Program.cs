@@ -35,11 +35,12 @@ public static class Program {
 				case "press": Press(arg); break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
 				case "wait": EngineHost.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
-				case "quit": return 0;
+				case "quit": Application.Quit(); continue;
 				default: Console.WriteLine("commands: tap <object>, press <label>, key <KeyCode>, wait <seconds>, quit"); continue;
 			}
 			Settle();
 		}
+		EngineHost.SendApplicationMessage("OnApplicationQuit", null);
 		return 0;
 	}
 
