@@ -16,10 +16,9 @@ namespace UnityEngine {
 		// Host API.
 		public static void PressKey(KeyCode key) { pulses.Add((int)key); }
 		public static void SetKey(KeyCode key, bool pressed) { Want((int)key, pressed); }
-		public static void SetMouse(Vector3 position, bool button0) { mousePosition = position; Want(-1, button0); }
-		public static void SetMouseButton(int button, bool pressed) { Want(-1 - button, pressed); }
-		public static void Click(Vector3 position) { mousePosition = position; pulses.Add(-1); }
 		public static void SetTouches(Touch[] touches) { touchList = touches ?? new Touch[0]; }
+		public static void SetMouse(Vector3 position, bool button0) { mousePosition = position; Want(-1, button0); }
+		public static void Click(Vector3 position) { mousePosition = position; pulses.Add(-1); }
 		public static void Clear() {
 			wanted.Clear(); pulses.Clear(); held.Clear(); down.Clear(); up.Clear();
 			touchList = new Touch[0];

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's physics parts (Collider, BoxCollider, CharacterController, Rigidbody, Collision,
 // ControllerColliderHit, Physics) plus Gizmos and ScreenCapture, written from the callers in src/ and
 // /work/shared/surface.md A.2 and A.5. There is no simulation: colliders are world-axis boxes used for ray casts and
-// for the character controller's ground contact; rigidbodies only keep the velocities their forces give them.
+// for the character controller's ground contact and triggers; rigidbodies only keep the velocities their forces give them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,7 +33,7 @@ namespace UnityEngine {
 	}
 
 	/// <summary>Moves its transform; lands on the highest collider top below its feet (isGrounded) and reports the
-	/// colliders it touches with OnControllerColliderHit. Horizontal motion is not blocked.</summary>
+	/// colliders it touches with OnControllerColliderHit, and triggers it enters or leaves. Horizontal motion is not blocked.</summary>
 	public class CharacterController : Collider {
 		public float height = 2f, radius = 0.5f, skinWidth = 0.08f, stepOffset = 0.3f;
 		public Vector3 center = Vector3.zero;
@@ -79,6 +79,18 @@ namespace UnityEngine {
 			velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (Collider o in touched)
 				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { controller = this, collider = o, point = transform.position, moveDirection = motion.normalized, moveLength = motion.magnitude }, SendMessageOptions.DontRequireReceiver);
+			// Triggers met on the way (the swept box, so a fast fall does not skip a thin one) or left: OnTriggerEnter/Exit on both sides.
+			Vector3 d = transform.position - start;
+			Bounds swept = new Bounds(b.center + d * 0.5f, b.size + new Vector3(Math.Abs(d.x), Math.Abs(d.y), Math.Abs(d.z)));
+			foreach (Object o in Object.FindObjectsOfType(typeof(Collider))) {
+				Collider t = (Collider)o;
+				if (!t.Live || !t.isTrigger || t.transform.IsChildOf(transform)) continue;
+				bool was = Physics.Overlap(b, t.bounds);
+				string message = !was && Physics.Overlap(swept, t.bounds) ? "OnTriggerEnter" : was && !Physics.Overlap(bounds, t.bounds) ? "OnTriggerExit" : null;
+				if (message == null) continue;
+				t.SendMessage(message, this, SendMessageOptions.DontRequireReceiver);
+				SendMessage(message, t, SendMessageOptions.DontRequireReceiver);
+			}
 			return flags;
 		}
 		/// <summary>Moves at `speed` (per second) sideways, ignoring its y, with gravity; returns isGrounded.</summary>
@@ -96,7 +108,6 @@ namespace UnityEngine {
 		public bool isKinematic, useGravity = true;
 		public float drag, angularDrag = 0.05f, mass = 1f, maxAngularVelocity = 7f, maxDepenetrationVelocity = 1e10f;
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		Vector3 Change(Vector3 f, ForceMode mode) {
 			switch (mode) {
 				case ForceMode.Force: return f / mass * Time.fixedDeltaTime;
@@ -105,7 +116,6 @@ namespace UnityEngine {
 				default: return f;
 			}
 		}
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode) { if (!isKinematic) velocity += Change(force, mode); }
 		public void AddRelativeForce(Vector3 force) { AddRelativeForce(force, ForceMode.Force); }
 		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.rotation * force, mode); }
@@ -117,16 +127,12 @@ namespace UnityEngine {
 		}
 		public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.rotation * torque, mode); }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-		public void MovePosition(Vector3 pos) { transform.position = pos; }
 	}
 
 	/// <summary>Argument of OnCollisionEnter/Stay/Exit; whoever simulates a contact fills it.</summary>
 	public class Collision {
 		public Collider collider { get; set; }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Vector3 relativeVelocity { get; set; }
 	}
 	public class ControllerColliderHit {
 		public CharacterController controller { get; set; }
@@ -134,7 +140,6 @@ namespace UnityEngine {
 		public Vector3 point { get; set; }
 		public Vector3 moveDirection { get; set; }
 		public float moveLength { get; set; }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 	}
 
 	public static class Physics {
@@ -188,7 +193,6 @@ namespace UnityEngine {
 
 	/// <summary>Editor-only drawing; nothing is drawn.</summary>
 	public static class Gizmos {
-		public static Color color { get; set; } = Color.white;
 		public static void DrawSphere(Vector3 center, float radius) { }
 	}
 
