@@ -66,10 +66,10 @@ public class CameraTests : SheetTest {
 		map.SetDetail(5);
 
 		EngineHost.Run(1);
-		Vector3 toCamera = Camera.main.transform.position - board.transform.position;
-		Assert.True(Vector3.Dot(board.transform.forward, toCamera) < 0);
+		Vector3 away = board.transform.position - Camera.main.transform.position;
+		Assert.Equal(away.normalized, board.transform.forward);
 		Assert.Equal(90f, spinner.transform.eulerAngles.y, 0);
-		Assert.True(river.GetComponent<Renderer>().material.GetTextureOffset("_MainTex").x > 0);
+		Assert.True(river.GetComponent<Renderer>().material.properties.Single(p => p.name == "_MainTex").offset.x > 0);
 		Assert.True(guide.transform.position.z > 4);
 		EngineHost.Run(2);
 		Assert.Null(guide.target);
