@@ -137,6 +137,7 @@ public static class HomeScene {
 		foreach (AnimationClip clip in new[] { mover.walkAnimation, mover.runAnimation, mover.idleAnimation })
 			animation.AddClip(clip, clip.name);
 		Warrior warrior = character.AddComponent<Warrior>();
+		warrior.mainRenderer = character.AddComponent<MeshRenderer>();
 		warrior.enabled = false;
 		warrior.characterData = Player.GetCharacterData();
 		controller.character = mover;
