@@ -43,7 +43,9 @@ public abstract class EngineTest : IDisposable {
 	}
 
 	public virtual void Dispose() {
+		string errors = string.Join("\n", EngineHost.errors.Select(e => e.GetType().Name + ": " + e.Message + " " + e.StackTrace.Split('\n')[0]));
 		EngineHost.Reset();
+		if (errors.Length > 0) throw new Exception("script errors:\n" + errors);
 		try { Directory.Delete(dataPath, true); } catch (IOException) { }
 	}
 }
