@@ -183,6 +183,16 @@ namespace UnityEngine {
 		public Component AddComponent(Type type) {
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
+			if (typeof(Transform).IsAssignableFrom(type)) {
+				// Adding a RectTransform turns the object's Transform into one, as Unity does for UI objects.
+				if (type == typeof(RectTransform) && !(transform is RectTransform)) {
+					RectTransform rect = new RectTransform();
+					rect.go = this;
+					transform.MoveTo(rect);
+					components[0] = transform = rect;
+				}
+				return transform;
+			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
 			components.Add(c);

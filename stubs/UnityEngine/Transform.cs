@@ -54,6 +54,14 @@ namespace UnityEngine {
 			}
 			return t;
 		}
+		internal void MoveTo(Transform t) {
+			t.localPosition = localPosition; t.localRotation = localRotation; t.localScale = localScale;
+			t._parent = _parent;
+			if (_parent != null) _parent.children[_parent.children.IndexOf(this)] = t;
+			foreach (Transform c in children) { c._parent = t; t.children.Add(c); }
+			children.Clear();
+			_parent = null;
+		}
 		internal string PathName() { return _parent == null ? name : _parent.PathName() + "/" + name; }
 
 		public Vector3 position {

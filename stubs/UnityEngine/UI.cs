@@ -17,7 +17,7 @@ namespace UnityEngine.Events {
 }
 
 namespace UnityEngine.EventSystems {
-	public abstract class UIBehaviour : MonoBehaviour { }
+	[RequireComponent(typeof(RectTransform))] public abstract class UIBehaviour : MonoBehaviour { }
 }
 
 namespace UnityEngine.Assertions {
