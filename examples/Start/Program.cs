@@ -3,6 +3,7 @@
 //   tap <object name>   a tap on the named object (through the camera, as a touch would)
 //   press <label>       a press of the GUI or UI button with that label
 //   key <KeyCode>       a key press
+//   type <field> <text> the named input field on the screen gets the text (as typing it would)
 //   wait <seconds>      let time pass
 //   quit
 using System;
@@ -34,9 +35,10 @@ public static class Program {
 				case "tap": Tap(arg); break;
 				case "press": Press(arg); break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
+				case "type": TypeText(arg); break;
 				case "wait": EngineHost.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "quit": Application.Quit(); continue;
-				default: Console.WriteLine("commands: tap <object>, press <label>, key <KeyCode>, wait <seconds>, quit"); continue;
+				default: Console.WriteLine("commands: tap <object>, press <label>, key <KeyCode>, type <field> <text>, wait <seconds>, quit"); continue;
 			}
 			Settle();
 		}
@@ -82,6 +84,13 @@ public static class Program {
 	}
 
 	static bool OnScreen(Vector3 p) { return p.z >= 0 && p.x >= 0 && p.y >= 0 && p.x <= UnityEngine.Screen.width && p.y <= UnityEngine.Screen.height; }
+
+	static void TypeText(string arg) {
+		string name = arg.Split(' ')[0], text = arg.Substring(name.Length).Trim();
+		UnityEngine.UI.InputField field = Object.FindObjectsOfType<UnityEngine.UI.InputField>().FirstOrDefault(f => f.gameObject.activeInHierarchy && f.interactable && f.gameObject.name == name);
+		if (field == null) Console.WriteLine("no input field named " + name);
+		else field.text = text;
+	}
 
 	static void Press(string label) {
 		foreach (UnityEngine.UI.Button b in Object.FindObjectsOfType<UnityEngine.UI.Button>()) {

@@ -84,6 +84,43 @@ public static class Scenes {
 			Label(Get<Button>(pause, "quitButton"), "Quit").onClick.AddListener(pause.Quit);
 			Label(Get<Button>(pause, "logInButton"), "Log In").onClick.AddListener(pause.Login);
 			Label(Get<Button>(pause, "logOutButton"), "Log Out").onClick.AddListener(pause.LogOut);
+
+			// The sign-in form (opened by the pause menu's "Log In" and by the prompters): email, password and its buttons.
+			SignInForm signIn = Ui(go, "SignInForm").AddComponent<SignInForm>();
+			signIn.gameObject.SetActive(false);
+			Set(pause, "signInForm", signIn);
+			Set(signIn, "emailField", Ui(signIn.gameObject, "Email").AddComponent<InputField>());
+			Set(signIn, "passwordField", Ui(signIn.gameObject, "Password").AddComponent<InputField>());
+			UiButton(signIn.gameObject, "Sign In", signIn.SignIn);
+			UiButton(signIn.gameObject, "Create Account", signIn.CreateAccount);
+			UiButton(signIn.gameObject, "Connect with Facebook", signIn.ConnectWithFacebook);
+			UiButton(signIn.gameObject, "Forgot Password", signIn.ForgotPassword);
+			UiButton(signIn.gameObject, "Privacy Policy", signIn.ShowPrivacyPolicy);
+			UiButton(signIn.gameObject, "Close", signIn.Close);
+
+			// Asks for the password again when the server no longer takes the account's token; hidden until then.
+			ReEnterCredentialsView reEnter = Ui(go, "ReEnterCredentials").AddComponent<ReEnterCredentialsView>();
+			Set(reEnter, "_canvas", reEnter.gameObject.AddComponent<Canvas>()).enabled = false;
+			GameObject reRoot = Set(reEnter, "_root", Ui(reEnter.gameObject, "Root"));
+			reRoot.SetActive(false);
+			Set(reEnter, "_emailField", Ui(reRoot, "Email").AddComponent<InputField>());
+			Set(reEnter, "_passwordField", Ui(reRoot, "Password").AddComponent<InputField>());
+			UiButton(reRoot, "Sign In", reEnter.SignIn);
+			UiButton(reRoot, "Forgot Password", reEnter.ForgotPassword);
+			UiButton(reRoot, "Close", reEnter.Close);
+
+			// The priority messages from the server, shown on top at home; the view loads web images through the file service.
+			go.AddComponent<FileService>();
+			PriorityMessageManager messages = Ui(go, "PriorityMessages").AddComponent<PriorityMessageManager>();
+			Set(messages, "canvas", messages.gameObject.AddComponent<Canvas>());
+			PriorityMessageView view = Set(messages, "view", Ui(messages.gameObject, "MessageView").AddComponent<PriorityMessageView>());
+			Set(view, "titleLabel", Ui(view.gameObject, "Title").AddComponent<Text>());
+			Set(view, "messageLabel", Ui(view.gameObject, "Message").AddComponent<Text>());
+			Set(view, "image", Ui(view.gameObject, "Image").AddComponent<RawImage>());
+			Set(view, "actionButton", Label(Ui(view.gameObject, "Action").AddComponent<Button>(), "")).onClick.AddListener(view.Action);
+			Set(view, "nextButton", Label(Ui(view.gameObject, "Next").AddComponent<Button>(), "Next")).onClick.AddListener(messages.NextMessage);
+			Set(view, "previousButton", Label(Ui(view.gameObject, "Previous").AddComponent<Button>(), "Previous")).onClick.AddListener(messages.PreviousMessage);
+			UiButton(view.gameObject, "Close", view.Close);
 		});
 		return game;
 	}
