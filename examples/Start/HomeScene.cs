@@ -16,6 +16,10 @@ public static class HomeScene {
 			manager.topOrnament = Resources.Load<Texture>("AdventureScreens/ornament");
 			manager.characterButtonStyle = new GUIStyle();
 		}
+		// The prompts to sign in for cloud save and to verify the e-mail address.
+		GameObject prompts = new GameObject("AccountPrompts");
+		prompts.AddComponent<SignInPromter>();
+		prompts.AddComponent<VerifyEmailPrompter>();
 		CharacterFactory factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
 		factory.baseCharacterPrefab = Resources.Load<GameObject>("CharacterModels/BasicWarrior");
 		factory.baseFemaleCharacterPrefab = Resources.Load<GameObject>("CharacterModels/BasicWarriorFemale");
