@@ -162,6 +162,13 @@ public static class Scenes {
 		menu.weblinkButton = Button<GenericButton>(titlePage, "Website", 0, -4);
 		GenericButton statsButton = Button<GenericButton>(titlePage, "Stats", 0, -2);
 		Move<MoveCameraFrontButton>(statsButton, cam, statsPage);
+		// The message-of-the-day board beside the title: the server's messages, paged, with a link to open.
+		ServerMessage messageBoard = Point(titlePage, "MessageBoard", -8, 3).gameObject.AddComponent<ServerMessage>();
+		messageBoard.background = messageBoard.gameObject.AddComponent<MeshRenderer>();
+		messageBoard.textObject = TextAt(messageBoard.transform, "MessageText", 0, 0);
+		messageBoard.previousButton = Button<GenericButton>(messageBoard.transform, "Previous", -2, -1);
+		messageBoard.actionButton = Button<GenericButton>(messageBoard.transform, "Open", 0, -1);
+		messageBoard.nextButton = Button<GenericButton>(messageBoard.transform, "Next", 2, -1);
 
 		// Play page (a living character): continue it, or make a new one.
 		GenericButton continueButton = Button<GenericButton>(playPage, "Continue", 0, 2);
@@ -183,6 +190,14 @@ public static class Scenes {
 		stats.columns = new[] { TextAt(statsPage, "StatNames", -3, 3), TextAt(statsPage, "StatValues", 3, 3) };
 		stats.initButton = statsButton;
 		Move<MoveCameraFrontButton>(Button<GenericButton>(statsPage, "Back", 0, -4), cam, titlePage);
+		// The game's own leaderboard beside the stats, one category at a time.
+		CustomLeaderboardView leaderboard = Point(statsPage, "LeaderboardBoard", 7, 0).gameObject.AddComponent<CustomLeaderboardView>();
+		leaderboard.titleObj = TextAt(leaderboard.transform, "LeaderboardTitle", 0, 4);
+		leaderboard.textObj = TextAt(leaderboard.transform, "LeaderboardText", 0, 3);
+		leaderboard.categoryButtonTotal = Button<GenericButton>(leaderboard.transform, "Total", -1, -2);
+		leaderboard.categoryButtonCharacter = Button<GenericButton>(leaderboard.transform, "Character", 1, -2);
+		leaderboard.categoryButtonDeath = Button<GenericButton>(leaderboard.transform, "Death", -1, -3);
+		leaderboard.categoryButtonWin = Button<GenericButton>(leaderboard.transform, "Win", 1, -3);
 
 		// Character creation: clan, religion and personality columns.
 		CharacterCreation creation = creationPage.gameObject.AddComponent<CharacterCreation>();
