@@ -3,49 +3,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Purchases on the character sheet, opened at Home as the HUD opens it, by a level-1 Elk Clan pagan woman.</summary>
-public class PurchaseTests : EngineTest {
-	public PurchaseTests() {
-		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
-		Scenes.BuildGame();
-		EquipmentPersistentData.InitSyncV2(true);
-		Player.Load();
-		CharacterData ylva = new CharacterData { name = "Ylva", level = 1, gender = Gender.Female, model = "BasicWarriorFemale" };
-		ylva.AddPerk("elk_clan");
-		ylva.AddPerk("pagan");
-		Player.SetNewCharacter(ylva);
-		AdventureFactory.Load();
-		Player.GetCareerData().choices.Add(1);
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
-		EngineHost.Step(2);
-		Character.AutoSelectEquipment();
-	}
-
-	static CharacterData Character { get { return Player.GetCharacterData(); } }
-	static CharacterMenu Sheet { get { return Object.FindObjectOfType<CharacterMenu>(); } }
-	static CharacterMainViewController View { get { return Sheet.GetComponentInChildren<CharacterMainViewController>(); } }
+/// <summary>Purchases on the character sheet, opened at Home as the HUD opens it.</summary>
+public class PurchaseTests : SheetTest {
 	static OverlayMessageManager.Message Toast { get { return OverlayMessageManager.Instance.messages.Last(); } }
 
 	static void OpenSheet(int epic, int silver) {
 		Player.GetPlayerData().epicPoints = epic;
 		Player.GetCareerData().money = silver;
-		Object.FindObjectOfType<HomeGUI>().customizeButton.SendMessage("OnMouseUpAsButtonCustom");
-		EngineHost.Step();
-	}
-
-	static string Text(string path) { return Sheet.transform.Find(path).GetComponent<Text>().text; }
-
-	/// <summary>Taps a panel of a list open and presses its button; answers the button's label.</summary>
-	static string Choose(string list, string title) {
-		Transform panel = Sheet.transform.Find("Main/Scroll/" + list).Cast<Transform>().First(t => t.gameObject.activeSelf && t.GetComponentInChildren<Text>(true).text == title);
-		CharacterMenuDetailsPanel details = panel.GetComponent<CharacterMenuDetailsPanel>();
-		if (details != null && !panel.GetComponentsInChildren<Button>(true).Last().gameObject.activeSelf)
-			details.ToggleContentMode();
-		Button button = panel.GetComponentsInChildren<Button>().Last();
-		string label = button.GetComponentInChildren<Text>(true).text;
-		button.onClick.Invoke();
-		EngineHost.Step();
-		return label;
+		OpenSheet();
 	}
 
 	/// <summary>The store screen, asserting it shows the given page (its camera jumped to that page's button).</summary>

@@ -4,11 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>A level-1 pagan Elk Clan woman with a hood at Home (no first-run adventure) whose home warrior carries her kit; no unlocks.</summary>
+/// <summary>A level-1 pagan Elk Clan woman with a hood at Home, the lasting Game object built as the boot builds it (no first-run adventure) whose home warrior carries her kit; no unlocks.</summary>
 public abstract class SheetTest : EngineTest {
 	protected SheetTest() {
 		EngineHost.RegisterScene("Home", 1, HomeScene.Build);
-		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
+		Scenes.BuildGame();
 		EquipmentPersistentData.InitSyncV2(true);
 		Player.Load();
 		CharacterData ylva = new CharacterData { name = "Ylva", level = 1, gender = Gender.Female, model = "BasicWarriorFemale" };
@@ -42,11 +42,11 @@ public abstract class SheetTest : EngineTest {
 			.Select(t => t.GetComponentInChildren<Text>(true).text).ToArray();
 	}
 
-	/// <summary>Taps a panel open and presses its button; answers the button's label.</summary>
+	/// <summary>Taps a panel of a list open and presses its button; answers the button's label.</summary>
 	protected static string Choose(string list, string title) {
-		Transform panel = Sheet.transform.Find("Main/Scroll/" + list).Cast<Transform>().First(t => t.GetComponentInChildren<Text>(true).text == title);
+		Transform panel = Sheet.transform.Find("Main/Scroll/" + list).Cast<Transform>().First(t => t.gameObject.activeSelf && t.GetComponentInChildren<Text>(true).text == title);
 		CharacterMenuDetailsPanel details = panel.GetComponent<CharacterMenuDetailsPanel>();
-		if (details != null)
+		if (details != null && !panel.GetComponentsInChildren<Button>(true).Last().gameObject.activeSelf)
 			details.ToggleContentMode();
 		Button button = panel.GetComponentsInChildren<Button>().Last();
 		string label = button.GetComponentInChildren<Text>(true).text;
