@@ -103,6 +103,8 @@ public class MainMenu : MonoBehaviour
             weblinkButton.OnButtonPress += RegisterButtonHit;
         if (replayToggleButton != null)
             replayToggleButton.OnButtonPress += RegisterButtonHit;
+        if (continueButton != null)
+            continueButton.GetComponent<GenericButton>().OnButtonPress += RegisterButtonHit;
     }
 
 	void OnDisable()
@@ -119,6 +121,8 @@ public class MainMenu : MonoBehaviour
             weblinkButton.OnButtonPress -= RegisterButtonHit;
         if (replayToggleButton != null)
             replayToggleButton.OnButtonPress -= RegisterButtonHit;
+        if (continueButton != null)
+            continueButton.GetComponent<GenericButton>().OnButtonPress -= RegisterButtonHit;
     }
 
 	private void RegisterButtonHit(GenericButton button)
@@ -143,6 +147,10 @@ public class MainMenu : MonoBehaviour
         else if (button == replayToggleButton)
         {
             ToggleReplays();
+        }
+        else if (continueButton != null && button.gameObject == continueButton)
+        {
+            Player.ContinueGame();
         }
         else if (button == weblinkButton)
         {

@@ -172,7 +172,6 @@ public static class Scenes {
 
 		// Play page (a living character): continue it, or make a new one.
 		GenericButton continueButton = Button<GenericButton>(playPage, "Continue", 0, 2);
-		continueButton.OnButtonPress += delegate { Player.ContinueGame(); };
 		menu.continueButton = continueButton.gameObject;
 		Move<MoveCameraFrontButton>(Button<GenericButton>(playPage, "New Character", 0, 0), cam, creationPage);
 		Move<MoveCameraFrontButton>(Button<GenericButton>(playPage, "Back", 0, -3), cam, titlePage);
