@@ -475,17 +475,13 @@ public class CharacterCreation : MonoBehaviour
 			{
 				cString += tSplit[0];
 				fString = cString;
+				count = s.Length - s.LastIndexOf('\n') - 1;
 				continue;
 			}
 
-			if (s.Contains("\n"))
-			{
-				count = 0;
-			}
-			else
-			{
-				count += s.Length+1;
-			}
+			// The word's part before its first line break still goes on the current line.
+			int head = s.Contains("\n") ? s.IndexOf('\n') : s.Length;
+			count += head+1;
 
 			if (count <= maxLength)
 			{
@@ -493,8 +489,12 @@ public class CharacterCreation : MonoBehaviour
 			}
 			else
 			{
-				count = 0;
+				count = head;
 				cString = cString +"\n"+ s;
+			}
+			if (s.Contains("\n"))
+			{
+				count = s.Length - s.LastIndexOf('\n') - 1;
 			}
 			fString = cString;
 		}

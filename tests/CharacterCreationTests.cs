@@ -209,6 +209,6 @@ public class CharacterCreationTests : BootTest {
 		options.gender = Gender.Female;
 		Assert.Equal("She is his daughter.", new TokenReplacer(options).Detokenize("[He] is his [son]."));
 		Assert.Equal("He is his son.", new TokenReplacer().Detokenize("[He] is his [son]."));
-		Assert.Equal("one two\nthree four", CharacterCreation.FormatString("one two three four", 8));
+		Assert.Equal("one two\nthree\nfour\nfive", CharacterCreation.FormatString("one two three\nfour five", 8));
 	}
 }
