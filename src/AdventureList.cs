@@ -55,13 +55,13 @@ public class AdventureList : MonoBehaviour {
         //Handle Special Entries
         if (saunaEntry == null && Player.GetCharacterData().wounds > 0)
         {
-            if (HealingScreen.Current == null)
+            if (Home.Instance == null || Home.Instance.saunaObject == null)
             {
                 if (Debug.isDebugBuild) Debug.LogWarning("Sauna not found!");
             }
             else
             {
-                Transform trans = HealingScreen.Instance.transform;
+                Transform trans = Home.Instance.saunaObject.transform;
                 saunaEntry = new ListEntry("Sauna (Heal)", trans);
                 entries.Insert(0, saunaEntry);
             }

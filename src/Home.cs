@@ -86,9 +86,10 @@ public class Home : MonoBehaviour
 			Camera.main.farClipPlane = 120;
 		}
 
-		// A fresh career with no experience, level 1 and no choices starts adventure 45 at once;
-		// this relies on the entry points created above.
+		// A fresh career with no experience, level 1 and no choices starts adventure 45 at once (again,
+		// when it was left before its first choice, counted once); this relies on the entry points created above.
 		if (Player.GetCareerData().experience <= 0 && Player.GetCharacterData().level == 1 && Player.GetCareerData().choices.Count == 0) {
+			Player.GetCareerData().adventures.Remove(45);
 			AdventureManager.Instance.StartAdventure(45, AdventureFactory.GetScreen(AdventureFactory.entryPoints[45].screenId, 45));
 		}
 
@@ -104,6 +105,14 @@ public class Home : MonoBehaviour
 		}
 
 		CheckAgainstVoid();
+	}
+
+	/// <summary>
+	/// The sauna forwards a tap or the player's arrival here: it opens the healing screen.
+	/// </summary>
+	void OnPlayerActivate ()
+	{
+		HealingScreen.Instance.OnPlayerActivate();
 	}
 
 	void CheckAgainstVoid ()

@@ -62,6 +62,7 @@ public static class HomeScene {
 		home.playerSpawnPos.position = new Vector3(0, 1, 0);
 		home.saunaObject = Box("Sauna");
 		home.saunaObject.transform.position = new Vector3(8, 0.5f, -4);
+		home.saunaObject.AddComponent<ActivationForwarder>().target = homeObject;
 		HomeUpgrade upgrade = homeObject.AddComponent<HomeUpgrade>();
 		Transform[] buildingSlots = new Transform[9];
 		for (int i = 0; i < buildingSlots.Length; i++) {
