@@ -245,6 +245,7 @@ public class AdventureManager : MonoBehaviour {
 		CharacterData character = Player.GetCharacterData();
 		if (Experience.CanLevelUp(career, character)) {
 			StartLevelUp();
+			pausedScreen = null;
 		}
 		else if (Aging.IsAging(career, character)) {
 			Enter(State.Aging);
