@@ -52,7 +52,7 @@ public abstract class HomeTest : EngineTest {
 }
 
 public class AdventureTests : HomeTest {
-	[Fact] // J31, J58, J59: a fresh career arrives home with only the first-run adventure, and it starts at once.
+	[Fact] // J31, J58, J59: a fresh career arrives home with only the first-run adventure, and it starts at once (again on the next visit, counted once).
 	public void FreshCareerStartsTheFirstAdventure() {
 		LoadHome();
 		Assert.Equal(new[] { 45 }, AdventureFactory.availableAdventures.Select(e => e.id));
@@ -63,6 +63,8 @@ public class AdventureTests : HomeTest {
 		Assert.Equal("A bandit blocks the ford and demands a toll from her travellers.", Manager.currentScreen.text);
 		Assert.Equal(Gamestate.Uninteractive, Game.Instance.State);
 		Assert.Equal(PlayerData.State.Adventure, Player.GetPlayerData().playerState);
+		LoadHome();
+		Assert.Equal(new[] { 45 }, Career.adventures);
 	}
 
 	[Fact] // J62, J64: a paid choice leads to its next screen; the last one ends the adventure and loads the home anew.

@@ -45,6 +45,36 @@ public class HomeTests : HomeTest {
 		Assert.Equal(Gamestate.Play, Game.Instance.State);
 	}
 
+	[Fact] // J33, J34, J64: a tap on the sauna opens it; the adventures list's sauna entry walks there and opens it again.
+	public void SaunaOpensFromTheWorldAndTheList() {
+		PlayedTheFirstAdventure();
+		Character.wounds = 1;
+		LoadHome();
+		Press("Exit");
+		EngineHost.Run(0.2f);
+		Tap(GameObject.Find("Sauna"));
+		Press("Exit");
+		EngineHost.Run(0.2f);
+		Press("Adventures");
+		Press("Sauna (Heal)");
+		Assert.True(EngineHost.RunUntil(() => HealingScreen.Current != null && HealingScreen.Current.isActive, 300));
+	}
+
+	[Fact] // J37: a level-up at the end of an adventure goes on to the world, not back to the finished screen.
+	public void LevelUpAfterAnAdventureGoesOn() {
+		PlayedTheFirstAdventure();
+		Career.money = 10;
+		Career.experience = Experience.GetExpForNextLevel(1, Career.version) - 3;
+		LoadHome();
+		EngineHost.Run(0.2f);
+		Tap(Object.FindObjectOfType<AdventureSource>().textObject.gameObject);
+		Press("Buy the catch ($10)");
+		Press(GUI.ButtonLabels().First(l => !l.StartsWith("¨")));
+		Press("Select");
+		Assert.Equal(AdventureManager.State.Normal, Manager.state);
+		Assert.Equal(Gamestate.Play, Game.Instance.State);
+	}
+
 	[Fact] // J35: the default buildings are added and placed in their slots.
 	public void DefaultBuildingsStandAtHome() {
 		Career.choices.Add(1);
