@@ -12,6 +12,7 @@ public static class FuneralScene {
 		GameObject cam = new GameObject("Main Camera");
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
+		cam.AddComponent<TouchToMouseEvent>();
 		CharacterFactory factory = new GameObject("CharacterFactory").AddComponent<CharacterFactory>();
 		factory.baseCharacterPrefab = factory.baseFemaleCharacterPrefab = Resources.Load<GameObject>("CharacterModels/Warrior");
 

@@ -1,7 +1,8 @@
 // The start example: the host's part of the engine. It registers the scenes the boot goes through, runs the frame
 // loop, prints the log and what IMGUI, TextMesh and UI texts show, and reads typed input as the device:
-//   tap <object name>   a tap on the named object (through the camera, as a touch would)
-//   press <label>       a press of the GUI or UI button with that label
+//   tap <object name>   a tap on the named object (through the camera that shows it, as a touch would)
+//   press <label>       a press of the GUI or UI button (or UI toggle) with that label, as the screen prints it
+//   drag <object> <dx> <dy>  a press on the named object, the pointer moved by dx, dy pixels over a few frames, a release
 //   key <KeyCode>       a key press
 //   type <field> <text> the named input field on the screen gets the text (as typing it would)
 //   wait <seconds>      let time pass
@@ -36,13 +37,14 @@ public static class Program {
 				case "press": Press(arg); break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
 				case "type": TypeText(arg); break;
+				case "drag": Drag(arg); break;
 				case "wait": EngineHost.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "quit": Application.Quit(); continue;
-				default: Console.WriteLine("commands: tap <object>, press <label>, key <KeyCode>, type <field> <text>, wait <seconds>, quit"); continue;
+				default: Console.WriteLine("commands: tap <object>, press <label>, drag <object> <dx> <dy>, key <KeyCode>, type <field> <text>, wait <seconds>, quit"); continue;
 			}
 			Settle();
 		}
-		EngineHost.SendApplicationMessage("OnApplicationQuit", null);
+		EngineHost.Quit();
 		return 0;
 	}
 
@@ -62,25 +64,68 @@ public static class Program {
 
 	static string Screen() {
 		List<string> lines = new List<string> { "== scene " + SceneManager.GetActiveScene().name };
-		foreach (GUI.Entry e in GUI.Record) if (e.kind != "Texture") lines.Add("  gui " + e.kind + " \"" + e.text + "\"");
+		foreach (GUI.Entry e in GUI.Record) if (e.kind != "Texture") lines.Add("  gui " + e.kind + " \"" + Shown(e.text) + "\"");
 		// 3D texts in view of the main camera or of a camera that takes taps (a HUD camera).
-		List<Camera> cams = Object.FindObjectsOfType<TouchToMouseEvent>().Select(x => x.touchCamera ?? x.GetComponent<Camera>()).Append(Camera.main).Where(c => c != null).ToList();
-		foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) if (!string.IsNullOrEmpty(t.text) && (cams.Count == 0 || cams.Any(c => OnScreen(c.WorldToScreenPoint(t.transform.position))))) lines.Add("  3d \"" + t.text.Replace("\n", " / ") + "\" (" + t.gameObject.name + ")");
-		foreach (UnityEngine.UI.Text t in Object.FindObjectsOfType<UnityEngine.UI.Text>()) if (!string.IsNullOrEmpty(t.text)) lines.Add("  ui \"" + t.text.Replace("\n", " / ") + "\" (" + t.gameObject.name + ")");
+		List<Camera> cams = Cameras();
+		foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) if (!string.IsNullOrEmpty(t.text) && (cams.Count == 0 || cams.Any(c => OnScreen(c.WorldToScreenPoint(t.transform.position))))) lines.Add("  3d \"" + Shown(t.text) + "\" (" + t.gameObject.name + ")");
+		foreach (UnityEngine.UI.Text t in Object.FindObjectsOfType<UnityEngine.UI.Text>()) if (!string.IsNullOrEmpty(t.text)) lines.Add("  ui \"" + Shown(t.text) + "\" (" + t.gameObject.name + ")");
+		foreach (UnityEngine.UI.Toggle t in Object.FindObjectsOfType<UnityEngine.UI.Toggle>()) {
+			UnityEngine.UI.Text label = t.GetComponentInChildren<UnityEngine.UI.Text>();
+			lines.Add("  toggle \"" + (label != null ? label.text : t.gameObject.name) + "\" " + (t.isOn ? "on" : "off"));
+		}
 		return string.Join("\n", lines);
 	}
 
-	// The object is named by its name or by the text it shows; one on the screen comes first.
+	// A text as the screen prints it: its lines joined by " / ".
+	static string Shown(string text) { return text.Replace("\n", " / "); }
+
+	// The cameras that take taps (a HUD camera is in front of the world), then the main camera.
+	static List<Camera> Cameras() {
+		return Object.FindObjectsOfType<TouchToMouseEvent>().Select(x => x.touchCamera ?? x.GetComponent<Camera>())
+			.Append(Camera.main).Where(c => c != null && c.isActiveAndEnabled).Distinct().ToList();
+	}
+
+	// The object is named by its name or by the text it shows; it is aimed at through the front-most camera that shows it
+	// (one whose ray at that point reaches it first); one on the screen comes first.
+	static bool Aim(string name, out Vector3 point) {
+		point = Vector3.zero;
+		List<Camera> cams = Cameras();
+		Collider[] found = Object.FindObjectsOfType<Collider>()
+			.Where(x => x.gameObject.name == name || x.GetComponentsInChildren<TextMesh>().Any(t => t.text == name || Shown(t.text) == name)).ToArray();
+		foreach (bool hitFirst in new[] { true, false })
+			foreach (Collider c in found)
+				foreach (Camera cam in cams) {
+					Vector3 p = cam.WorldToScreenPoint(c.bounds.center);
+					RaycastHit hit;
+					if (OnScreen(p) && (!hitFirst || (Physics.Raycast(cam.ScreenPointToRay(p), out hit, cam.farClipPlane) && hit.collider == c))) { point = p; return true; }
+				}
+		if (found.Length == 0 || cams.Count == 0) { Console.WriteLine("nothing to tap named " + name); return false; }
+		point = cams[cams.Count - 1].WorldToScreenPoint(found[0].bounds.center);
+		return true;
+	}
+
 	static void Tap(string name) {
-		Camera cam = Camera.main;
-		Collider c = cam == null ? null : Object.FindObjectsOfType<Collider>()
-			.Where(x => x.gameObject.name == name || x.GetComponentsInChildren<TextMesh>().Any(t => t.text == name))
-			.OrderBy(x => OnScreen(cam.WorldToScreenPoint(x.bounds.center)) ? 0 : 1).FirstOrDefault();
-		if (c == null) { Console.WriteLine("nothing to tap named " + name); return; }
-		Vector3 point = cam.WorldToScreenPoint(c.bounds.center);
+		Vector3 point;
+		if (!Aim(name, out point)) return;
 		Input.SetMouse(point, true);
 		EngineHost.Step();
 		Input.SetMouse(point, false);
+	}
+
+	// drag <object> <dx> <dy>: press on the object, move the pointer in ten frames, release.
+	static void Drag(string arg) {
+		string[] parts = arg.Split(' ');
+		if (parts.Length < 3) { Console.WriteLine("drag <object> <dx> <dy>"); return; }
+		System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+		Vector3 point, move = new Vector3(float.Parse(parts[parts.Length - 2], inv), float.Parse(parts[parts.Length - 1], inv), 0);
+		if (!Aim(string.Join(" ", parts.Take(parts.Length - 2)), out point)) return;
+		Input.SetMouse(point, true);
+		EngineHost.Step();
+		for (int i = 1; i <= 10; i++) {
+			Input.SetMouse(point + move * (i / 10f), true);
+			EngineHost.Step();
+		}
+		Input.SetMouse(point + move, false);
 	}
 
 	static bool OnScreen(Vector3 p) { return p.z >= 0 && p.x >= 0 && p.y >= 0 && p.x <= UnityEngine.Screen.width && p.y <= UnityEngine.Screen.height; }
@@ -93,10 +138,12 @@ public static class Program {
 	}
 
 	static void Press(string label) {
-		foreach (UnityEngine.UI.Button b in Object.FindObjectsOfType<UnityEngine.UI.Button>()) {
+		foreach (UnityEngine.UI.Selectable b in Object.FindObjectsOfType<UnityEngine.UI.Selectable>()) {
 			UnityEngine.UI.Text t = b.GetComponentInChildren<UnityEngine.UI.Text>();
-			if (b.interactable && (b.gameObject.name == label || (t != null && t.text == label))) { b.onClick.Invoke(); return; }
+			if (!b.interactable || !(b.gameObject.name == label || (t != null && (t.text == label || Shown(t.text) == label)))) continue;
+			if (b is UnityEngine.UI.Button) { ((UnityEngine.UI.Button)b).onClick.Invoke(); return; }
+			if (b is UnityEngine.UI.Toggle) { ((UnityEngine.UI.Toggle)b).isOn = !((UnityEngine.UI.Toggle)b).isOn; return; }
 		}
-		GUI.QueuePress(label);
+		GUI.QueuePress(GUI.ButtonLabels().FirstOrDefault(l => Shown(l) == label) ?? label);
 	}
 }

@@ -84,6 +84,14 @@ public static class Scenes {
 			Label(Get<Button>(pause, "quitButton"), "Quit").onClick.AddListener(pause.Quit);
 			Label(Get<Button>(pause, "logInButton"), "Log In").onClick.AddListener(pause.Login);
 			Label(Get<Button>(pause, "logOutButton"), "Log Out").onClick.AddListener(pause.LogOut);
+			Label(Get<Toggle>(pause, "soundsToggle"), "Sounds").onValueChanged.AddListener(pause.SoundsOn);
+			Label(Get<Toggle>(pause, "musicToggle"), "Music").onValueChanged.AddListener(pause.MusicOn);
+			Label(Get<Toggle>(pause, "replaysToggle"), "Replays").onValueChanged.AddListener(pause.ReplaysOn);
+			Label(Get<Toggle>(pause, "combatInfoToggle"), "Combat Info").onValueChanged.AddListener(pause.SetCombatInfoVisibility);
+			Label(Get<Toggle>(pause, "aiCheatToggle"), "AI").onValueChanged.AddListener(pause.ToggleAI);
+			Label(Get<Button>(pause, "winFightButton"), "Win Fight").onClick.AddListener(pause.WinFight);
+			Label(Get<GameObject>(pause, "syncButton").AddComponent<Button>(), "Sync").onClick.AddListener(pause.Sync);
+			Label(Get<GameObject>(pause, "resendVerificationButton").AddComponent<Button>(), "Resend Verification Email").onClick.AddListener(pause.ResendVerificationEmail);
 
 			// The sign-in form (opened by the pause menu's "Log In" and by the prompters): email, password and its buttons.
 			SignInForm signIn = Ui(go, "SignInForm").AddComponent<SignInForm>();

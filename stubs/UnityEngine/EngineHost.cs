@@ -110,6 +110,12 @@ namespace UnityEngine {
 			foreach (Behaviour b in behaviours.ToArray()) if (b.go.activeInHierarchy && !b.destroyed) CallWith(b, message, arg);
 		}
 
+		/// <summary>Quits as the player does: OnApplicationQuit to every script, then every object is disabled and destroyed.</summary>
+		public static void Quit() {
+			SendApplicationMessage("OnApplicationQuit", null);
+			foreach (GameObject go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
+		}
+
 		internal static IEnumerable<GameObject> SceneObjects() { return objects.Where(o => !o.destroyed && !o.isAsset); }
 		internal static void Register(GameObject go) { objects.Add(go); }
 

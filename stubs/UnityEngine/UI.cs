@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events {
 	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[System.Serializable]
@@ -13,6 +14,11 @@ namespace UnityEngine.Events {
 		public void AddListener(UnityAction call) { listeners.Add(call); }
 		// Calls every listener, in the order added; a listener added or removed during the call takes effect next time.
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+	}
+	public class UnityEvent<T0> {
+		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
 	}
 }
 
@@ -68,7 +74,11 @@ namespace UnityEngine.UI {
 		public ButtonClickedEvent onClick { get { return clicked; } set { clicked = value; } }
 	}
 	public class Toggle : Selectable {
-		public bool isOn;
+		public class ToggleEvent : UnityEvent<bool> { }
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		bool on;
+		// A change of isOn (by the game or by a press) calls the listeners, as in Unity.
+		public bool isOn { get { return on; } set { if (on == value) return; on = value; onValueChanged.Invoke(value); } }
 	}
 	public class InputField : Selectable {
 		public string text = "";
