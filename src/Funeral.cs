@@ -85,6 +85,7 @@ public class Funeral : MonoBehaviour
 		newWarriorGO.transform.position=warriorPos.position;
 		newWarriorGO.transform.rotation=warriorPos.rotation;
 		warrior.Init();
+		warrior.IsAlive=false;
 		warrior.InitEquipment(false);
 		//position weapon and shield
 		warrior.shield.transform.parent=shieldPos;

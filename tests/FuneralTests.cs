@@ -87,7 +87,7 @@ public class FuneralTests : EngineTest {
 	}
 
 	[Fact]
-	public void J72_TheFuneralTellsTheLifeAndLeadsToANewGame() {
+	public void J72_J2_TheFuneralTellsTheLifeAndLeadsToANewGameWithTheCharacterDead() {
 		Funeral();
 		Assert.Equal("Olaf the Mundane", Text("Name"));
 		Assert.StartsWith("Level 2 Elk Clan Pagan\nhas joined the company of his ancestors.", Text("Stats"));
@@ -100,6 +100,8 @@ public class FuneralTests : EngineTest {
 		EngineHost.Step(8);
 		Assert.Equal(PlayerData.State.GameOver, Player.GetPlayerData().playerState);
 		Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Player.Load();
+		Assert.False(Player.GetCharacterData().isAlive);
 	}
 
 	[Fact]
