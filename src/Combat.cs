@@ -39,6 +39,8 @@ public class Combat : MonoBehaviour {
 
 	float introTimer;
 	bool playerWasTired;
+	float playerMovement;
+	Vector3 playerLastPosition;
 
 	void Awake() {
 		Instance = this;
@@ -145,6 +147,8 @@ public class Combat : MonoBehaviour {
 			if (warriorOne.IsTired && !playerWasTired)
 				stats.wasTired++;
 			playerWasTired = warriorOne.IsTired;
+			playerMovement += Vector3.Distance(warriorOne.transform.position, playerLastPosition);
+			playerLastPosition = warriorOne.transform.position;
 
 			bool oneLands = Lands(warriorOne), twoLands = Lands(warriorTwo);
 			if (oneLands && twoLands)
@@ -158,6 +162,7 @@ public class Combat : MonoBehaviour {
 
 	void StartFight() {
 		state = Gamestate.Play;
+		playerLastPosition = warriorOne.transform.position;
 		warriorTwo.GetComponent<AIWarrior>().Init();
 		if (Game.Instance)
 			Game.Instance.State = Gamestate.Play;
@@ -297,6 +302,7 @@ public class Combat : MonoBehaviour {
 		CharacterData character = warriorOne.characterData, opponent = warriorTwo.characterData;
 		int seconds = Mathf.RoundToInt(combatTime);
 		stats.matchTimeTotal = stats.matchTimeMin = stats.matchTimeMax = seconds;
+		stats.movement = stats.maxMovement = Mathf.RoundToInt(playerMovement);
 
 		if (rewardManager) {
 			rewardManager.MakeRewards(playerWon);
