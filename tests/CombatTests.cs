@@ -345,7 +345,7 @@ public class FightFlowTests : EngineTest {
 		Assert.Equal(Adventure.Tag.CombatForest, combat.currentLocation.id);
 		Assert.True(GameObject.Find("Trees").activeSelf);
 		Assert.Equal(10f, combat.warriorOne.transform.position.x, 2);
-		Assert.Equal(AutomaticPerkManager.GetCauseString(AdventureManager.Instance.LastChoice.tags), ArenaTest.UiText("Cause"));
+		Assert.Equal("For Glory", ArenaTest.UiText("Cause"));
 		Vector3 tap = Camera.main.WorldToScreenPoint(Object.FindObjectOfType<AttackButton>().transform.position);
 		Assert.True(EngineHost.RunUntil(() => {
 			if (Combat.state == Gamestate.Play && combat.warriorOne.state == Warrior.State.Idle) Input.Click(tap);
@@ -360,5 +360,6 @@ public class FightFlowTests : EngineTest {
 		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Arena", 300));
 		Assert.Equal(won ? "Home" : "Funeral-1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.Equal(won ? 1 : 0, Player.GetCareerData().victories);
+		Assert.True(Player.GetCareerData().combatStats.maxMovement > 0);
 	}
 }
