@@ -4,8 +4,8 @@
  * opponent of the last adventure choice), places them at the arena location of the choice, runs
  * the intro, lands the lethal attacks on the other fighter (a beaten attack type, a dominance
  * win, a parry or an unopposed hit), counts the fight's stats, and when one falls applies
- * victories, experience, glory, silver, death and the graveyard before leaving for home or the
- * funeral.
+ * victories, experience, glory, silver, death and the graveyard, and submits the win or the death
+ * to the game's own leaderboard before leaving for home or the funeral.
  */
 using System;
 using System.Collections;
@@ -310,6 +310,7 @@ public class Combat : MonoBehaviour {
 		career.combatStats = career.combatStats + stats;
 
 		AdventureChoice choice = AdventureManager.Instance != null ? AdventureManager.Instance.LastChoice : null;
+		TotalStats total = Player.Instance.totalStats;
 		if (playerWon) {
 			career.victories++;
 			Player.Instance.totalStats.victories++;
@@ -319,12 +320,23 @@ public class Combat : MonoBehaviour {
 			GenericOpponent.RemoveOpponent(opponent);
 			if (choice != null)
 				choice.ApplyPartTwo();
+			total.bestWin = Mathf.Max(total.bestWin, glory);
+			CustomLeaderboard.Instance.SubmitWin(glory, total.totalGlory);
 		}
 		else {
 			character.isAlive = false;
 			Player.Instance.totalStats.deaths++;
 			Player.Instance.totalStats.moneyTakenToGrave += career.money;
 			new Graveyard().AddCharacter(character, career);
+			if (career.glory > total.bestCareerGlory) {
+				total.bestCareerGlory = career.glory;
+				total.bestCharacter = character.name;
+			}
+			if (glory > total.bestDeath) {
+				total.bestDeath = glory;
+				total.bestCharacterDeath = character.name;
+			}
+			CustomLeaderboard.Instance.SubmitDeath(character.name, new LifeTitleFactory().GetTitle(career, character).title, total.totalGlory, career.glory, glory);
 		}
 		Player.Save();
 		StartCoroutine(Leave(playerWon));

@@ -88,6 +88,7 @@ public class CustomLeaderboardView : MonoBehaviour {
 	}
 	
 	void Start() {
+		CustomLeaderboard.Instance.GetScores();
 		Invoke ("ShowScores", 3f);
 	}
 }

@@ -157,7 +157,8 @@ public class PriorityMessageManager : MonoBehaviour {
 	}
 
 	void ShowPriorityMessageIfAppropriate() {
-		if(AdventureManager.Instance.AdventureState == AdventureManager.State.Normal
+		if(AdventureManager.Instance != null
+		   && AdventureManager.Instance.AdventureState == AdventureManager.State.Normal
 		   && Combat.Instance == null
 		   && Player.GetPlayerData().playerState == PlayerData.State.Home
 		   && Region.current == RegionId.Home

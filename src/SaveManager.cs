@@ -831,6 +831,16 @@ public class SaveManager : MonoBehaviour
                         // Both the cached JSON and the object are replaced together so later
                         // change detection compares against the adopted save.
                         SaveGameTemp = remoteSaveData;
+                        // The adopted save is kept on the device and played from now on: the
+                        // player is read from it, and outside the loader (whose start reads it
+                        // anyway) the game starts again from the loader with it.
+                        PlayerPrefsElite.SetString(saveKeyLocal, saveGameJsonTemp);
+                        PlayerPrefs.Save();
+                        Player.Load();
+                        if(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "GameLoader")
+                        {
+                            UnityEngine.SceneManagement.SceneManager.LoadScene("GameLoader");
+                        }
 
                         if(SyncConflicted != null)
                         {

@@ -56,7 +56,8 @@ namespace Servers {
 		public event Action<Mail> MailSent;
 		// The login name under which the accounts service signs players in to Cognito.
 		public string developerProvider = "accounts.brivovex.example";
-		public string leaderboardSalt = Environment.GetEnvironmentVariable("LEADERBOARD_SALT") ?? "<LEADERBOARD_SALT>";
+		// The salt the game signs its leaderboard requests with (CustomLeaderboard.salt).
+		public string leaderboardSalt = "<LEADERBOARD_SALT>";
 		public int boardSize = 10;
 
 		readonly HttpListener listener = new HttpListener();
