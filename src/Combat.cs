@@ -342,7 +342,9 @@ public class Combat : MonoBehaviour {
 				total.bestDeath = glory;
 				total.bestCharacterDeath = character.name;
 			}
-			CustomLeaderboard.Instance.SubmitDeath(character.name, new LifeTitleFactory().GetTitle(career, character).title, total.totalGlory, career.glory, glory);
+			// The death title as the funeral shows it: the one the death rewards gave the career, else made now.
+			LifeTitle title = !string.IsNullOrEmpty(career.title.title) ? career.title : new LifeTitleFactory().GetTitle(career, character);
+			CustomLeaderboard.Instance.SubmitDeath(character.name, title.title, total.totalGlory, career.glory, glory);
 		}
 		Player.Save();
 		StartCoroutine(Leave(playerWon));

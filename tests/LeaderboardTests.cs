@@ -55,6 +55,29 @@ public class LeaderboardTests : ServerTest {
 	}
 
 	[Fact]
+	public void J103_J104_TheBoardLoadsTheServersListsAndADeathInTheArenaJoinsThem() {
+		server.state.leaderboardIds.Add("1");
+		server.state.totals.Add(new Servers.LocalServer.Score { id = "1", score = 5000 });
+		NewPlayer();
+		Player.SetNewCharacter(new CharacterData { name = "Ylva", level = 1 });
+		CustomLeaderboardView view = Make<CustomLeaderboardView>();
+		Wait(() => CustomLeaderboard.Instance.totalScores != null);
+		Press(view.categoryButtonTotal);
+		Assert.EndsWith("\n\n1. 5000\n", view.textObj.text);
+		EngineHost.Build(() => {
+			ArenaScene.Build();
+			Object.FindObjectOfType<Combat>().warriorTwo = Object.FindObjectOfType<CharacterFactory>().GetCombatCharacter(new CharacterData { name = "Foe", level = 1 }).GetComponent<Warrior>();
+		});
+		Wait(() => Combat.state == Gamestate.Play);
+		Combat.Instance.warriorOne.Die();
+		Wait(() => server.state.deaths.Count == 1 && CustomLeaderboard.Instance.bestDeathScores.Count == 1);
+		Servers.LocalServer.Score death = server.state.deaths[0];
+		Assert.Equal(("Ylva", "the Mundane", Player.Instance.totalStats.bestDeath), (death.name, death.title, death.score));
+		Press(view.categoryButtonDeath);
+		Assert.Equal("Your score:\nYlva-" + death.score + "\n\n1. Ylva - " + death.score + "\n", view.textObj.text);
+	}
+
+	[Fact]
 	public void J105_AchievementBoxShowsPointsUntilAchieved() {
 		CustomAchievementBox box = Make<CustomAchievementBox>();
 		box.Init("Hunter", "Hunt ten beasts.", 10);

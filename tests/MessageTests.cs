@@ -88,6 +88,24 @@ public class MessageTests : ServerTest {
 	}
 
 	[Fact]
+	public void J99_TheFirstSyncDuringTheLoaderGetsTheMessagesBeforeHomeExists() {
+		Scenes.RegisterAll();
+		SignUpVerified();
+		server.AddPriorityMessage("{\"id\":\"news\",\"title\":\"News\",\"priority\":2}");
+		List<PriorityMessage> got = null;
+		Action<List<PriorityMessage>> changed = m => got = m;
+		PriorityMessageManager.MessagesChanged += changed;
+		try {
+			UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+			Wait(() => got != null);
+		} finally {
+			PriorityMessageManager.MessagesChanged -= changed;
+		}
+		Assert.Null(AdventureManager.Instance);
+		Assert.Equal("news", got.Single().id);
+	}
+
+	[Fact]
 	public void J100_MessageActionGrantsEpicPointsOnce() {
 		NewPlayer();
 		PriorityMessageManager manager = MakeManager();

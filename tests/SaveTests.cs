@@ -68,6 +68,17 @@ public class SaveTests : ServerTest {
 	}
 
 	[Fact]
+	public void J79_TheAdoptedCloudSaveIsKeptAndPlayedAtOnce() {
+		Scenes.RegisterAll();
+		SignedInPlayer();
+		PutRemote(r => { r.totalStats.deaths = 2; r.characterData.name = "Astrid"; });
+		Saves.Sync();
+		Wait(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameLoader");
+		Assert.Equal("Astrid", Player.GetCharacterData().name);
+		Assert.Equal("Astrid", JsonUtility.FromJson<GameSaveState>(PlayerPrefsElite.GetString("GameStateLocal")).characterData.name);
+	}
+
+	[Fact]
 	public void J79_OlderRemoteIsOverwrittenAndAnotherRealSaveIsLeftAlone() {
 		SignedInPlayer();
 		Player.Instance.totalStats.victories = 5;

@@ -34,7 +34,7 @@ namespace Servers {
 		}
 
 		public class Score {
-			public string id, name;
+			public string id, name, title;
 			public int score;
 		}
 
@@ -253,7 +253,7 @@ namespace Servers {
 				case Action.SUBMITDEATH:
 					if (!state.leaderboardIds.Contains(Field(f, "a"))) return "§error§ unknown id";
 					if (Sign(Field(f, "a") + Field(f, "b") + Field(f, "c") + Field(f, "d") + Field(f, "e") + Field(f, "f")) != Field(f, "g")) return "§error§ bad signature";
-					Keep(state.deaths, new Score { id = f["a"], name = f["e"], score = int.Parse(f["b"]) }, false);
+					Keep(state.deaths, new Score { id = f["a"], name = f["e"], title = f["f"], score = int.Parse(f["b"]) }, false);
 					Keep(state.characters, new Score { id = f["a"], name = f["e"], score = int.Parse(f["c"]) }, false);
 					Keep(state.totals, new Score { id = f["a"], score = int.Parse(f["d"]) }, true);
 					return "OK";
