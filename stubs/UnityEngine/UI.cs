@@ -1,7 +1,12 @@
 // Stand-in for Unity's uGUI components (UnityEngine.UI), UnityEngine.Events, UnityEngine.EventSystems,
 // and the namespaces UnityEngine.Assertions and UnityEngine.UI.Extensions that src imports without using their types.
 // Nothing is rendered; the components hold the state the game sets. A host clicks a Button with button.onClick.Invoke().
+// A UnityEvent also calls the persistent calls that prefab data gives it (target object and method name, as Unity
+// serializes them; methods without arguments). The EventSystem hands mouse presses on colliders (raycast through each
+// camera with a PhysicsRaycaster) to their objects' pointer handlers, e.g. an EventTrigger with persistent calls.
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Events {
 	public delegate void UnityAction();
@@ -10,14 +15,76 @@ namespace UnityEngine.Events {
 	[System.Serializable]
 	public class UnityEvent {
 		readonly List<UnityAction> listeners = new List<UnityAction>();
+		[SerializeField] internal PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		// Calls every listener, in the order added; a listener added or removed during the call takes effect next time.
-		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+		// Calls the persistent calls, then every listener in the order added; a listener added or removed during the call takes effect next time.
+		public void Invoke() {
+			foreach (PersistentCall c in m_PersistentCalls.m_Calls.ToArray()) if (c.m_Target) c.Action()();
+			foreach (UnityAction a in listeners.ToArray()) a();
+		}
+	}
+	[System.Serializable] class PersistentCallGroup { [SerializeField] internal List<PersistentCall> m_Calls = new List<PersistentCall>(); }
+	[System.Serializable] class PersistentCall {
+		[SerializeField] internal Object m_Target;
+		[SerializeField] internal string m_MethodName;
+		internal UnityAction Action() {
+			MethodInfo m = m_Target.GetType().GetMethod(m_MethodName, BindingFlags.Instance | BindingFlags.Public, null, System.Type.EmptyTypes, null);
+			return (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), m_Target, m);
+		}
 	}
 }
 
 namespace UnityEngine.EventSystems {
+	using UnityEngine.Events;
+
 	[RequireComponent(typeof(RectTransform))] public abstract class UIBehaviour : MonoBehaviour { }
+
+	public class BaseEventData { }
+	public class PointerEventData : BaseEventData { public Vector2 position; }
+	public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
+		[System.Serializable] public class TriggerEvent : UnityEvent { }
+		[System.Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+		[SerializeField] List<Entry> m_Delegates = new List<Entry>();
+		void Execute(EventTriggerType id) { foreach (Entry e in m_Delegates) if (e.eventID == id) e.callback.Invoke(); }
+		public void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown); }
+		public void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp); }
+	}
+
+	public class PhysicsRaycaster : MonoBehaviour { }
+
+	// Mouse button 0: down goes to the handler on the collider under the pointer (or its parents), up to the same object.
+	public class EventSystem : MonoBehaviour {
+		GameObject pressed;
+		void Update() {
+			PointerEventData data = new PointerEventData { position = Input.mousePosition };
+			if (Input.GetMouseButtonDown(0)) {
+				pressed = null;
+				foreach (PhysicsRaycaster r in FindObjectsOfType<PhysicsRaycaster>()) {
+					Camera cam = r.GetComponent<Camera>();
+					RaycastHit hit;
+					if (cam.isActiveAndEnabled && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane)) { pressed = hit.collider.gameObject; break; }
+				}
+				IPointerDownHandler down = Handler<IPointerDownHandler>(pressed);
+				if (down != null) down.OnPointerDown(data);
+			}
+			if (Input.GetMouseButtonUp(0) && pressed) {
+				IPointerUpHandler up = Handler<IPointerUpHandler>(pressed);
+				if (up != null) up.OnPointerUp(data);
+				pressed = null;
+			}
+		}
+		static T Handler<T>(GameObject go) where T : class {
+			for (Transform t = go ? go.transform : null; t != null; t = t.parent) {
+				T h = t.GetComponents<T>().FirstOrDefault();
+				if (h != null) return h;
+			}
+			return null;
+		}
+	}
 }
 
 namespace UnityEngine.Assertions {
@@ -64,8 +131,8 @@ namespace UnityEngine.UI {
 	public class Button : Selectable {
 		[System.Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
-		ButtonClickedEvent clicked = new ButtonClickedEvent();
-		public ButtonClickedEvent onClick { get { return clicked; } set { clicked = value; } }
+		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 	}
 	public class Toggle : Selectable {
 		public bool isOn;
