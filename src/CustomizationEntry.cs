@@ -6,7 +6,9 @@ public class CustomizationEntry : MonoBehaviour {
 	public void OnPlayerActivate(){
 		if(Debug.isDebugBuild)
 			Debug.Log("Hitting customization");
-		if(!customization.enabled && Debug.isDebugBuild)
+		if(customization.enabled)
+			customization.Activate();
+		else if(Debug.isDebugBuild)
 			Debug.Log("Activating customization disabled");
 	}
 }

@@ -1,5 +1,6 @@
 // The "Home" scene, as the host builds it: the objects Home's scripts look up and their serialized references.
 // The adventure manager and the game object live across scenes and are made here only when missing.
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -122,6 +123,20 @@ public static class HomeScene {
 		AdventureList list = new GameObject("AdventureList").AddComponent<AdventureList>();
 		list.customizationEntry = Box("CustomizeSpot").transform;
 		list.customizationEntry.position = new Vector3(-8, 0.5f, -2);
+		// The legacy customization screen the spot opens, far from the world: a posed model, icons named by category, its camera and spots.
+		GameObject screen = new GameObject("Customization");
+		screen.transform.position = new Vector3(0, -400, 0);
+		Customization customization = screen.AddComponent<Customization>();
+		customization.character = Object.Instantiate(Resources.Load<GameObject>("CharacterModels/BasicWarrior"), screen.transform.position, Quaternion.identity).GetComponent<Warrior>();
+		customization.character.enabled = false;
+		customization.character.transform.parent = screen.transform;
+		customization.categoryIcons = new[] { "weapons", "shields", "hats", "beards", "", "", "necklaces", "bracelets", "", "" }.Select(n => Resources.Load<Texture>("Customization/" + n)).ToArray();
+		customization.skinsIcon = Resources.Load<Texture>("Customization/skins");
+		customization.customizationCamera = Child(screen, "CustomizationCamera").gameObject.AddComponent<Camera>();
+		foreach (FieldInfo f in typeof(Customization).GetFields().Where(f => f.FieldType == typeof(Transform)))
+			f.SetValue(customization, Child(screen, f.Name));
+		list.customizationEntry.gameObject.AddComponent<CustomizationEntry>().customization = customization;
+		screen.SetActive(false);
 		list.indicator = new GameObject("DirectionIndicator").AddComponent<DirectionIndicator>();
 		list.indicator.particles = list.indicator.gameObject.AddComponent<ParticleSystem>();
 
