@@ -34,10 +34,15 @@ public class CharacterStatDisplay
 	
 	public void Open()
 	{
+		isOpen = true;
+		moveDirection = 1f;
+		timer = 0;
 	}
 	
 	public void Close()
 	{
+		moveDirection = -1f;
+		timer = 0;
 	}
 	
 	public void Draw()
