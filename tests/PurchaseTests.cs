@@ -85,7 +85,7 @@ public class PurchaseTests : SheetTest {
 		Assert.Contains("warrior_female_trader", SaveManager.Instance.LocalSave.persistentEquipment.equipment);
 	}
 
-	[Fact] // J36: the longhouse is upgraded for silver and stands at home; that opens new buildings, one built for silver, one out of reach.
+	[Fact] // J36, J35: the longhouse is upgraded for silver and stands at home; that opens new buildings, one built for silver that stands, one out of reach.
 	public void UpgradeAndBuildForSilver() {
 		OpenSheet(0, 300);
 		View.ShowHomePerks();
@@ -101,6 +101,7 @@ public class PurchaseTests : SheetTest {
 		Assert.Equal("Buy $80", Choose("NewBuilding", "Food Storage"));
 		Assert.Equal(70, Player.GetCareerData().money);
 		Assert.Contains(Character.homeUpgrades, b => b.id == "home_food_storage_1");
+		Assert.Equal("home_food_storage_1(Clone)", HomeUpgrade.Instance.GetCurrentBuildingObject(HomeUpgrade.UpgradeSlot.FoodStorage).name);
 		Assert.Equal("New Building", Toast.title);
 		AddBuilding();
 		Assert.Equal("Buy $140", Choose("NewBuilding", "Workshop"));

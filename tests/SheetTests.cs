@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -42,12 +41,11 @@ public abstract class SheetTest : EngineTest {
 			.Select(t => t.GetComponentInChildren<Text>(true).text).ToArray();
 	}
 
-	/// <summary>Taps a panel of a list open and presses its button; answers the button's label.</summary>
+	/// <summary>Presses a panel's title of a list to open it and presses its button; answers the button's label.</summary>
 	protected static string Choose(string list, string title) {
 		Transform panel = Sheet.transform.Find("Main/Scroll/" + list).Cast<Transform>().First(t => t.gameObject.activeSelf && t.GetComponentInChildren<Text>(true).text == title);
-		CharacterMenuDetailsPanel details = panel.GetComponent<CharacterMenuDetailsPanel>();
-		if (details != null && !panel.GetComponentsInChildren<Button>(true).Last().gameObject.activeSelf)
-			details.ToggleContentMode();
+		if (panel.GetComponent<CharacterMenuDetailsPanel>() != null && !panel.GetComponentsInChildren<Button>(true).Last().gameObject.activeSelf)
+			panel.Find("Title").GetComponent<Button>().onClick.Invoke();
 		Button button = panel.GetComponentsInChildren<Button>().Last();
 		string label = button.GetComponentInChildren<Text>(true).text;
 		button.onClick.Invoke();
@@ -162,15 +160,36 @@ public class SheetTests : SheetTest {
 		Equipment item = preview.Find("Item").GetComponentInChildren<Equipment>();
 		Assert.Equal("sword_fang", item.id);
 		Assert.Equal(preview.Find("Item").position, item.GetComponent<Renderer>().bounds.center);
+	}
 
-		CharacterRotator rotator = preview.GetComponentInChildren<CharacterRotator>();
-		Input.SetMouse(new Vector3(100, 100, 0), true);
+	[Fact] // J23: a mouse drag over the pose's rotator, seen through the sheet's camera, turns her until the release.
+	public void MouseDragTurnsThePose() {
+		OpenSheet();
+		Transform preview = Sheet.transform.Find("Preview");
+		Vector3 point = preview.GetComponentInChildren<Camera>().WorldToScreenPoint(preview.Find("Rotator").position);
+		foreach (float dx in new[] { 0f, 60f }) {
+			Input.SetMouse(point + new Vector3(dx, 0, 0), true);
+			EngineHost.Step();
+		}
+		Input.SetMouse(point + new Vector3(60, 0, 0), false);
 		EngineHost.Step();
-		rotator.OnPointerDown();
-		Input.SetMouse(new Vector3(160, 100, 0), true);
+		Input.SetMouse(point + new Vector3(120, 0, 0), false);
 		EngineHost.Step();
-		rotator.OnPointerUp();
 		Assert.Equal(330f, preview.Find("Warrior").eulerAngles.y, 2);
+	}
+
+	[Fact] // J30: the stat sheet against an opponent is drawn once opened, and no more once it has slid out after Close.
+	public void StatSheetSlidesInAndOut() {
+		CharacterStatDisplay stats = new CharacterStatDisplay(Character, Character, CharacterStatDisplay.Orientation.Right, new Texture2D(1, 1));
+		stats.Open();
+		stats.Draw();
+		Assert.Contains(GUI.Record, e => e.kind == "Label" && e.text.StartsWith("\nLevel 1"));
+		stats.Close();
+		EngineHost.Run(1);
+		stats.Draw();
+		GUI.ResetAll();
+		stats.Draw();
+		Assert.Empty(GUI.Record);
 	}
 
 	[Fact] // J30: the older info sheet lists name, level, perks and gear; tapping a line shows its details.
@@ -186,28 +205,11 @@ public class SheetTests : SheetTest {
 }
 
 public class CustomizationTests : SheetTest {
-	static Texture Icon(string name) {
-		Texture t = new Texture2D(1, 1);
-		t.name = name;
-		return t;
-	}
-
-	/// <summary>The legacy screen with a posed model, named category icons and a spot for each stand and camera.</summary>
+	/// <summary>The legacy screen, opened as the player reaching the customization spot opens it.</summary>
 	static Customization Open() {
-		Customization screen = null;
-		EngineHost.Build(() => {
-			screen = new GameObject("Customization").AddComponent<Customization>();
-			screen.character = Object.Instantiate(Resources.Load<GameObject>("CharacterModels/BasicWarriorFemale")).GetComponent<Warrior>();
-			screen.character.enabled = false;
-			screen.categoryIcons = new[] { "weapons", "shields", "hats", "beards", "", "", "necklaces", "bracelets", "", "" }.Select(Icon).ToArray();
-			screen.skinsIcon = Icon("skins");
-			screen.customizationCamera = new GameObject("CustomizationCamera").AddComponent<Camera>();
-			foreach (FieldInfo f in typeof(Customization).GetFields().Where(f => f.FieldType == typeof(Transform)))
-				f.SetValue(screen, new GameObject(f.Name).transform);
-		});
-		screen.Activate();
+		Object.FindObjectOfType<AdventureList>().customizationEntry.SendMessage("OnPlayerActivate");
 		EngineHost.Step();
-		return screen;
+		return Customization.Instace;
 	}
 
 	static void Press(string label) {
