@@ -40,10 +40,10 @@ namespace UnityEngine.EventSystems {
 	[RequireComponent(typeof(RectTransform))] public abstract class UIBehaviour : MonoBehaviour { }
 
 	public class BaseEventData { }
-	public class PointerEventData : BaseEventData { public Vector2 position; }
+	public class PointerEventData : BaseEventData { }
 	public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+	public enum EventTriggerType { PointerDown = 2, PointerUp = 3 }
 
 	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
 		[System.Serializable] public class TriggerEvent : UnityEvent { }
@@ -60,7 +60,7 @@ namespace UnityEngine.EventSystems {
 	public class EventSystem : MonoBehaviour {
 		GameObject pressed;
 		void Update() {
-			PointerEventData data = new PointerEventData { position = Input.mousePosition };
+			PointerEventData data = new PointerEventData();
 			if (Input.GetMouseButtonDown(0)) {
 				pressed = null;
 				foreach (PhysicsRaycaster r in FindObjectsOfType<PhysicsRaycaster>()) {
