@@ -10,6 +10,7 @@ using System.Reflection;
 
 namespace UnityEngine.Events {
 	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[System.Serializable]
@@ -31,6 +32,11 @@ namespace UnityEngine.Events {
 			MethodInfo m = m_Target.GetType().GetMethod(m_MethodName, BindingFlags.Instance | BindingFlags.Public, null, System.Type.EmptyTypes, null);
 			return (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), m_Target, m);
 		}
+	}
+	public class UnityEvent<T0> {
+		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
 	}
 }
 
@@ -135,7 +141,11 @@ namespace UnityEngine.UI {
 		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 	}
 	public class Toggle : Selectable {
-		public bool isOn;
+		public class ToggleEvent : UnityEvent<bool> { }
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		bool on;
+		// A change of isOn (by the game or by a press) calls the listeners, as in Unity.
+		public bool isOn { get { return on; } set { if (on == value) return; on = value; onValueChanged.Invoke(value); } }
 	}
 	public class InputField : Selectable {
 		public string text = "";
