@@ -82,7 +82,7 @@ public static class Program {
 	// The cameras that take taps (a HUD camera is in front of the world), then the main camera.
 	static List<Camera> Cameras() {
 		return Object.FindObjectsOfType<TouchToMouseEvent>().Select(x => x.touchCamera ?? x.GetComponent<Camera>())
-			.Append(Camera.main).Where(c => c != null && c.isActiveAndEnabled).Distinct().ToList();
+			.Concat(Object.FindObjectsOfType<UnityEngine.EventSystems.PhysicsRaycaster>().Select(r => r.GetComponent<Camera>())).Append(Camera.main).Where(c => c != null && c.isActiveAndEnabled).Distinct().ToList();
 	}
 
 	// The object is named by its name or by the text it shows; it is aimed at through the front-most camera that shows it
