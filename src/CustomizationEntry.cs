@@ -6,9 +6,10 @@ public class CustomizationEntry : MonoBehaviour {
 	public void OnPlayerActivate(){
 		if(Debug.isDebugBuild)
 			Debug.Log("Hitting customization");
-		if(customization.enabled)
+		if(!customization.enabled) {
+			if(Debug.isDebugBuild)
+				Debug.Log("Activating customization disabled");
 			customization.Activate();
-		else if(Debug.isDebugBuild)
-			Debug.Log("Activating customization disabled");
+		}
 	}
 }

@@ -218,7 +218,7 @@ public class CustomizationTests : SheetTest {
 		EngineHost.Step(2);
 	}
 
-	[Fact] // J24: the legacy screen hides the world camera, equips an owned item on her and the home warrior, and closes back to play.
+	[Fact] // J24: the spot opens the legacy screen, which hides the world camera, equips an owned item on her and the home warrior, closes back to play and opens again.
 	public void EquipOwnedHairAndClose() {
 		Character.equipment.Add("hat_simple");
 		GameObject worldCamera = Camera.main.gameObject;
@@ -239,6 +239,7 @@ public class CustomizationTests : SheetTest {
 		Assert.True(worldCamera.activeSelf);
 		Assert.Equal(Gamestate.Play, Game.Instance.State);
 		Assert.Contains(Debug.lines, l => l.EndsWith("end of timed event customizescreen")); // S20
+		Assert.True(Open().isActive);
 	}
 
 	[Fact] // S21: pressing the previewed item again closes its preview.

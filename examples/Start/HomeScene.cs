@@ -123,10 +123,12 @@ public static class HomeScene {
 		AdventureList list = new GameObject("AdventureList").AddComponent<AdventureList>();
 		list.customizationEntry = Box("CustomizeSpot").transform;
 		list.customizationEntry.position = new Vector3(-8, 0.5f, -2);
-		// The legacy customization screen the spot opens, far from the world: a posed model, icons named by category, its camera and spots.
+		// The legacy customization screen the spot opens (closed: disabled, as Close leaves it), far from the world: a posed
+		// model, icons named by category, its camera and spots.
 		GameObject screen = new GameObject("Customization");
 		screen.transform.position = new Vector3(0, -400, 0);
 		Customization customization = screen.AddComponent<Customization>();
+		customization.enabled = false;
 		customization.character = Object.Instantiate(Resources.Load<GameObject>("CharacterModels/BasicWarrior"), screen.transform.position, Quaternion.identity).GetComponent<Warrior>();
 		customization.character.enabled = false;
 		customization.character.transform.parent = screen.transform;
