@@ -37,6 +37,8 @@ public class PlayerController : MonoBehaviour {
 			character = home.GetComponent<CharacterMover>();
 			// At home the warrior only carries the equipment; it does not fight.
 			combatController.enabled = false;
+		}
+		if (combatController != null) {
 			combatController.InitEquipment(true);
 			SetHomeShield();
 		}

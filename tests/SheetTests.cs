@@ -20,7 +20,6 @@ public abstract class SheetTest : EngineTest {
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
 		EngineHost.Step(2);
 		Character.AutoSelectEquipment();
-		HomeWarrior.InitEquipment(true);
 	}
 
 	protected static CharacterData Character { get { return Player.GetCharacterData(); } }
