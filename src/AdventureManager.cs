@@ -336,6 +336,15 @@ public class AdventureManager : MonoBehaviour {
 		else if (current == State.Adventure && currentScreen != null) {
 			DrawScreen();
 		}
+		// The wealth panel on the screens it names as the store's origins.
+		if (current == State.Adventure)
+			WealthDisplay.DrawAdventureMode();
+		else if (current == State.Levelup)
+			WealthDisplay.DrawLevelUpMode();
+		else if (current == State.Aging)
+			WealthDisplay.Draw();
+		else if (current == State.Healing)
+			WealthDisplay.DrawHealingMode();
 	}
 
 	void DrawMessage() {

@@ -97,6 +97,7 @@ public class GoogleBillingImplementation : IBillingImplementation{
 			OverlayMessageManager.ShowMessage("purchaseFailed "+response, obj);
 			Debug.LogError("HandleGoogleIABManagerpurchaseFailedEvent"+response+"\n"+obj);
 		}
+		Store.HandlePurchaseComplete(false, obj);
 		Store.Instance.SetWaiting(false);
 	}
 

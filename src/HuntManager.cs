@@ -414,7 +414,7 @@ public class HuntManager : MonoBehaviour
 	
 	void Update()
 	{
-		if(isOpen && Input.GetKeyUp(KeyCode.Escape) && ScreenManager.RenderOnGUI)
+		if(isOpen && Input.GetKeyUp(KeyCode.Escape) && ScreenManager.RenderOnGUI && !Store.Instance.isOpen)
 		{
         	Close();
         }

@@ -68,7 +68,7 @@ public class PauseMenu : MonoBehaviour {
 
     // Update is called once per frame
     void Update () {
-		if (Game.Instance.State == Gamestate.Play && Input.GetKeyUp(KeyCode.Escape) && ! ModalDialogManager.Instance.IsPopupVisible && ! LoadingSpinner.Instance.isActiveAndEnabled) {
+		if (Game.Instance.State == Gamestate.Play && Input.GetKeyUp(KeyCode.Escape) && ! ModalDialogManager.Instance.IsPopupVisible && ! LoadingSpinner.Instance.isActiveAndEnabled && ! Store.Instance.isOpen) {
 			if (Game.IsPaused && uiRoot.activeInHierarchy) {
 				Game.IsPaused = false;
             } else if (!Game.IsPaused && ! uiRoot.activeInHierarchy && ScreenManager.RenderOnGUI) {

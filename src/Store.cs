@@ -2,8 +2,9 @@
  * The in-app store: one object kept across scenes, made on first use. It picks the billing of the
  * platform (Google Play through Prime31 on Android, the App Store stub on iOS, Unity IAP elsewhere),
  * hands the engine's messages on to it, and shows the store screen (the "Store" prefab) over the
- * current scene. Open/Close show and hide the screen, Buy starts a purchase, HandlePurchaseComplete
- * passes the billing's answer on, GetSilverWithEpic changes epic points into silver.
+ * current scene, whose cameras take no taps meanwhile. Open/Close show and hide the screen, Buy starts
+ * a purchase, HandlePurchaseComplete passes the billing's answer on, GetSilverWithEpic changes epic
+ * points into silver.
  */
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,8 @@ public class Store : MonoBehaviour {
 
 	IBillingImplementation billing;
 	GameObject screen;
+	// The cameras of the scene below, which take no taps while the store is open.
+	List<Camera> camerasBelow = new List<Camera>();
 
 	public static Store Instance {
 		get {
@@ -70,6 +73,11 @@ public class Store : MonoBehaviour {
 			store.screen.transform.parent = store.transform;
 		}
 		store.billing.StoreOpen();
+		if (!store.isOpen)
+			foreach (Camera below in FindObjectsOfType<Camera>()) {
+				below.enabled = false;
+				store.camerasBelow.Add(below);
+			}
 		store.isOpen = true;
 		store.screen.SetActive(true);
 		store.screen.GetComponentInChildren<StoreInstanceManager>().GoToStorePage(page);
@@ -86,6 +94,8 @@ public class Store : MonoBehaviour {
 			return;
 		isOpen = false;
 		screen.SetActive(false);
+		camerasBelow.ForEach(below => { if (below != null) below.enabled = true; });
+		camerasBelow.Clear();
 		if (OnExitStore != null)
 			OnExitStore();
 	}

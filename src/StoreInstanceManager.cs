@@ -277,7 +277,12 @@ public class StoreInstanceManager : MonoBehaviour
 		}
 		
 		SetDisplays();
+	}
 
+
+	//after every Update, so that the screens below see the store open and leave the Escape to it
+	private void LateUpdate()
+	{
 		if(Input.GetKeyUp(KeyCode.Escape) && ScreenManager.RenderOnGUI)
 		{
 			Close();
@@ -310,6 +315,7 @@ public class StoreInstanceManager : MonoBehaviour
 		if(button == exitButton)
 		{
 			Close();
+			return;
 		}
 		else if(button == epicToSilverButton)
 		{
@@ -321,10 +327,13 @@ public class StoreInstanceManager : MonoBehaviour
 		{
 			if(buyButtons.Contains(button) && button.message != null && button.message != string.Empty)
 			{
-				Store.Buy(Store.Instance.GetProduct(button.message));
-				currentItemDisplay.text = Store.Instance.GetProduct(button.message).name;
+				ProductContainer product = Store.Instance.GetProduct(button.message);
+				currentItemDisplay.text = product != null ? product.name : button.message;
 				transactionScreenStatus.text = "Please wait..";
 				dummyToConfirmationButton.SendMessage("OnMouseUpAsButtonCustom");
+				//a product the billing does not sell (the editor's test buttons) ends as an unpaid buy
+				if(product != null) Store.Buy(product);
+				else Store.HandlePurchaseComplete(false, button.message);
 			}
 		}
 		

@@ -53,7 +53,7 @@ public class CharacterCreationTests : BootTest {
 		Assert.False(Logged("use_epic"));
 	}
 
-	[Fact] // J14, J16: start levels cost epic points (20 for level 2, 30 more for 3); short of points the start button opens the store.
+	[Fact] // J14, J16, J94: start levels cost epic points (20 for level 2, 30 more for 3); short of points the start button opens the store page (J93).
 	public void StartLevelIsPaidInEpicPoints() {
 		SavePlayer(25, 3);
 		Boot();
@@ -65,8 +65,12 @@ public class CharacterCreationTests : BootTest {
 		Assert.Null(GameObject.Find("LevelUp"));
 		Assert.Equal("Get More €", Label("Start"));
 		Tap("Get More €");
-		Assert.Equal(new Vector3(150, 0, -10), Camera.main.transform.position);
+		Assert.Equal(new Vector3(170, 0, -10), Camera.main.transform.position);
 		Assert.False(Player.GetCharacterData().isAlive);
+		Assert.True(EngineHost.RunUntil(() => GameObject.Find("Epic Buttons").transform.childCount == 4, 10));
+		Tap("epic_points_c_3\n$0.99");
+		Assert.Equal("Failed:\nepic_points_c_3", Shown("TransactionStatus"));
+		Tap("Back");
 		Tap("Back");
 		Tap("-");
 		Tap("Start Game");

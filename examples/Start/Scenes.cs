@@ -257,9 +257,14 @@ public static class Scenes {
 		final.descObject = TextAt(finalPage, "PerkDescription", 2, 0);
 		creation.priceDisplays = new[] { TextAt(creationPage, "Price", 6, -4), TextAt(finalPage, "Price", 4, -3) };
 		final.startGameButton = creation.startGameButton = Button<GenericButton>(finalPage, "Start", 8, -4);
-		final.dummyStoreButton = Move<MoveCameraFrontButton>(new GameObject("ToStore").AddComponent<GenericButton>(), cam, storePage);
 		Move<MoveCameraFrontButton>(Button<GenericButton>(finalPage, "Back", 8, -5), cam, creation.toFirstPerkButton.GetComponent<MoveCameraFrontButton>().target);
-		Move<MoveCameraFrontButton>(Button<GenericButton>(storePage, "Back", 8, -5), cam, finalPage);
+		// The store page: the store screen (its prefab) seen and tapped through the menu camera, on its epic page;
+		// its way back, and the return after a purchase, lead to the final page.
+		GameObject store = Object.Instantiate(Resources.Load<GameObject>("Store"), storePage.position, Quaternion.identity);
+		store.transform.Find("View").gameObject.SetActive(false);
+		foreach (MoveCameraFrontButton move in store.GetComponentsInChildren<MoveCameraFrontButton>(true)) move.moveObject = cam;
+		store.GetComponent<StoreInstanceManager>().dummyBackButton.target = store.transform.Find("EpicPage/Back").GetComponent<MoveCameraFrontButton>().target = finalPage;
+		final.dummyStoreButton = Move<MoveCameraFrontButton>(new GameObject("ToStore").AddComponent<GenericButton>(), cam, store.transform.Find("EpicPage"));
 
 		// The name keyboard.
 		NameChangeMenu names = namePage.gameObject.AddComponent<NameChangeMenu>();
