@@ -74,10 +74,11 @@ public class Store : MonoBehaviour {
 		}
 		store.billing.StoreOpen();
 		if (!store.isOpen)
-			foreach (Camera below in FindObjectsOfType<Camera>()) {
-				below.enabled = false;
-				store.camerasBelow.Add(below);
-			}
+			foreach (Camera below in FindObjectsOfType<Camera>())
+				if (!below.transform.IsChildOf(store.transform)) {
+					below.enabled = false;
+					store.camerasBelow.Add(below);
+				}
 		store.isOpen = true;
 		store.screen.SetActive(true);
 		store.screen.GetComponentInChildren<StoreInstanceManager>().GoToStorePage(page);
