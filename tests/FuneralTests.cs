@@ -87,7 +87,7 @@ public class FuneralTests : EngineTest {
 	}
 
 	[Fact]
-	public void J72_TheFuneralTellsTheLifeAndLeadsToANewGame() {
+	public void J72_J2_TheFuneralTellsTheLifeAndLeadsToANewGameWithTheCharacterDead() {
 		Funeral();
 		Assert.Equal("Olaf the Mundane", Text("Name"));
 		Assert.StartsWith("Level 2 Elk Clan Pagan\nhas joined the company of his ancestors.", Text("Stats"));
@@ -100,6 +100,8 @@ public class FuneralTests : EngineTest {
 		EngineHost.Step(8);
 		Assert.Equal(PlayerData.State.GameOver, Player.GetPlayerData().playerState);
 		Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Player.Load();
+		Assert.False(Player.GetCharacterData().isAlive);
 	}
 
 	[Fact]
@@ -116,7 +118,12 @@ public class FuneralTests : EngineTest {
 		Funeral();
 		GraveyardView board = Object.FindObjectOfType<GraveyardView>();
 		Assert.Equal(new[] { "Sigrid", "Olaf" }, board.textObj.text.Split('\n').Select(l => l.Split(' ', ',')[0]));
-		board.elkButton.SendMessage("OnMouseUpAsButtonCustom");
+		// A tap on the board's button, through the scene's camera.
+		Vector3 point = Camera.main.WorldToScreenPoint(board.elkButton.GetComponent<Collider>().bounds.center);
+		Input.SetMouse(point, true);
+		EngineHost.Step();
+		Input.SetMouse(point, false);
+		EngineHost.Step(2);
 		Assert.Equal("Best Elk Characters", board.titleObj.text);
 		Assert.StartsWith("Olaf - 120 - ", board.textObj.text);
 	}
