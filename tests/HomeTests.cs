@@ -79,23 +79,17 @@ public class HomeTests : HomeTest {
 		Assert.Equal(first, row[0].transform.position);
 	}
 
-	class WealthPanel : MonoBehaviour {
-		void OnGUI() { WealthDisplay.Draw(); }
-	}
-
-	[Fact] // J40, S72, S3: the wealth panel shows the career and sees the mouse over it; Get More opens the store, not a sauna.
+	[Fact] // J40, S72, S3: the adventure screen's wealth panel shows the career and sees the mouse over it; Get More opens the store, not a sauna.
 	public void WealthPanelOpensTheStore() {
-		Career.choices.Add(1);
 		Career.money = 7;
 		LoadHome();
-		new GameObject("Wealth").AddComponent<WealthPanel>();
-		EngineHost.Step();
+		Assert.Equal(AdventureManager.State.Adventure, Manager.state);
 		Assert.Contains("Level 1 (0/" + Experience.GetExpForNextLevel(1, Career.version) + ")\n$ 7 €0\nGlory: 0 Health 1/1", GUI.Record.Select(e => e.text));
 		Input.SetMouse(new Vector3(Screen.width - 5, Screen.height - 5, 0), false);
 		Assert.True(WealthDisplay.IsMouseOver());
 		Press("Get More $/€");
 		Assert.Null(Object.FindObjectOfType<HealingScreen>());
-		Assert.Equal("wealthdisplay", Prime31.FlurryAnalytics.loggedEvents.Last(e => e.Key == "store_open").Value["origin"]);
+		Assert.Equal("adventure", Prime31.FlurryAnalytics.loggedEvents.Last(e => e.Key == "store_open").Value["origin"]);
 	}
 
 	[Fact] // J41: the last prop option whose condition holds is spawned; a memory removes an object; the banner shows the Lynx.

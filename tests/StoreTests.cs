@@ -69,6 +69,47 @@ public class StoreTests : EngineTest {
 		Assert.Equal("Please wait..", screen.transactionScreenStatus.text);
 	}
 
+	[Fact] // J93: over a screen that takes taps the store takes them alone, through its own camera; Exit closes it short of €25.
+	public void StoreScreenIsTappedThroughItsCamera() {
+		NewPlayer(0, 0);
+		Camera below = new GameObject("HudCamera").AddComponent<Camera>();
+		below.gameObject.AddComponent<TouchToMouseEvent>();
+		GameObject button = new GameObject("HudButton");
+		button.transform.position = new Vector3(0, -3, 10);
+		button.AddComponent<BoxCollider>();
+		int hudTaps = 0;
+		button.AddComponent<GenericButton>().OnButtonPress += b => hudTaps++;
+		StoreInstanceManager screen = OpenScreen(StoreInstanceManager.Page.Main);
+		Vector3 exit = Camera.main.WorldToScreenPoint(screen.exitButton.transform.position);
+		Input.SetMouse(exit, true);
+		EngineHost.Step();
+		Input.SetMouse(exit, false);
+		EngineHost.Step(2);
+		Assert.False(Store.Instance.isOpen);
+		Assert.Equal(0, hudTaps);
+		Assert.True(below.enabled);
+	}
+
+	[Fact] // J93: in the editor the test products are bought as unpaid, as any product the billing does not sell.
+	public void EditorTestProductEndsUnpaid() {
+		Application.isEditor = true;
+		NewPlayer(0, 0);
+		StoreInstanceManager screen = OpenScreen(StoreInstanceManager.Page.EpicPoints);
+		Press(BuyButton(screen, 0));
+		Assert.Equal("Failed:\nepic_points_250", screen.transactionScreenStatus.text);
+		Assert.Equal(0, Player.GetPlayerData().epicPoints);
+	}
+
+	[Fact] // J95: a declined Google Play purchase shows its failure.
+	public void DeclinedGooglePlayPurchaseShowsTheFailure() {
+		Application.platform = RuntimePlatform.Android;
+		NewPlayer(0, 0);
+		StoreInstanceManager screen = OpenScreen(StoreInstanceManager.Page.EpicPoints);
+		Press(BuyButton(screen, 0));
+		Assert.True(EngineHost.RunUntil(() => !Store.Instance.isWaiting));
+		Assert.Equal("Failed:\nUser canceled", screen.transactionScreenStatus.text);
+	}
+
 	[Fact]
 	public void J95_GooglePlayPurchaseOnAndroidCreditsAndConsumes() {
 		Application.platform = RuntimePlatform.Android;
@@ -168,6 +209,25 @@ public class StoreFromPlayTests : EngineTest {
 		EngineHost.Step(2);
 		Assert.Equal(1, Character.wounds);
 		Assert.Contains("Heal 1 wound €5", GUI.ButtonLabels());
+	}
+
+	[Fact] // J94: Escape closes the store alone: over the hunt menu, which stays, and over home play, which does not pause.
+	public void EscapeClosesOnlyTheStore() {
+		Scenes.BuildGame();
+		LoadHome();
+		HuntManager hunts = Object.FindObjectOfType<HuntManager>();
+		hunts.Activate(GameObject.Find("BearSpot").GetComponent<HuntingEntryPoint>());
+		hunts.getMoreButton.SendMessage("OnMouseUpAsButtonCustom");
+		Input.PressKey(KeyCode.Escape);
+		EngineHost.Step(2);
+		Assert.False(Store.Instance.isOpen);
+		Assert.True(hunts.isOpen);
+		hunts.cancelButton.SendMessage("OnMouseUpAsButtonCustom");
+		Store.Open("homegui");
+		Input.PressKey(KeyCode.Escape);
+		EngineHost.Step(2);
+		Assert.False(Store.Instance.isOpen);
+		Assert.False(Game.IsPaused);
 	}
 
 	static T Make<T>(string name, Transform parent = null) where T : Component {
