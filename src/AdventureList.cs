@@ -85,7 +85,7 @@ public class AdventureList : MonoBehaviour {
             return;
         }
 
-        if (!Game.IsPaused && Game.Instance.State == Gamestate.Play && !AdventureManager.Instance.enabled && !LoadingScreen.loading)
+        if (!Game.IsPaused && Game.Instance.State == Gamestate.Play && !AdventureManager.Instance.enabled && !LoadingScreen.loading && !Store.Instance.isOpen)
         {
             //Set Skin
             useGUILayout = false;

@@ -211,7 +211,7 @@ public class StoreFromPlayTests : EngineTest {
 		Assert.Contains("Heal 1 wound €5", GUI.ButtonLabels());
 	}
 
-	[Fact] // J94: Escape closes the store alone: over the hunt menu, which stays, and over home play, which does not pause.
+	[Fact] // J94: Escape closes the store alone: over the hunt menu, which stays, and over home play (its buttons hidden), which does not pause.
 	public void EscapeClosesOnlyTheStore() {
 		Scenes.BuildGame();
 		LoadHome();
@@ -224,10 +224,13 @@ public class StoreFromPlayTests : EngineTest {
 		Assert.True(hunts.isOpen);
 		hunts.cancelButton.SendMessage("OnMouseUpAsButtonCustom");
 		Store.Open("homegui");
+		EngineHost.Step();
+		Assert.DoesNotContain("Adventures", GUI.ButtonLabels());
 		Input.PressKey(KeyCode.Escape);
 		EngineHost.Step(2);
 		Assert.False(Store.Instance.isOpen);
 		Assert.False(Game.IsPaused);
+		Assert.Contains("Adventures", GUI.ButtonLabels());
 	}
 
 	static T Make<T>(string name, Transform parent = null) where T : Component {
