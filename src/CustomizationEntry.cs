@@ -6,7 +6,10 @@ public class CustomizationEntry : MonoBehaviour {
 	public void OnPlayerActivate(){
 		if(Debug.isDebugBuild)
 			Debug.Log("Hitting customization");
-		if(!customization.enabled && Debug.isDebugBuild)
-			Debug.Log("Activating customization disabled");
+		if(!customization.enabled) {
+			if(Debug.isDebugBuild)
+				Debug.Log("Activating customization disabled");
+			customization.Activate();
+		}
 	}
 }
