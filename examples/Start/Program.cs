@@ -65,9 +65,9 @@ public static class Program {
 	static string Screen() {
 		List<string> lines = new List<string> { "== scene " + SceneManager.GetActiveScene().name };
 		foreach (GUI.Entry e in GUI.Record) if (e.kind != "Texture") lines.Add("  gui " + e.kind + " \"" + Shown(e.text) + "\"");
-		// 3D texts in view of the main camera or of a camera that takes taps (a HUD camera).
+		// 3D texts (whose renderer is not turned off) in view of the main camera or of a camera that takes taps (a HUD camera).
 		List<Camera> cams = Cameras();
-		foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) if (!string.IsNullOrEmpty(t.text) && (cams.Count == 0 || cams.Any(c => OnScreen(c.WorldToScreenPoint(t.transform.position))))) lines.Add("  3d \"" + Shown(t.text) + "\" (" + t.gameObject.name + ")");
+		foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>()) if (!string.IsNullOrEmpty(t.text) && (t.GetComponent<Renderer>() == null || t.GetComponent<Renderer>().enabled) && (cams.Count == 0 || cams.Any(c => OnScreen(c.WorldToScreenPoint(t.transform.position))))) lines.Add("  3d \"" + Shown(t.text) + "\" (" + t.gameObject.name + ")");
 		foreach (UnityEngine.UI.Text t in Object.FindObjectsOfType<UnityEngine.UI.Text>()) if (!string.IsNullOrEmpty(t.text)) lines.Add("  ui \"" + Shown(t.text) + "\" (" + t.gameObject.name + ")");
 		foreach (UnityEngine.UI.Toggle t in Object.FindObjectsOfType<UnityEngine.UI.Toggle>()) {
 			UnityEngine.UI.Text label = t.GetComponentInChildren<UnityEngine.UI.Text>();
