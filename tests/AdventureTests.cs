@@ -35,15 +35,6 @@ public abstract class HomeTest : EngineTest {
 		Career.adventures.Add(45);
 	}
 
-	/// <summary>A tap on the object as the device gives it: press and release over it, seen through the main camera.</summary>
-	protected static void Tap(GameObject target) {
-		Vector3 point = Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
-		Input.SetMouse(point, true);
-		EngineHost.Step();
-		Input.SetMouse(point, false);
-		EngineHost.Step(2);
-	}
-
 	protected static void Press(string label) {
 		Assert.Contains(label, GUI.ButtonLabels());
 		GUI.QueuePress(label);

@@ -28,6 +28,15 @@ public abstract class EngineTest : IDisposable {
 		UnityEngine.Random.InitState(12345);
 	}
 
+	/// <summary>A tap on the object as the device gives it: press and release over it, seen through the main camera.</summary>
+	protected static void Tap(GameObject target) {
+		Vector3 point = Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
+		Input.SetMouse(point, true);
+		EngineHost.Step();
+		Input.SetMouse(point, false);
+		EngineHost.Step(2);
+	}
+
 	static void RestoreStatics() {
 		if (startStatics == null) {
 			startStatics = new List<KeyValuePair<FieldInfo, object>>();

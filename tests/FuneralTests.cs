@@ -118,12 +118,7 @@ public class FuneralTests : EngineTest {
 		Funeral();
 		GraveyardView board = Object.FindObjectOfType<GraveyardView>();
 		Assert.Equal(new[] { "Sigrid", "Olaf" }, board.textObj.text.Split('\n').Select(l => l.Split(' ', ',')[0]));
-		// A tap on the board's button, through the scene's camera.
-		Vector3 point = Camera.main.WorldToScreenPoint(board.elkButton.GetComponent<Collider>().bounds.center);
-		Input.SetMouse(point, true);
-		EngineHost.Step();
-		Input.SetMouse(point, false);
-		EngineHost.Step(2);
+		Tap(board.elkButton.gameObject);
 		Assert.Equal("Best Elk Characters", board.titleObj.text);
 		Assert.StartsWith("Olaf - 120 - ", board.textObj.text);
 	}

@@ -91,7 +91,7 @@ public static class Program {
 		point = Vector3.zero;
 		List<Camera> cams = Cameras();
 		Collider[] found = Object.FindObjectsOfType<Collider>()
-			.Where(x => x.gameObject.name == name || x.GetComponentsInChildren<TextMesh>().Any(t => t.text == name || Shown(t.text) == name)).ToArray();
+			.Where(x => x.gameObject.name == name || x.GetComponentsInChildren<TextMesh>().Any(t => Shown(t.text) == name)).ToArray();
 		foreach (bool hitFirst in new[] { true, false })
 			foreach (Collider c in found)
 				foreach (Camera cam in cams) {
@@ -140,7 +140,7 @@ public static class Program {
 	static void Press(string label) {
 		foreach (UnityEngine.UI.Selectable b in Object.FindObjectsOfType<UnityEngine.UI.Selectable>()) {
 			UnityEngine.UI.Text t = b.GetComponentInChildren<UnityEngine.UI.Text>();
-			if (!b.interactable || !(b.gameObject.name == label || (t != null && (t.text == label || Shown(t.text) == label)))) continue;
+			if (!b.interactable || !(b.gameObject.name == label || (t != null && Shown(t.text) == label))) continue;
 			if (b is UnityEngine.UI.Button) { ((UnityEngine.UI.Button)b).onClick.Invoke(); return; }
 			if (b is UnityEngine.UI.Toggle) { ((UnityEngine.UI.Toggle)b).isOn = !((UnityEngine.UI.Toggle)b).isOn; return; }
 		}

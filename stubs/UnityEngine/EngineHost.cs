@@ -74,7 +74,7 @@ namespace UnityEngine {
 
 		/// <summary>Destroys every object and clears scenes, time, coroutines and invokes.</summary>
 		public static void Reset() {
-			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			DestroyRoots();
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); deferred.Clear();
 			deferDepth = 0; errors.Clear();
 			Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f; Time.timeScale = 1f; Time.frameCount = 0;
@@ -113,8 +113,9 @@ namespace UnityEngine {
 		/// <summary>Quits as the player does: OnApplicationQuit to every script, then every object is disabled and destroyed.</summary>
 		public static void Quit() {
 			SendApplicationMessage("OnApplicationQuit", null);
-			foreach (GameObject go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
+			DestroyRoots();
 		}
+		static void DestroyRoots() { foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go); }
 
 		internal static IEnumerable<GameObject> SceneObjects() { return objects.Where(o => !o.destroyed && !o.isAsset); }
 		internal static void Register(GameObject go) { objects.Add(go); }

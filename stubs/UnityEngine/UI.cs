@@ -66,7 +66,6 @@ namespace UnityEngine.EventSystems {
 	public class EventSystem : MonoBehaviour {
 		GameObject pressed;
 		void Update() {
-			PointerEventData data = new PointerEventData();
 			if (Input.GetMouseButtonDown(0)) {
 				pressed = null;
 				foreach (PhysicsRaycaster r in FindObjectsOfType<PhysicsRaycaster>()) {
@@ -75,11 +74,11 @@ namespace UnityEngine.EventSystems {
 					if (cam.isActiveAndEnabled && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane)) { pressed = hit.collider.gameObject; break; }
 				}
 				IPointerDownHandler down = Handler<IPointerDownHandler>(pressed);
-				if (down != null) down.OnPointerDown(data);
+				if (down != null) down.OnPointerDown(new PointerEventData());
 			}
 			if (Input.GetMouseButtonUp(0) && pressed) {
 				IPointerUpHandler up = Handler<IPointerUpHandler>(pressed);
-				if (up != null) up.OnPointerUp(data);
+				if (up != null) up.OnPointerUp(new PointerEventData());
 				pressed = null;
 			}
 		}
