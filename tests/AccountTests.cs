@@ -15,8 +15,6 @@ public abstract class ServerTest : EngineTest {
 	protected const string email = "warrior@example.com", password = "longenough1";
 
 	protected ServerTest() {
-		// Requests of the test before (a fight's leaderboard score) end before the server starts afresh.
-		for (int i = 0; i < 400 && WWW.pendingRequests > 0; i++) System.Threading.Thread.Sleep(5);
 		server.state = new LocalServer.State();
 		server.Outbox.Clear();
 		CognitoCloud.Folder = Path.Combine(dataPath, "cloud");

@@ -16,6 +16,9 @@ public abstract class EngineTest : IDisposable {
 	static List<KeyValuePair<FieldInfo, object>> startStatics;
 
 	protected EngineTest() {
+		// Web requests of the test before (a fight's leaderboard score) end first: the statics restored below
+		// include WWW's count of pending requests, and a server test's server then starts afresh.
+		for (int i = 0; i < 400 && WWW.pendingRequests > 0; i++) System.Threading.Thread.Sleep(5);
 		EngineHost.Reset();
 		RestoreStatics();
 		dataPath = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
