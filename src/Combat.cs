@@ -14,7 +14,8 @@ using UnityEngine.SceneManagement;
 
 public class Combat : MonoBehaviour {
 	public static Combat Instance { get; private set; }
-	public static Gamestate state { get; private set; }
+	// Outside a fight the state reads Over, never a fight's intro or play.
+	public static Gamestate state { get; private set; } = Gamestate.Over;
 	public static event Action OnLoadCombat;
 
 	public Warrior warriorOne;
@@ -75,8 +76,10 @@ public class Combat : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		if (Instance == this)
+		if (Instance == this) {
 			Instance = null;
+			state = Gamestate.Over;
+		}
 	}
 
 	/// <summary>

@@ -5,7 +5,9 @@ using Xunit;
 
 public class SettingsTests : BootTest {
 	[Fact] // J112, J113: Escape at home pauses into the menu; its switches keep the settings; Title Menu goes back to the title.
+	// A debug build offers the fight cheats (J118) in a fight alone.
 	public void PauseMenuSettingsAndReturnToTitle() {
+		Debug.isDebugBuild = true;
 		SaveLivingCharacter();
 		Boot("Home");
 		Game.Instance.State = Gamestate.Play;
@@ -16,6 +18,8 @@ public class SettingsTests : BootTest {
 		Assert.False(ScreenManager.RenderOnGUI);
 		Assert.Equal("Sword & Glory v" + GameVersion.VersionInfo.versionCode, GameObject.Find("versionText").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.True(GameObject.Find("soundsToggle").GetComponent<UnityEngine.UI.Toggle>().isOn);
+		Assert.Null(GameObject.Find("winFightButton"));
+		Assert.Null(GameObject.Find("aiCheatToggle"));
 		pause.SoundsOn(false);
 		pause.MusicOn(false);
 		pause.ReplaysOn(true);

@@ -146,9 +146,9 @@ public static class HomeScene {
 		// The player's character.
 		// It stands on the ground at the spawn point (the controller's feet are one unit below its centre).
 		PlayerController controller = new GameObject("PlayerController").AddComponent<PlayerController>();
-		controller.transform.position = home.playerSpawnPos.position;
 		GameObject character = new GameObject("PlayerCharacter");
 		character.transform.parent = controller.transform;
+		controller.transform.position = home.playerSpawnPos.position;
 		character.AddComponent<CharacterController>();
 		Animation animation = character.AddComponent<Animation>();
 		CharacterMover mover = character.AddComponent<CharacterMover>();
