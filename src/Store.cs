@@ -22,7 +22,7 @@ public class Store : MonoBehaviour {
 
 	IBillingImplementation billing;
 	GameObject screen;
-	// The cameras of the scene below, which take no taps while the store is open.
+	// The cameras of the scene below that were on, which take no taps while the store is open.
 	List<Camera> camerasBelow = new List<Camera>();
 
 	public static Store Instance {
@@ -75,7 +75,7 @@ public class Store : MonoBehaviour {
 		store.billing.StoreOpen();
 		if (!store.isOpen)
 			foreach (Camera below in FindObjectsOfType<Camera>())
-				if (!below.transform.IsChildOf(store.transform)) {
+				if (below.enabled && !below.transform.IsChildOf(store.transform)) {
 					below.enabled = false;
 					store.camerasBelow.Add(below);
 				}
