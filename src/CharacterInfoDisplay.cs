@@ -112,26 +112,26 @@ public class CharacterInfoDisplay {
 		if (warrior.shield) {
 			
 			if (selection == data.perks.Count + 1) {
-				GUI.Box (new Rect(staticTextArea.width * 0.5f - lineHeight * 6f, lineHeight * (((isPlayer ? playerLines : 0 ))+ 3 + data.perks.Count + 2),
+				GUI.Box (new Rect(staticTextArea.width * 0.5f - lineHeight * 6f, lineHeight * (((isPlayer ? playerLines : 0 ))+ 3 + data.perks.Count + (warrior.weapon ? 2 : 1)),
 				                  lineHeight * 12f, lineHeight), string.Empty, "selected");
 			}
-			if (warrior.weapon && warrior.shield) {
-				if (GUI.Button (new Rect(staticTextArea.width * 0.5f - lineHeight * 6f, lineHeight * (((isPlayer ? playerLines : 0 ))+ 3 + data.perks.Count + 2),
-				                  lineHeight * 12f, lineHeight), string.Empty, "perkButtonInvisible")) {
-					
-					selection = data.perks.Count + 1;
-					Perk p = warrior.shield.GetComponent<Equipment>().GetPerk();
-					detailText = p.description + "\n\n" + Perk.GetEffectText(p);
-				}
+			if (GUI.Button (new Rect(staticTextArea.width * 0.5f - lineHeight * 6f, lineHeight * (((isPlayer ? playerLines : 0 ))+ 3 + data.perks.Count + (warrior.weapon ? 2 : 1)),
+			                  lineHeight * 12f, lineHeight), string.Empty, "perkButtonInvisible")) {
+				
+				selection = data.perks.Count + 1;
+				Perk p = warrior.shield.GetComponent<Equipment>().GetPerk();
+				detailText = p.description + "\n\n" + Perk.GetEffectText(p);
 			}
 		}
 		
+		// The extra items follow the blank line and the weapon and shield lines that are shown.
+		int equipmentLine = 3 + data.perks.Count + ((warrior.weapon || warrior.shield) ? 1 : 0) + (warrior.weapon ? 1 : 0) + (warrior.shield ? 1 : 0);
 		for (int i = 0; i < equipmentList.Count; i++) {
 			if (selection == data.perks.Count + 2 + i) {
-				GUI.Box (new Rect(staticTextArea.width * 0.5f - lineHeight * 6f, lineHeight * (((isPlayer ? playerLines : 0 ))+ 3 + data.perks.Count + 3 + i),
+				GUI.Box (new Rect(staticTextArea.width * 0.5f - lineHeight * 6f, lineHeight * (((isPlayer ? playerLines : 0 ))+ equipmentLine + i),
 				                  lineHeight * 12f, lineHeight), string.Empty, "selected");
 			}
-			if (GUI.Button (new Rect(staticTextArea.width * 0.5f - lineHeight * 6f, lineHeight * (((isPlayer ? playerLines : 0 ))+ 3 + data.perks.Count + 3 + i),
+			if (GUI.Button (new Rect(staticTextArea.width * 0.5f - lineHeight * 6f, lineHeight * (((isPlayer ? playerLines : 0 ))+ equipmentLine + i),
 				                  lineHeight * 12f, lineHeight), string.Empty, "perkButtonInvisible")) {
 				
 				selection = data.perks.Count + 2 + i;

@@ -200,6 +200,16 @@ public class SheetTests : SheetTest {
 		string[] labels = GUI.Record.Where(e => e.kind == "Label").Select(e => e.text).ToArray();
 		Assert.Contains("Ylva\nLevel 1\n\nElk Clan\nPagan\nLoner\n\nBasic Sword\nBasic Shield\nHood", labels);
 		Assert.Contains(labels, l => l.StartsWith(Perk.Get("elk_clan").description));
+
+		// A warrior not yet holding a weapon or shield lists its kit as items; the last one's button sits on its line.
+		Warrior unarmed = CharacterFactory.Instance.GetPoseCharacter(Character).GetComponent<Warrior>();
+		unarmed.Init();
+		GUI.ResetAll();
+		new CharacterInfoDisplay(unarmed, new Rect(0, 0, 400, 600)).DrawStatic();
+		GUI.Entry list = GUI.Record.Single(e => e.kind == "Label" && e.style == "perkliststring");
+		string[] lines = list.text.Split('\n');
+		Assert.Equal("Hood", lines[8]);
+		Assert.Equal(8f, (GUI.Record.Last(e => e.kind == "Button").rect.y - list.rect.y) / (list.rect.height / lines.Length), 3);
 	}
 }
 
