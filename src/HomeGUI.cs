@@ -308,10 +308,10 @@ public class HomeGUI : MonoBehaviour
 			epicText.text = "€" + Player.GetPlayerData().epicPoints; 
 
 			// The heal button is kept shown while wounds are above zero and hidden otherwise.
-			if (Player.GetCharacterData().wounds > 0 && !healButton.gameObject.activeInHierarchy) {
+			if (healButton && Player.GetCharacterData().wounds > 0 && !healButton.gameObject.activeInHierarchy) {
 				healButton.gameObject.SetActive(true);
 			}
-			else if (Player.GetCharacterData().wounds <= 0 && healButton.gameObject.activeInHierarchy) {
+			else if (healButton && Player.GetCharacterData().wounds <= 0 && healButton.gameObject.activeInHierarchy) {
 				healButton.gameObject.SetActive(false);
 			}
 

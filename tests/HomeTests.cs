@@ -93,11 +93,12 @@ public class HomeTests : HomeTest {
 		Assert.Equal(AdventureManager.State.Normal, Manager.state);
 	}
 
-	[Fact] // J40, S36: a heart per health, empty ones for wounds; more health rebuilds the row where it stood.
+	[Fact] // J40, S36: a heart per health, empty ones for wounds; more health rebuilds the row where it stood (also with no heal button).
 	public void HeartsFollowHealthAndWounds() {
 		Career.choices.Add(1);
 		LoadHome();
 		EngineHost.Run(0.2f);
+		Object.FindObjectOfType<HomeGUI>().healButton = null;
 		HealthDisplay hearts = Object.FindObjectOfType<HealthDisplay>();
 		Vector3 first = hearts.GetComponentsInChildren<MeshFilter>()[0].transform.position;
 		Assert.Equal(1, hearts.heartCount);
