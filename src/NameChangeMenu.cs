@@ -83,5 +83,6 @@ public class NameChangeMenu : MonoBehaviour {
 	
 	private void Cancel(){
 		characterName = creationManager.tempChar.name;
+		nameObject.text = characterName;
 	}
 }

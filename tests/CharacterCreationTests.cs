@@ -111,6 +111,7 @@ public class CharacterCreationTests : BootTest {
 		Tap("A");
 		Tap("Cancel");
 		Assert.Equal("Halfdanxxxxxxxxxxxx", Creation.tempChar.name);
+		Assert.Equal("Halfdanxxxxxxxxxxxx", Object.FindObjectOfType<NameChangeMenu>().nameObject.text);
 	}
 
 	[Fact] // J16: a random name; reusing equipment is offered only when the last character had more than the basic kit.
