@@ -50,6 +50,10 @@ public class CharacterMenuDetailsPanel : MonoBehaviour {
             sizeAction = SetHeightNoNotify;
         }
 
+        if (sizeTween != null) {
+            LeanTween.cancel(sizeTween.uniqueId);
+        }
+
         if (showFullInfo) {
             sizeTween = LeanTween.value(gameObject, sizeAction, currentHeight, fullHeight, 0.3f);
             sizeTween.setEase(LeanTweenType.easeOutCirc);

@@ -50,7 +50,7 @@ public class MainMenu : MonoBehaviour
             }
         }
 
-		if (Debug.isDebugBuild)
+		if (!Debug.isDebugBuild)
 		{
 			for (int k = 0; k < testObjects.Length; k++)
 			{
@@ -88,8 +88,10 @@ public class MainMenu : MonoBehaviour
 
 	void OnEnable()
 	{
-		showAchievementsButton.gameObject.SetActive(SocialManager.ActiveSocialInterface != SocialManager.SocialInterface.None);
-		showLeaderboardsButton.gameObject.SetActive(SocialManager.ActiveSocialInterface != SocialManager.SocialInterface.None);
+		if (showAchievementsButton != null)
+			showAchievementsButton.gameObject.SetActive(SocialManager.ActiveSocialInterface != SocialManager.SocialInterface.None);
+		if (showLeaderboardsButton != null)
+			showLeaderboardsButton.gameObject.SetActive(SocialManager.ActiveSocialInterface != SocialManager.SocialInterface.None);
 
         if(showAchievementsButton != null)
             showAchievementsButton.OnButtonPress += RegisterButtonHit;

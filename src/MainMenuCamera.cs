@@ -26,7 +26,7 @@ public class MainMenuCamera : MonoBehaviour
 	/// </summary>
 	public List<CameraHighlightPosition> _positions { get; private set; }
 
-	void Awake()
+	void OnEnable()
 	{
 		Instance = this;
 	}

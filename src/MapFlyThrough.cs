@@ -14,6 +14,10 @@ public class MapFlyThrough : MonoBehaviour
     {
         if(index >= 0 && index < details.Length)
         {
+            if (selected)
+            {
+                selected.SetActive(false);
+            }
             selected = details[index];
             selected.SetActive(true);
         }
