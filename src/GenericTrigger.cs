@@ -146,7 +146,7 @@ public class GenericTrigger : MonoBehaviour {
         }
 
         // Cooldown
-        if (cooldown > 0 && Time.time < LastActivationTime + cooldown) {
+        if (cooldown > 0 && ActivationCount > 0 && Time.time < LastActivationTime + cooldown) {
             // Example: with cooldown 2 and the last activation at 5.0 s, a call at 6.5 s returns
             // here because 6.5 < 7.0, and a call at 7.0 s goes on. A blocked call does not update
             // LastActivationTime, so repeated contacts do not lengthen the wait.
@@ -162,9 +162,9 @@ public class GenericTrigger : MonoBehaviour {
 
         // Using Collider if option is set
         if (useColliderAsTarget) {
-            // Targets the GameObject of the Rigidbody the contacting collider is attached to, not
-            // the collider's own GameObject.
-            targetObjects = new UnityEngine.Object[] { col.attachedRigidbody.gameObject };
+            // Targets the GameObject of the Rigidbody the contacting collider is attached to, or the
+            // collider's own GameObject when it has no Rigidbody (a static collider).
+            targetObjects = new UnityEngine.Object[] { col.attachedRigidbody != null ? col.attachedRigidbody.gameObject : col.gameObject };
         } else {
             if (targets == null || targets.Length == 0) {
                 // With no targets set, this component itself is the target, and the loop below
