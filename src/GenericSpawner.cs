@@ -176,9 +176,9 @@ public class GenericSpawner : MonoBehaviour
     private IEnumerator SpawnAmountAtCoroutine(int amount, Transform location)
 	{
 		int spawned = 0;
-		// spawnCount is the lifetime total, while spawned counts this call only. With amount 3 and
-		// spawnCount 0 the loop spawns 3; with spawnCount already 3 it spawns none.
-		while (spawnCount < amount || amount < 0)
+		// spawned counts this call only, while spawnCount is the lifetime total that maxAmount limits.
+		// With amount 3 the loop spawns 3, whatever spawnCount already is, unless maxAmount stops it.
+		while (spawned < amount || amount < 0)
 		{
 			if (maxAmount >= 0 && spawnCount >= maxAmount)
 				break;

@@ -14,7 +14,7 @@ public class HuntTests : HomeTest {
 		Assert.True(salmon.GetRewardMoney() > 10);
 	}
 
-	[Fact] // J124: a job runs its routine on the JobManager; the spawner reports the end once (S31).
+	[Fact] // J124: a job runs its routine on the JobManager; the spawner reports the end once (S31); a second batch spawns its full amount.
 	public void SpawnerJobStopsOnce() {
 		GenericSpawner spawner = new GameObject("Spawner").AddComponent<GenericSpawner>();
 		spawner.objectToSpawn = new GameObject("Fish");
@@ -27,6 +27,10 @@ public class HuntTests : HomeTest {
 		EngineHost.Run(1f);
 		Assert.Equal(2, spawner.spawnCount);
 		Assert.Equal(1, stops);
+		spawner.SpawnAmount(2);
+		EngineHost.Run(1f);
+		Assert.Equal(4, spawner.spawnCount);
+		Assert.Equal(2, stops);
 	}
 
 	[Fact] // J68, J69, S39: a tap on the fishing spot opens the hunt menu; Hunt! pays a catch and removes the spot; OK closes it.
