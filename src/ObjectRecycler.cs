@@ -79,15 +79,14 @@ public class ObjectRecycler {
     /// </summary>
     /// <param name="objectToFree"> object to free. </param>
     public void FreeObject(GameObject objectToFree) {
-        // Listeners are told first, so the counts they receive are taken while this object is
-        // still active.
-        this.FireRecycleEvent();
         // let the gameObject deal with itself when being recycled
         objectToFree.BroadcastMessage("OnRecycle", SendMessageOptions.DontRequireReceiver);
         // Detaching from any parent keeps the instance from being destroyed along with a former
         // parent, and its free state then depends only on its own active flag.
         objectToFree.transform.parent = null;
         objectToFree.SetActive(false);
+        // Listeners are told once the object is inactive, so the free count they receive includes it.
+        this.FireRecycleEvent();
 
         // Zeroing both velocities keeps a reused instance from carrying on its old motion when it
         // is next activated.
