@@ -46,7 +46,7 @@ public static class Text {
 		if(textTable == null)
 			textTable = new Dictionary<string, string>();
 		
-		string[] poLines = file.text.Split('\n');
+		string[] poLines = file.text.Replace("\r\n", "\n").Split('\n');
 		
 		string msgid = null;
 		string msgstr = null;

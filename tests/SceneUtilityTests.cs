@@ -5,12 +5,13 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 public class SceneUtilityTests : EngineTest {
-	// J108, J109: a .po file under Resources becomes the language table; a localized TextMesh follows it.
+	// J108, J109: a .po file under Resources becomes the language table (Windows line endings too); a localized TextMesh follows it.
 	[Fact]
 	public void LanguageFileTranslatesLocalizedTextMesh() {
 		string resources = Path.Combine(dataPath, "Resources");
 		Directory.CreateDirectory(Path.Combine(resources, "Languages"));
 		File.WriteAllText(Path.Combine(resources, "Languages", "de.po.txt"), "msgid \"Victory\"\nmsgstr \"Sieg\"\n\n");
+		File.WriteAllText(Path.Combine(resources, "Languages", "de-win.po.txt"), "msgid \"Defeat\"\r\nmsgstr \"Niederlage\"\r\n\r\n");
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
 		try {
 			GameObject go = new GameObject("label");
@@ -22,6 +23,8 @@ public class SceneUtilityTests : EngineTest {
 			Assert.Equal("Sieg", go.GetComponent<TextMesh>().text);
 			Assert.Equal("Defeat", Localization.Text.Get("Defeat"));
 			Assert.False(Localization.Text.AddLanguageFile("missing"));
+			Assert.True(Localization.Text.AddLanguageFile("de-win"));
+			Assert.Equal("Niederlage", Localization.Text.Get("Defeat"));
 		} finally {
 			Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
 			Localization.Text.LoadLanguage(null);
@@ -62,7 +65,8 @@ public class SceneUtilityTests : EngineTest {
 		Assert.Null(GameObject.Find("b"));
 	}
 
-	// J124: the recycler hands out inactive copies, grows when all are in use and takes freed ones back.
+	// J124: the recycler hands out inactive copies, grows when all are in use and takes freed ones back;
+	// its listeners get the counts after each change.
 	[Fact]
 	public void ObjectRecyclerReusesFreedObjects() {
 		GameObject template = new GameObject("bullet");
@@ -70,9 +74,28 @@ public class SceneUtilityTests : EngineTest {
 		GameObject a = pool.NextFree(), b = pool.NextFree(), c = pool.NextFree();
 		Assert.True(a.activeSelf && b.activeSelf && c.activeSelf);
 		Assert.NotSame(a, c);
+		string counts = null;
+		pool.OnObjectRecyclerChanged += (available, total) => counts = available + "/" + total;
 		pool.FreeObject(b);
 		Assert.False(b.activeSelf);
+		Assert.Equal("1/3", counts);
 		Assert.Same(b, pool.NextFree());
+	}
+
+	// J124: a trigger that targets the contacting collider acts on a collider without a rigidbody (a walking character).
+	[Fact]
+	public void TriggerActsOnTheContactingCollider() {
+		GameObject zone = new GameObject("zone");
+		zone.AddComponent<BoxCollider>().isTrigger = true;
+		GenericTrigger trigger = zone.AddComponent<GenericTrigger>();
+		trigger.useColliderAsTarget = true;
+		trigger.action = GenericTrigger.Mode.Deactivate;
+		GameObject walker = new GameObject("walker");
+		walker.transform.position = new Vector3(-3f, 0f, 0f);
+		walker.AddComponent<CharacterController>().Move(new Vector3(3f, 0f, 0f));
+		Assert.Equal(1, trigger.ActivationCount);
+		Assert.False(walker.activeSelf);
+		Assert.True(zone.activeSelf);
 	}
 
 	// J47: attack names, damages and stamina costs come from the tables; Reset re-arms an attack.
