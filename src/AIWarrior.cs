@@ -685,7 +685,7 @@ public class AIWarrior : MonoBehaviour {
 
         if (difficulty > UnityEngine.Random.Range(1, 12)) {
             if (fastAttackDom < -.1f) {
-                prefs[AIAction.AttackFast] /= -(.5f + fastAttackDom);
+                prefs[AIAction.AttackFast] /= (.5f - fastAttackDom);
                 prefs[AIAction.AttackPower] *= 1 - (fastAttackDom) * .25f;
                 prefs[AIAction.AttackCarefulFast] /= 1 - (fastAttackDom) * .25f;
                 prefs[AIAction.AttackCarefulPower] /= 1 - (fastAttackDom) * .25f;
@@ -697,28 +697,28 @@ public class AIWarrior : MonoBehaviour {
             }
 
             if (powerAttackDom < -.1f) {
-                prefs[AIAction.AttackPower] /= -(.5f + powerAttackDom);
+                prefs[AIAction.AttackPower] /= (.5f - powerAttackDom);
             }
             else if (powerAttackDom > .1f) {
                 prefs[AIAction.AttackPower] *= (.5f + powerAttackDom);
             }
 
             if (cFastAttackDom < -.1f) {
-                prefs[AIAction.AttackCarefulFast] /= -(.5f + cFastAttackDom);
+                prefs[AIAction.AttackCarefulFast] /= (.5f - cFastAttackDom);
             }
             else if (cFastAttackDom > .1f) {
                 prefs[AIAction.AttackCarefulFast] *= (.5f + cFastAttackDom);
             }
 
             if (cPowerAttackDom < -.1f) {
-                prefs[AIAction.AttackCarefulPower] /= -(.5f + cPowerAttackDom);
+                prefs[AIAction.AttackCarefulPower] /= (.5f - cPowerAttackDom);
             }
             else if (cPowerAttackDom > .1f) {
                 prefs[AIAction.AttackCarefulPower] *= (.5f + cPowerAttackDom);
             }
 
             if (bashDom < -.1f) {
-                prefs[AIAction.Bash] /= (.5f + bashDom);
+                prefs[AIAction.Bash] /= (.5f - bashDom);
             }
             else if (bashDom > .1f) {
                 prefs[AIAction.Bash] *= (.5f + bashDom);

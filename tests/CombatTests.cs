@@ -69,6 +69,24 @@ public class CombatTests : ArenaTest {
 		Assert.True(EngineHost.RunUntil(() => combat.warriorTwo.state == Warrior.State.Attacking || combat.warriorTwo.IsGuardUp, 1800));
 	}
 
+	[Fact] // J43: at difficulty 13 dominance always weighs the opponent's choice; a tier less makes an attack rarer, never impossible.
+	public void J43_AnOpponentDominatedByATierStillBashes() {
+		CharacterData hero = Character("Hero", 7);
+		hero.AddPerk("warrior");
+		BuildArena(hero, Character("Foe", 7));
+		StartFight();
+		Warrior player = combat.warriorOne, foe = combat.warriorTwo;
+		float defense = player.combatData.defense;
+		int bashes = 0;
+		for (int i = 0; i < 6000 && Combat.state == Gamestate.Play; i++) {
+			player.combatData.defense = defense;
+			bool attacking = foe.state == Warrior.State.Attacking;
+			EngineHost.Step();
+			if (!attacking && foe.state == Warrior.State.Attacking && foe.attack.type == Attack.Type.Bash) bashes++;
+		}
+		Assert.True(bashes > 0);
+	}
+
 	[Fact]
 	public void J45_J44_TapAttacksFastAndTheHitLandsOnTheOpponent() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
