@@ -580,12 +580,17 @@ public class Perk
 			int price2 = 0;
 			for (int i = 0; i < defaultPerkList.Count; i++) {
 				price = UnlockManager.GetPerkPrice (defaultPerkList [i].id, Player.Instance.totalStats.totalGlory);
+				added = false;
 				for (int o = orderedPerkList.Count - 1; o >= 0; o--) {
 					price2 = UnlockManager.GetPerkPrice (orderedPerkList [o].id, Player.Instance.totalStats.totalGlory);
 					if (price2 < price) {
 						orderedPerkList.Insert (o + 1, defaultPerkList [i]);
+						added = true;
 						break;
 					}
+				}
+				if (!added) {
+					orderedPerkList.Insert (0, defaultPerkList [i]);
 				}
 			}
 
@@ -1691,7 +1696,7 @@ public class Perk
 			if (opponent != null) {
 				for (int i = 0; i < opponent.selectedEquipment.Count; i++) {
 					if (opponent.selectedEquipment[i].Contains("mace_")) {
-						active = defaultValue;
+						active = true;
 						break;
 					}
 				}

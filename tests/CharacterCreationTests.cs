@@ -181,6 +181,12 @@ public class CharacterCreationTests : BootTest {
 		Assert.Contains("defender_of_traditions", ids);
 		Assert.DoesNotContain("student_of_dogma", ids);
 		Assert.DoesNotContain("stable", ids);
+		// With no lifetime glory the glory-locked perks have a price: once every free perk is taken, they still show.
+		EngineHost.Build(() => new GameObject("SaveManager").AddComponent<SaveManager>());
+		Player.Load();
+		while (Perk.GetPerkList(pagan).Any(p => !UnlockManager.IsLockedPerk(p, 0)))
+			pagan.perks.AddRange(Perk.GetPerkList(pagan).Where(p => !UnlockManager.IsLockedPerk(p, 0)).Select(p => p.id));
+		Assert.Contains("fighting_style_aggressive", Perk.GetPerkList(pagan).Select(p => p.id));
 		Assert.Equal("+3 Defense VS Christian", Perk.GetEffectText("defender_of_traditions"));
 		Assert.EndsWith(" when fighting for Survival", Perk.GetEffectText("for_survival"));
 		Assert.EndsWith(" when fighting for worldliness", Perk.GetEffectText("for_worldly"));
