@@ -466,6 +466,9 @@ public class LifeTitleFactory {
             return lifeTitle;
         }
 
+        if (motivation == Adventure.Tag.Nothing)
+            return new LifeTitle("the Mundane", 0);
+
         if (motivation == Adventure.Tag.MotivationChristian)
         {
             if (gloryTier == 1)
