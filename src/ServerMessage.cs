@@ -70,7 +70,7 @@ public class ServerMessage : MonoBehaviour
 		#endif
 
 		#if UNITY_IOS
-		platform = "android";
+		platform = "ios";
 		#endif
 
 		WWWForm form = new WWWForm();

@@ -96,6 +96,7 @@ public abstract class ServerTest : EngineTest {
 public class AccountTests : ServerTest {
 	[Fact]
 	public void J87_AccountIsCreatedThenVerifiedAndKeptEncrypted() {
+		NewPlayer();
 		Authenticator.Init();
 		string tokenFrom = null;
 		Action<string, string> acquired = (provider, token) => tokenFrom = provider;
@@ -106,6 +107,7 @@ public class AccountTests : ServerTest {
 			Wait(() => created);
 			Assert.True(Authenticator.HasLoggedIn);
 			Assert.False(Authenticator.IsVerified);
+			Assert.False(SaveManager.Instance.IsAuthenticated);
 			Assert.Equal(email, server.Outbox.Single().to);
 			OpenVerificationLink();
 			Authenticator.SilentLogin(true, false);

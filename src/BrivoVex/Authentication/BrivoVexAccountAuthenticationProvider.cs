@@ -133,7 +133,7 @@ using SelsavexAPI = SwordAndGlory.Server.API;
                     _storedCredentials.hasLoggedIn = true;
                     SaveState();
                     if (CognitoTokenAcquiredHandler != null)
-                        CognitoTokenAcquiredHandler(response.accessToken);
+                        CognitoTokenAcquiredHandler(_storedCredentials.cognitoToken);
                     if (successCallback != null)
                         successCallback(response.accessToken);
                 }
