@@ -291,7 +291,7 @@ public class PriorityMessageManager : MonoBehaviour {
 					}
 				});
 
-				msgs = FilterHidden(msgs).OrderBy(m => m.isRead ? 0 : 1).ThenByDescending(m => (int)m.priority).ToList();
+				msgs = FilterHidden(msgs).OrderBy(m => m.isRead ? 1 : 0).ThenByDescending(m => (int)m.priority).ToList();
 
 				callback(msgs);
 			}
@@ -307,7 +307,7 @@ public class PriorityMessageManager : MonoBehaviour {
 	}
 
 	void Update() {
-		if(view.isActiveAndEnabled) {
+		if(view && view.isActiveAndEnabled) {
 			if(Input.GetKeyUp(KeyCode.RightArrow) && CurrentMessageIndex < messages.Count - 1) {
 				NextMessage();
 			}

@@ -29,6 +29,7 @@ public class PriorityMessageView : MonoBehaviour {
 		messageLabel.text = message.message;
 
 		image.gameObject.SetActive(false);
+		resourceRequest = null;
 
 		if(imageLoadCoroutine != null) {
 			FileService.Instance.StopLoading(imageLoadCoroutine);
