@@ -434,9 +434,11 @@ public class AdventureChoice
 			requirementTags = original.requirementTags,
 			requirementChoice = original.requirementChoice,
 			requirementMemory = original.requirementMemory,
+			requirementMoney = original.requirementMoney,
 			exclusionPerk = original.exclusionPerk,
 			exclusionChoice = original.exclusionChoice,
 			exclusionTag = original.exclusionTag,
+			genderSpecific = original.genderSpecific,
 			exclusionMemory = original.exclusionMemory,
 			memory = original.memory,
 			tags = original.tags

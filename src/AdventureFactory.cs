@@ -376,6 +376,7 @@ public static class AdventureFactory
 									availablePerks.RemoveAt(i);
 									i--;
 									homeCount--;
+									if (homeCount <= 0 || availablePerks.Count <= 0) break;
 								}
 							}
 						}

@@ -32,6 +32,7 @@ public class AdventureList : MonoBehaviour {
         //Init Entries
         if (entries == null) entries = new List<ListEntry>();
         else entries.Clear();
+        saunaEntry = null;
 
         //Add customization entry
         entries.Add(new ListEntry("Customize Character", customizationEntry));

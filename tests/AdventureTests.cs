@@ -109,6 +109,9 @@ public class AdventureTests : HomeTest {
 		Assert.Equal(450, AdventureFactory.GetScreen(450, -1).id);
 		Assert.Equal("Bandit of the Ford", AdventureFactory.GetCharacter(9001).name);
 		Assert.Equal(3, AdventureFactory.entryPoints.Count);
+		// A '|' character line's grace beyond its level's buildings adds only the buildings its count leaves.
+		System.Func<string, int> buildings = grace => AdventureFactory.GetCharacters(new TextAsset("9100|Thorkel|1|||BasicWarrior||" + grace + "|0"))[9100].homeUpgrades.Count;
+		Assert.True(buildings("1.2") < buildings("100"));
 	}
 
 	[Fact] // J61: entry points and choices test memories, perks, money and repeatability.
@@ -121,6 +124,11 @@ public class AdventureTests : HomeTest {
 		Assert.False(marry.RequirementsMet());
 		Character.perks.Add("social");
 		Assert.True(marry.RequirementsMet());
+		// A copy keeps the gender and silver the choice asks for.
+		marry.requirementMoney = Career.money + 1;
+		Assert.False(marry.Clone().RequirementsMet());
+		gift.genderSpecific = Gender.Male;
+		Assert.False(gift.Clone().RequirementsMet());
 		Career.adventures.Add(45);
 		Assert.False(AdventureFactory.entryPoints[45].RequirementsMet());
 		Career.money = 4;
