@@ -237,7 +237,8 @@ public class CharacterData
         CharacterData characterData = SaveManager.Instance.LocalSave.characterData ?? new CharacterData();
         var homeUpgradesIdsCopy = new List<string>(characterData.homeUpgradesIds);
         foreach (string homeUpgradeId in homeUpgradesIdsCopy)
-            characterData.AddHomeUpgrade(Perk.Get(homeUpgradeId));
+            if (Perk.Get(homeUpgradeId) != null)
+                characterData.AddHomeUpgrade(Perk.Get(homeUpgradeId));
         return characterData;
     }
 
@@ -248,7 +249,8 @@ public class CharacterData
         var homeUpgradesIdsCopy = new List<string>(characterData.homeUpgradesIds);
 
         foreach (string homeUpgradeId in homeUpgradesIdsCopy)
-            characterData.AddHomeUpgrade(Perk.Get(homeUpgradeId));
+            if (Perk.Get(homeUpgradeId) != null)
+                characterData.AddHomeUpgrade(Perk.Get(homeUpgradeId));
 
         return characterData;
     }
@@ -301,6 +303,8 @@ public class CharacterData
             if (!characterData.perks.Contains(values[i]))
                 characterData.AddPerk(values[i]);
         }
+        // The saved wounds already count the weak heart's wound that AddPerk gives again.
+        characterData.wounds = saveManager.GetInt("character_wounds");
 
         characterData.Texture = saveManager.GetString("character_texture");
         characterData.isAlive = saveManager.GetBool("character_isalive");
@@ -396,7 +400,10 @@ public class CharacterData
         {
             split = values[5].Split(new[] { separatorLevel2 }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < split.Length; i++)
-                characterData.equipment.Add(split[i]);
+            {
+                if (!characterData.equipment.Contains(split[i]))
+                    characterData.equipment.Add(split[i]);
+            }
         }
 
         if (values.Length > 6)
@@ -404,6 +411,8 @@ public class CharacterData
             split = values[6].Split(new[] { separatorLevel2 }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < split.Length; i++)
                 characterData.AddPerk(split[i]);
+            // The saved wounds already count the weak heart's wound that AddPerk gives again.
+            int.TryParse(values[2], out characterData.wounds);
         }
 
         if (values.Length > 7)

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +68,20 @@ public class RecordTests : ServerTest {
 		Assert.Equal(2, career.CountTagInstances(Adventure.Tag.MotivationPagan));
 		SaveManager.SetString("Career", JsonUtility.ToJson(career.GetSerializable()));
 		Assert.Equal(2, CareerData.LoadSyncV1().GetHuntCount("wolf"));
+	}
+
+	[Fact]
+	public void J84_CharacterWithAnUnknownBuildingLoads() {
+		// A saved building the perk catalogue no longer knows is passed over when the character loads.
+		NewPlayer();
+		Player.GetCharacterData().AddHomeUpgrade(Perk.Get("home_main_0"));
+		Saves.Save(false);
+		EngineHost.Reset();
+		PlayerPrefsElite.SetString("GameStateLocal", PlayerPrefsElite.GetString("GameStateLocal").Replace("\"home_main_0\"", "\"home_main_0\",\"home_gone_0\""));
+		NewPlayer();
+		Assert.Equal(new[] { "home_main_0" }, Player.GetCharacterData().homeUpgrades.Select(p => p.id));
+		SaveManager.SetString("Character", JsonUtility.ToJson(Player.GetCharacterData()));
+		Assert.Equal(new[] { "home_main_0" }, CharacterData.LoadSyncV1().homeUpgrades.Select(p => p.id));
 	}
 
 	[Fact]

@@ -147,4 +147,10 @@ public class SaveTests : ServerTest {
 		var save = SaveManager.GameSaveDataNonGeneric.FromString("a>1>b>2>c>3");
 		Assert.Null(save.booleanKeys);
 	}
+
+	[Fact]
+	public void J83_LegacyCharacterStringKeepsItsWounds() {
+		// The saved wound of a weak heart is not counted again when the string loads.
+		Assert.Equal(1, CharacterData.MakeFromString("7|0|1|Olaf|||weak_hearted|").wounds);
+	}
 }
