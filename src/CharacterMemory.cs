@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Purchasing.MiniJSON;
 
@@ -108,7 +109,8 @@ public class CharacterMemory
         careerData.title = new LifeTitle(data["title"] as string, Glory);
         careerData.victories = int.Parse(data["victories"] as string);
 
-        if (!DateTime.TryParse(data["timeofdeath"] as string, out TimeOfDeath))
+        // Written as round-trip text; older saves hold the device culture's text.
+        if (!DateTime.TryParseExact(data["timeofdeath"] as string, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out TimeOfDeath) && !DateTime.TryParse(data["timeofdeath"] as string, out TimeOfDeath))
         {
             if (Debug.isDebugBuild)
                 Debug.Log("Invalid datetime");
@@ -234,7 +236,7 @@ public class CharacterMemory
         table.Add("level", characterData.level.ToString());
         table.Add("glory", Glory.ToString());
         table.Add("victories", careerData.victories.ToString());
-        table.Add("timeofdeath", TimeOfDeath.ToString());
+        table.Add("timeofdeath", TimeOfDeath.ToString("o"));
         table.Add("clan", characterData.clan.ToString());
         table.Add("equipment_count", characterData.selectedEquipment.Count.ToString());
         for (int i = 0; i < characterData.selectedEquipment.Count; i++)
