@@ -13,11 +13,11 @@ public class AdventureSource : MonoBehaviour {
         if(textObject != null)
         {
             textObject.text = entryPoint.adventureName;
+            textObject.transform.eulerAngles = new Vector3(45.0f, 0, 0);
+            // The added 5 by 1 by 0.1 box collider gives the flat text a clickable area.
+            BoxCollider bc = textObject.gameObject.AddComponent<BoxCollider>() as BoxCollider;
+            bc.size = new Vector3(5.0f, 1f, 0.1f);
         }
-        textObject.transform.eulerAngles = new Vector3(45.0f, 0, 0);
-        // The added 5 by 1 by 0.1 box collider gives the flat text a clickable area.
-        BoxCollider bc = textObject.gameObject.AddComponent<BoxCollider>() as BoxCollider;
-        bc.size = new Vector3(5.0f, 1f, 0.1f);
     }
 
     public void OnPlayerActivate()

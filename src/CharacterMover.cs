@@ -32,8 +32,10 @@ public class CharacterMover : MonoBehaviour
 
         controller = GetComponent<CharacterController>();
 
-        anim[walkAnimation.name].speed = animSpeed;
-        anim[runAnimation.name].speed = animSpeed;
+        if (walkAnimation)
+            anim[walkAnimation.name].speed = animSpeed;
+        if (runAnimation)
+            anim[runAnimation.name].speed = animSpeed;
 
         transformPointer = transform;
 	}

@@ -152,9 +152,25 @@ public class AdventureTests : HomeTest {
 		Assert.Equal("An old fisherman offers to sell you his catch.", Manager.currentScreen.text);
 	}
 
-	[Fact] // J64, J33: the drop-down lists the givers; a pick walks the character there and the adventure starts on arrival.
+	[Fact] // J33, J59: a giver whose prefab has no label is tapped on its own collider.
+	public void TapOnAGiverWithoutALabelStartsItsAdventure() {
+		PlayedTheFirstAdventure();
+		GameObject giver = Resources.Load<GameObject>("EntryPoints/entrypoint_1");
+		giver.GetComponent<AdventureSource>().textObject = null;
+		giver.AddComponent<BoxCollider>();
+		LoadHome();
+		EngineHost.Run(0.2f);
+		Tap(Object.FindObjectOfType<AdventureSource>().gameObject);
+		Assert.Equal(46, Manager.currentEntryPointId);
+	}
+
+	[Fact] // J64, J33: the drop-down lists the givers; a pick walks the character there (with no run clip) and the adventure starts on arrival.
 	public void AdventureListWalksToTheGiver() {
 		PlayedTheFirstAdventure();
+		EngineHost.RegisterScene("Home", 1, () => {
+			HomeScene.Build();
+			Object.FindObjectOfType<CharacterMover>().runAnimation = null;
+		});
 		LoadHome();
 		Press("Adventures");
 		Assert.Equal(new[] { "Adventures", "Customize Character", "The Old Fisherman" }, GUI.ButtonLabels());
