@@ -21,6 +21,11 @@ public class HealthDisplay : MonoBehaviour
 	void OnEnable()
 	{
 		Warrior.OnWarriorInit += Init;
+
+		if (hasInitializedOnce && warrior)
+		{
+			warrior.OnWound += TakeWound;
+		}
 	}
 
 	void OnDisable ()

@@ -182,11 +182,18 @@ public class CombatTests : ArenaTest {
 		Assert.Equal("You wounded the enemy with Fast Attack!", statusText.textObject.text);
 	}
 
-	[Fact]
+	[Fact] // The hearts, turned off and on again after the fight began, still follow a wound.
 	public void J52_TheHudFollowsStaminaWoundsAndTheGameState() {
 		BuildArena(Character("Hero", 1), Character("Foe", 1));
 		PauseButton pause = Object.FindObjectOfType<PauseButton>();
+		HealthDisplay hearts = new GameObject("Hearts").AddComponent<HealthDisplay>();
+		hearts.heartPrefab = new GameObject("Heart", typeof(MeshFilter));
+		hearts.fullMesh = new Mesh { name = "heart_full" };
+		hearts.emptyMesh = new Mesh { name = "heart_empty" };
+		hearts.warrior = combat.warriorOne;
 		StartFight(false);
+		hearts.gameObject.SetActive(false);
+		hearts.gameObject.SetActive(true);
 		Assert.True(pause.buttonRenderer.enabled);
 		combat.warriorOne.UseStamina(combat.warriorOne.combatData.stamina);
 		EngineHost.Step();
@@ -195,6 +202,7 @@ public class CombatTests : ArenaTest {
 		combat.warriorTwo.FastAttack();
 		Strike(combat.warriorTwo);
 		Assert.Contains(GUI.Record, e => e.kind == "Texture");
+		Assert.Equal("heart_empty", hearts.GetComponentsInChildren<MeshFilter>()[0].sharedMesh.name);
 		combat.EndCombat();
 		Assert.False(pause.buttonRenderer.enabled);
 	}
