@@ -1,10 +1,10 @@
 /*
  * Shows queued messages one at a time in a banner at the top centre of the screen. AddMessage
  * appends to the list and, when nothing is showing, makes the first entry current. OnGUI draws the
- * current banner and drives its timer: it slides the banner down for messageMoveTime, holds it
- * until messageTime plus messageMoveTime, then slides it up. After that, NextMessage removes it
- * and starts the next one. Tapping the banner cuts the hold short, and sizes follow a reference
- * screen height of 800 pixels.
+ * current banner and drives its timer, once a frame: it slides the banner down for messageMoveTime,
+ * holds it until messageTime plus messageMoveTime, then slides it up. After that, NextMessage
+ * removes it and starts the next one. Tapping the banner cuts the hold short, and sizes follow a
+ * reference screen height of 800 pixels.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -35,6 +35,7 @@ public class OverlayMessageManager : MonoBehaviour
 
 	private Rect messagePos;
 	private float messageTimer = 0f;
+	private int timedFrame = -1;
 
 	public static OverlayMessageManager Instance { get; private set; }
 
@@ -102,8 +103,10 @@ public class OverlayMessageManager : MonoBehaviour
             GUI.skin = overlaySkin;
             GUI.depth = 0;
 
-            // Update timer
-            messageTimer += Time.deltaTime;
+            // Update timer, once a frame: OnGUI runs for every GUI event of a frame
+            float frameTime = timedFrame != Time.frameCount ? Time.deltaTime : 0f;
+            timedFrame = Time.frameCount;
+            messageTimer += frameTime;
 
             GUI.BeginGroup(messagePos);
 
@@ -141,7 +144,7 @@ public class OverlayMessageManager : MonoBehaviour
             {
                 // Slide out; once the banner is entirely above the screen, the next message takes
                 // over.
-                messagePos.y -= Time.deltaTime * messageSpeed * sizeFactor;
+                messagePos.y -= frameTime * messageSpeed * sizeFactor;
 
                 if (messagePos.y < -messageSize.y * sizeFactor)
                 {
@@ -151,7 +154,7 @@ public class OverlayMessageManager : MonoBehaviour
             else if (messageTimer <= messageMoveTime)
             {
                 // Slide in, stopping at the top edge.
-                messagePos.y += Time.deltaTime * messageSpeed * sizeFactor;
+                messagePos.y += frameTime * messageSpeed * sizeFactor;
                 if (messagePos.y > 0f)
                 {
                     messagePos.y = 0;
