@@ -146,8 +146,11 @@ public class CombatHitDisplay : MonoBehaviour
                 this.playerOneAttackLabel.text = "-";
             }
         }
-        else //other result types only hide the dominance panels
+        else //other result types (a draw) show both attacks and hide the dominance panels
         {
+            this.playerOneAttackLabel.text = Attack.GetShortName(p1Attack);
+            this.playerTwoAttackLabel.text = Attack.GetShortName(p2Attack);
+
             this.playerOneDominancePanel.SetActive(false);
             this.playerTwoDominancePanel.SetActive(false);
         }

@@ -276,7 +276,7 @@ public class ScreenManager : MonoBehaviour
 				
 			// Keeps the offset between 0 and the height of the content that lies beyond the
 			// visible area.
-			oldScrollPos.y = Mathf.Clamp(oldScrollPos.y, 0, contentHeight - area.height);
+			oldScrollPos.y = Mathf.Clamp(oldScrollPos.y, 0, Mathf.Max(0, contentHeight - area.height));
 		}
 		
 		return oldScrollPos;
