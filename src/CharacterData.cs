@@ -237,8 +237,11 @@ public class CharacterData
         CharacterData characterData = SaveManager.Instance.LocalSave.characterData ?? new CharacterData();
         var homeUpgradesIdsCopy = new List<string>(characterData.homeUpgradesIds);
         foreach (string homeUpgradeId in homeUpgradesIdsCopy)
-            if (Perk.Get(homeUpgradeId) != null)
-                characterData.AddHomeUpgrade(Perk.Get(homeUpgradeId));
+        {
+            Perk homeUpgrade = Perk.Get(homeUpgradeId);
+            if (homeUpgrade != null)
+                characterData.AddHomeUpgrade(homeUpgrade);
+        }
         return characterData;
     }
 
@@ -249,8 +252,11 @@ public class CharacterData
         var homeUpgradesIdsCopy = new List<string>(characterData.homeUpgradesIds);
 
         foreach (string homeUpgradeId in homeUpgradesIdsCopy)
-            if (Perk.Get(homeUpgradeId) != null)
-                characterData.AddHomeUpgrade(Perk.Get(homeUpgradeId));
+        {
+            Perk homeUpgrade = Perk.Get(homeUpgradeId);
+            if (homeUpgrade != null)
+                characterData.AddHomeUpgrade(homeUpgrade);
+        }
 
         return characterData;
     }
