@@ -1,6 +1,6 @@
 /*
- * Stands in for the game's Adventure, of which only the story tags are used: choices add them to the
- * career, entry points and choices require or exclude them, and scenes name combat locations by them.
+ * The story tags of an adventure: choices add them to the career, entry points and choices
+ * require or exclude them, and scenes name combat locations by them.
  * None (0, the lowest) is an unset slot; Nothing is the "no tag found" value of parses and searches.
  * The numbers are stored in adventure data, scenes and saves.
  */

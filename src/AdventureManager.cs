@@ -1,13 +1,13 @@
 /*
- * Stands in for the game's AdventureManager: the persistent controller of the story. It starts an
- * adventure at a giver, shows its screens and the choices whose requirements hold, applies the
- * picked choice (AdventureChoice.Apply) and shows the message it leaves. A fight choice opens the
- * pre-fight preview; "Fight" applies the choice and loads the arena, where the combat reads
- * LastChoice and currentEntryPointId; a won fight goes on at the choice's next screen when the home
- * loads again. When an adventure ends the level-up, aging and healing screens follow as needed,
- * then the world is shown again and the region's scene loads anew (givers, props and lists follow the
- * career, and the home's arrival rules run again). enabled is true while any of these
- * screens runs; StateChanged reports each change of state.
+ * The persistent controller of the story. It starts an adventure at a giver, shows its screens
+ * and the choices whose requirements hold, applies the picked choice (AdventureChoice.Apply) and
+ * shows the message it leaves. A fight choice opens the pre-fight preview; "Fight" applies the
+ * choice and loads the arena, where the combat reads LastChoice and currentEntryPointId; a won
+ * fight goes on at the choice's next screen when the home loads again. When an adventure ends the
+ * level-up, aging and healing screens follow as needed, then the world is shown again and the
+ * region's scene loads anew (givers, props and lists follow the career, and the home's arrival
+ * rules run again). enabled is true while any of these screens runs; StateChanged reports each
+ * change of state.
  */
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,10 @@
 /*
- * Stands in for the game's arena fight manager (Combat), written from its callers in src/: the
- * singleton of the arena scene. It makes the two fighters (the player's character and the
- * opponent of the last adventure choice), places them at the arena location of the choice, runs
- * the intro, lands the lethal attacks on the other fighter (a beaten attack type, a dominance
- * win, a parry or an unopposed hit), counts the fight's stats, and when one falls applies
- * victories, experience, glory, silver, death and the graveyard, and submits the win or the death
- * to the game's own leaderboard before leaving for home or the funeral.
+ * The arena fight manager, the singleton of the arena scene. It makes the two fighters (the
+ * player's character and the opponent of the last adventure choice), places them at the arena
+ * location of the choice, runs the intro, lands the lethal attacks on the other fighter (a beaten
+ * attack type, a dominance win, a parry or an unopposed hit), counts the fight's stats, and when
+ * one falls applies victories, experience, glory, silver, death and the graveyard, and submits the
+ * win or the death to the game's own leaderboard before leaving for home or the funeral.
  */
 using System;
 using System.Collections;

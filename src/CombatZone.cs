@@ -1,8 +1,7 @@
 /*
- * Stands in for the game's arena trigger zone (CombatZone), written from its callers in src/: a
- * fighter inside the zone moves at MoveSpeed times its speed, gains DefenseModifier defence and,
- * in an edge zone, neither retreats nor backs off at full speed. The zone tells a fighter when it
- * enters and leaves.
+ * The arena's trigger zone: a fighter inside the zone moves at MoveSpeed times its speed, gains
+ * DefenseModifier defence and, in an edge zone, neither retreats nor backs off at full speed. The
+ * zone tells a fighter when it enters and leaves.
  */
 using UnityEngine;
 
