@@ -133,8 +133,8 @@ public class AdventureChoice
 		{
 			return false;
 		}
-		// A genderSpecific of 0 lets any gender pick the choice.
-		if (genderSpecific != 0 && Player.GetCharacterData().gender != genderSpecific)
+		// A genderSpecific of Both lets any gender pick the choice.
+		if (genderSpecific != Gender.Both && Player.GetCharacterData().gender != genderSpecific)
 		{
 			return false;
 		}
@@ -143,7 +143,7 @@ public class AdventureChoice
 		{
 			return false;
 		}
-		bool flag = false;
+		bool found = false;
 		// Each tag must appear in the career tags. The first None entry ends the list, so for [A,
 		// None, B] only A is required.
 		for (int i = 0; i < requirementTags.Length; i++)
@@ -152,16 +152,16 @@ public class AdventureChoice
 			{
 				break;
 			}
-			flag = false;
+			found = false;
 			for (int j = 0; j < Player.GetCareerData().tags.Count; j++)
 			{
 				if (requirementTags[i] == Player.GetCareerData().tags[j])
 				{
-					flag = true;
+					found = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
 				return false;
 			}
@@ -183,7 +183,7 @@ public class AdventureChoice
 		{
 			return false;
 		}
-		if (exclusionTag != 0 && Player.GetCareerData().tags.Contains(exclusionTag))
+		if (exclusionTag != Adventure.Tag.None && Player.GetCareerData().tags.Contains(exclusionTag))
 		{
 			return false;
 		}
@@ -244,7 +244,7 @@ public class AdventureChoice
 		{
 			// Glory is scaled by the perk factor and rounded; for example, 10 glory with a factor
 			// of 1.5 gives 15.
-			PlayerController.Instance.AddGlory(Mathf.RoundToInt((float)glory * Glory.GetPerkAdventureGloryFactor(Player.GetCharacterData())));
+			PlayerController.Instance.AddGlory(Mathf.RoundToInt(glory * Glory.GetPerkAdventureGloryFactor(Player.GetCharacterData())));
 		}
 	}
 
@@ -255,7 +255,7 @@ public class AdventureChoice
 		float perkBonus = 1f + Perk.GetMaximumEffectStrength(Perk.EffectType.Money, Player.GetCharacterData().perks) + Perk.GetMaximumEffectStrength(Perk.EffectType.Money, Player.GetCharacterData().homeUpgrades);
 		if (rewardMoney > 0)
 		{
-			PlayerController.Instance.AddMoney(Mathf.RoundToInt((float)rewardMoney * perkBonus));
+			PlayerController.Instance.AddMoney(Mathf.RoundToInt(rewardMoney * perkBonus));
 		}
 		if (rewardEquipmentId != string.Empty)
 		{
@@ -322,27 +322,26 @@ public class AdventureChoice
 		{
 			AdventureManager.Instance.SetMessage(rewardText);
 		}
-		string[] array = ladiesManMemories;
-		foreach (string text in array)
+		foreach (string ladiesManMemory in ladiesManMemories)
 		{
-			if (text == memory)
+			if (ladiesManMemory == memory)
 			{
 				SocialManager.ReportPartialAchievement(SocialManager.Achievement.LadiesMan, memory);
 			}
 		}
-		// Ids 155 to 157 match the EternalTournament constants. Only the hard one reports Veteran,
-		// but all three raise the count sent for Champion.
+		// Only the hard EternalTournament reports Veteran, but all three raise the count sent for
+		// Champion.
 		if (id == 210)
 		{
 			SocialManager.ReportAchievement(SocialManager.Achievement.BrotherInLaw, 100.0);
 		}
-		else if (id == 157)
+		else if (id == EternalTournamentHard)
 		{
 			SocialManager.ReportAchievement(SocialManager.Achievement.EternalTournamentVeteran, 100.0);
 			Player.Instance.totalStats.eternalTournamentCount++;
 			SocialManager.ReportAchievement(SocialManager.Achievement.EternalTournamentChampion, Player.Instance.totalStats.eternalTournamentCount);
 		}
-		else if (id == 156 || id == 155)
+		else if (id == EternalTournamentMedium || id == EternalTournamentEasy)
 		{
 			Player.Instance.totalStats.eternalTournamentCount++;
 			SocialManager.ReportAchievement(SocialManager.Achievement.EternalTournamentChampion, Player.Instance.totalStats.eternalTournamentCount);
@@ -379,12 +378,12 @@ public class AdventureChoice
 		if (glory > 0)
 		{
 			// Uses the same formula as ApplyPartOne so the shown number matches the glory granted.
-			text = ((text != null) ? (text + ", " + Mathf.RoundToInt((float)glory * Glory.GetPerkAdventureGloryFactor(Player.GetCharacterData())) + " Glory") : ("You gained " + Mathf.RoundToInt((float)glory * Glory.GetPerkAdventureGloryFactor(Player.GetCharacterData())) + " Glory"));
+			text = ((text != null) ? (text + ", " + Mathf.RoundToInt(glory * Glory.GetPerkAdventureGloryFactor(Player.GetCharacterData())) + " Glory") : ("You gained " + Mathf.RoundToInt(glory * Glory.GetPerkAdventureGloryFactor(Player.GetCharacterData())) + " Glory"));
 		}
 		if (rewardMoney > 0)
 		{
-			float num = 1f + Perk.GetMaximumEffectStrength(Perk.EffectType.Money, Player.GetCharacterData().perks) + Perk.GetMaximumEffectStrength(Perk.EffectType.Money, Player.GetCharacterData().homeUpgrades);
-			text = ((text != null) ? (text + ", " + Mathf.RoundToInt((float)rewardMoney * num) + " Silver Coins") : ("You gained " + Mathf.RoundToInt((float)rewardMoney * num) + " Silver Coins"));
+			float perkBonus = 1f + Perk.GetMaximumEffectStrength(Perk.EffectType.Money, Player.GetCharacterData().perks) + Perk.GetMaximumEffectStrength(Perk.EffectType.Money, Player.GetCharacterData().homeUpgrades);
+			text = ((text != null) ? (text + ", " + Mathf.RoundToInt(rewardMoney * perkBonus) + " Silver Coins") : ("You gained " + Mathf.RoundToInt(rewardMoney * perkBonus) + " Silver Coins"));
 		}
 		// Equipment is named only while still locked and is unlocked here, so a second call would
 		// leave it out.
