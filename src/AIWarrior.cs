@@ -463,8 +463,8 @@ public class AIWarrior : MonoBehaviour {
             if (warrior.randomActive) {
                 return BehaviourState.Attack;
             }
-            var v = Enum.GetValues(typeof(BehaviourState));
-            return (BehaviourState)v.GetValue(UnityEngine.Random.Range(0, v.Length));
+            var states = Enum.GetValues(typeof(BehaviourState));
+            return (BehaviourState)states.GetValue(UnityEngine.Random.Range(0, states.Length));
         }
         return BehaviourState.Attack;
     }
@@ -654,7 +654,7 @@ public class AIWarrior : MonoBehaviour {
 
                     if (p.condition == Perk.Condition.RandomIntervals) {
                         if (p.effectType == Perk.EffectType.Damage || p.effectType == Perk.EffectType.Speed || p.effectType == Perk.EffectType.Speed) {
-                            prefs[AIAction.Guard] *= baseRangeError;
+                            prefs[AIAction.Guard] *= 1.2f;
                             prefs[AIAction.Idle] *= 1.1f;
                             prefs[AIAction.AttackCarefulFast] *= 1.25f;
                             prefs[AIAction.AttackCarefulPower] *= 1.25f;
@@ -675,8 +675,8 @@ public class AIWarrior : MonoBehaviour {
                         prefs[AIAction.Idle] *= 1.5f;
                         prefs[AIAction.Guard] *= 1.25f;
                         prefs[AIAction.AttackPower] *= .8f;
-                        prefs[AIAction.AttackCarefulFast] *= baseRangeError;
-                        prefs[AIAction.AttackCarefulPower] *= baseRangeError;
+                        prefs[AIAction.AttackCarefulFast] *= 1.2f;
+                        prefs[AIAction.AttackCarefulPower] *= 1.2f;
                     }
                 }
             }
@@ -1002,7 +1002,7 @@ public class AIWarrior : MonoBehaviour {
             }
             else if (warrior.combatData.stamina < opponent.combatData.stamina - .2f) {
                 prefs[AIAction.Guard] *= 2;
-                prefs[AIAction.Idle] *= baseRangeError;
+                prefs[AIAction.Idle] *= 1.2f;
             }
         }
 
@@ -1074,12 +1074,12 @@ public class AIWarrior : MonoBehaviour {
         float randomValue = UnityEngine.Random.Range(1, totalWeight);
         float tracker = 0f;
 
-        var v = Enum.GetValues(typeof(AIAction));
+        var actions = Enum.GetValues(typeof(AIAction));
 
-        for (int i = 0; i < v.Length; i++) {
-            tracker += weights[(AIAction)v.GetValue(i)];
+        for (int i = 0; i < actions.Length; i++) {
+            tracker += weights[(AIAction)actions.GetValue(i)];
             if (randomValue <= tracker) {
-                action = (AIAction)v.GetValue(i);
+                action = (AIAction)actions.GetValue(i);
                 break;
             }
         }
