@@ -125,9 +125,9 @@ public class CharacterMemory
 
         if (data.ContainsKey("memory_count"))
         {
-            int count2 = int.Parse(data["memory_count"] as string);
+            int memoryCount = int.Parse(data["memory_count"] as string);
             careerData.memories = new List<string>();
-            for (int i = 0; i < count2; i++)
+            for (int i = 0; i < memoryCount; i++)
             {
                 careerData.memories.Add(data["memory_" + i] as string);
             }
@@ -181,23 +181,23 @@ public class CharacterMemory
         {
             characterData.name = data[0];
 
-            int num = 0;
+            int value = 0;
             characterData.clan = (Clan)Enum.Parse(typeof(Clan), data[1]);
 
-            num = 0;
+            value = 0;
 
-            if (!int.TryParse(data[2], out num))
+            if (!int.TryParse(data[2], out value))
             {
                 if (Debug.isDebugBuild)
                     Debug.Log("Invalid glory");
                 isValid = false;
             }
 
-            Glory = num;
+            Glory = value;
 
-            num = 0;
+            value = 0;
 
-            if (!int.TryParse(data[3], out num))
+            if (!int.TryParse(data[3], out value))
             {
                 if (Debug.isDebugBuild)
                     Debug.Log("Invalid level");
@@ -205,7 +205,7 @@ public class CharacterMemory
                 isValid = false;
             }
 
-            characterData.level = num;
+            characterData.level = value;
 
             if (!DateTime.TryParse(data[4], out TimeOfDeath))
             {
@@ -222,9 +222,7 @@ public class CharacterMemory
 
     public new string ToString()
     {
-        string s = string.Empty;
-        s = Name + CharacterData.separatorLevel2 + Clan + CharacterData.separatorLevel2 + Glory + CharacterData.separatorLevel2 + Level + CharacterData.separatorLevel2 + TimeOfDeath.ToString();
-        return s;
+        return Name + CharacterData.separatorLevel2 + Clan + CharacterData.separatorLevel2 + Glory + CharacterData.separatorLevel2 + Level + CharacterData.separatorLevel2 + TimeOfDeath.ToString();
     }
 
     public string ToJson()
