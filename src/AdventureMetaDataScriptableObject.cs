@@ -38,9 +38,7 @@ public class AdventureMetaDataScriptableObject : ScriptableObject
 
     public static AdventureMetaDataScriptableObject Instance()
     {
-        AdventureMetaDataScriptableObject so = (AdventureMetaDataScriptableObject)Resources.Load<AdventureMetaDataScriptableObject>("Adventures/Metadata");
-
-        return so;
+        return Resources.Load<AdventureMetaDataScriptableObject>("Adventures/Metadata");
     }
 
     void OnEnable()

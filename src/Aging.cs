@@ -155,9 +155,7 @@ public static class Aging
 
 	public static string GetWarningText(CharacterData data)
 	{
-		string str = data.name + " has aged. The next time he ages, if he has less then 0 maximum health remaining, he will die of old age.\n\n";
-
-		return str;
+		return data.name + " has aged. The next time he ages, if he has less then 0 maximum health remaining, he will die of old age.\n\n";
 	}
 
 	public static void DrawAgingScreen(CharacterData data)

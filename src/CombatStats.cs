@@ -99,9 +99,7 @@ public class CombatStats
 			id += "_";
 		}
 
-		CombatStats stats = new CombatStats();		
-
-		return stats;
+		return new CombatStats();
 	}
 
 	public static CombatStats operator +( CombatStats a, CombatStats b ) 
