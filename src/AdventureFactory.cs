@@ -193,7 +193,7 @@ public static class AdventureFactory
 			return;
 		}
 
-		GameObject entrypointObject = Object.Instantiate(prefab, entryPointSlots[slotId].position, entryPointSlots[slotId].rotation) as GameObject;
+		GameObject entrypointObject = Object.Instantiate(prefab, entryPointSlots[slotId].position, entryPointSlots[slotId].rotation);
 
 		AdventureSource source = entrypointObject.GetComponent<AdventureSource>();
 		

@@ -21,9 +21,9 @@ public class CharacterDataScriptableObject : ScriptableObject
 
 	public static CharacterDataScriptableObject Create(CharacterData character)
 	{
-		CharacterDataScriptableObject characterDataScriptableObject = CreateInstance<CharacterDataScriptableObject>();
-		characterDataScriptableObject.character = character;
-		return characterDataScriptableObject;
+		CharacterDataScriptableObject asset = CreateInstance<CharacterDataScriptableObject>();
+		asset.character = character;
+		return asset;
 	}
 
 	public CharacterData GetCharacter()
