@@ -176,7 +176,7 @@ public static class AdventureFactory
 	// Reduce chances to show to be weighted
 	private static int GetPickWeight(AdventureEntryPoint entrypoint)
 	{
-		return Player.GetCareerData().adventures.Contains(entrypoint.id) ? Mathf.CeilToInt((float)entrypoint.weight * 0.25f) : entrypoint.weight;
+		return Player.GetCareerData().adventures.Contains(entrypoint.id) ? Mathf.CeilToInt(entrypoint.weight * 0.25f) : entrypoint.weight;
 	}
 
 	/// <summary>
