@@ -11,13 +11,13 @@ public class Message
 
 	public readonly int messageId;
 
-	const float DEFAULT_PRIORITY = 10;
+	const float DEFAULT_LIFETIME = 10;
 
 	/// <summary>
 	/// Initializes a new instance of the <see cref="Message"/> class.
 	/// </summary>
 	/// <param name="text">Text.</param>
-	public Message(string text): this(string.Empty, text, 10, null, 10) {}
+	public Message(string text): this(string.Empty, text, 10, null, DEFAULT_LIFETIME) {}
 
 	/// <summary>
 	/// Initializes a new instance of the <see cref="Message"/> class.
@@ -25,7 +25,7 @@ public class Message
 	/// <param name="text">Text.</param>
 	/// <param name="title">Title.</param>
 	/// <param name="priority">Priority.</param>
-	public Message(string title, string text, int priority) : this (title, text, priority, null, DEFAULT_PRIORITY) {}
+	public Message(string title, string text, int priority) : this (title, text, priority, null, DEFAULT_LIFETIME) {}
 
 	// Create a new message
 	public Message(string title, string text, int priority, Texture image, float lifeTime) {
@@ -51,5 +51,5 @@ public class Message
 
 	public string title = string.Empty;
 	public int priority = 10;
-	public float lifeTime = DEFAULT_PRIORITY;
+	public float lifeTime = DEFAULT_LIFETIME;
 }
