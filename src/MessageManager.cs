@@ -73,7 +73,6 @@ public class MessageManager {
 
         if (orderMessagesByPriority) {
             int index = 0;
-            index = 0;
             // Stops at the first message with strictly lower priority, so equal priorities go
             // after existing ones and keep their arrival order. Example: with priorities
             // [20,10,10], a new 10 goes in at index 3 and a new 15 at index 1.
