@@ -10,18 +10,18 @@ public class QualityParticles : MonoBehaviour
 		}
 		if (this.target != null)
 		{
-			int num = Mathf.Min(this.particleRates.Length - 1, QualitySettings.GetQualityLevel());
+			int qualityIndex = Mathf.Min(this.particleRates.Length - 1, QualitySettings.GetQualityLevel());
 			if (this.particleRates.Length > 0)
 			{
 				ParticleSystem.EmissionModule emission = this.target.emission;
-				ParticleSystem.MinMaxCurve rateOverTime = new ParticleSystem.MinMaxCurve(this.particleRates[num]);
+				ParticleSystem.MinMaxCurve rateOverTime = new ParticleSystem.MinMaxCurve(this.particleRates[qualityIndex]);
 				emission.rateOverTime = rateOverTime;
 			}
-			num = Mathf.Min(this.particleLifetimes.Length - 1, QualitySettings.GetQualityLevel());
+			qualityIndex = Mathf.Min(this.particleLifetimes.Length - 1, QualitySettings.GetQualityLevel());
 			if (this.particleLifetimes.Length > 0)
 			{
 				ParticleSystem.MainModule main = this.target.main;
-				main.startLifetime = this.particleLifetimes[num];
+				main.startLifetime = this.particleLifetimes[qualityIndex];
 			}
 		}
 	}
