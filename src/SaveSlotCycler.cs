@@ -23,7 +23,7 @@ public static class SaveSlotCycler
 			{
 				SaveSlotCycler.currentSlotIndex = 4;
 			}
-			else if (SaveSlotCycler.currentSlotIndex >= 5)
+			else if (SaveSlotCycler.currentSlotIndex >= SlotCount)
 			{
 				SaveSlotCycler.currentSlotIndex = 0;
 			}
@@ -51,9 +51,9 @@ public static class SaveSlotCycler
 
 	public static bool HasSaveSlot()
 	{
-		bool flag = PlayerPrefs.GetInt("SaveSlotCycler_Removed", 0) != 1 && PlayerPrefs.HasKey("SaveSlotCycler_currentSlotIndex");
+		bool hasSlot = PlayerPrefs.GetInt("SaveSlotCycler_Removed", 0) != 1 && PlayerPrefs.HasKey("SaveSlotCycler_currentSlotIndex");
 		Debug.Log("SaveSlotCycler.HasSaveSlot=" + PlayerPrefs.HasKey("SaveSlotCycler_currentSlotIndex") + " removed=" + PlayerPrefs.GetInt("SaveSlotCycler_Removed", 0));
-		return flag;
+		return hasSlot;
 	}
 
 	public static string GetCurrentSaveSlot()
