@@ -122,7 +122,7 @@ public class ObjectRecycler {
     private GameObject Create() {
         // Each clone is a fresh copy of objectToRecycle and is added to the pool whatever its
         // active state; callers set that state.
-        GameObject newInstance = GameObject.Instantiate(this.objectToRecycle) as GameObject;
+        GameObject newInstance = GameObject.Instantiate(this.objectToRecycle);
         // If the clone carries a RecyclerConnection, its recycler field is pointed at this pool.
         if (newInstance.GetComponent<RecyclerConnection>() != null) {
             newInstance.GetComponent<RecyclerConnection>().recycler = this;

@@ -21,8 +21,8 @@ public class SpawnIfMemory : MonoBehaviour
 			else if ( prefab != null )
 			{
                 if (Debug.isDebugBuild) Debug.Log("SpawnIfMemory: " + memory + " " + prefab.name);
-                GameObject obj = (GameObject)Instantiate(prefab, transform.position, transform.rotation);
-				obj.transform.parent = transform;
+                GameObject spawned = Instantiate(prefab, transform.position, transform.rotation);
+				spawned.transform.parent = transform;
 			}
 		}
 	}
