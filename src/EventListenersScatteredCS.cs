@@ -37,10 +37,10 @@ public class EventListenersScatteredCS : MonoBehaviour
 	}
 
 	void changeColor (LTEvent e){
-		Transform callerTransfrom = (Transform)e.data;
+		Transform callerTransform = (Transform)e.data;
 
 		// Get how far the object is. This will stagger the collision events being listened to based on how far away they are
-		float dist = Vector3.Distance(callerTransfrom.position, transform.position);
+		float dist = Vector3.Distance(callerTransform.position, transform.position);
 		// Get a random color between white and black
 		Vector3 toColor = new Vector3(UnityEngine.Random.Range(0f,1f), 0f ,UnityEngine.Random.Range(0f,1f));
 	
