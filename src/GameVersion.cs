@@ -35,7 +35,7 @@ public static class GameVersion
 	/// Update stamps this into saves, so once this build touches a save, any build older than it
 	/// will refuse to continue.
 	/// </summary>
-	public const string minCombatibleVersion = "1.4.15";
+	public const string minCompatibleVersion = "1.4.15";
 	public static readonly VersionType versionType = VersionType.Release;
 	
 	
@@ -147,7 +147,6 @@ public static class GameVersion
 		
 	}
 	
-	static System.Action arb;
 	public static void Update()
 	{
 		Init();
@@ -221,7 +220,7 @@ public static class GameVersion
 		// running version and this build's minimum written into it.
 		_versionInfo = loadedVersionInfo;
 		VersionInfo.versionCode = MainVersion + "." + Iteration + "." + MinorIteration;
-		VersionInfo.minCompatibleVersion = minCombatibleVersion;
+		VersionInfo.minCompatibleVersion = minCompatibleVersion;
 		
 		SaveManager.Instance.LocalSave.versionInfo = VersionInfo;
 	}
@@ -230,7 +229,7 @@ public static class GameVersion
 	/// A stored short version string is taken as it is; either way the first-version code is then
 	/// written into the record held by the local save.
 	/// </summary>
-	public static void UpdateFirtsVersionStringLegacy(SaveManagers.SaveManagerLegacy saveManager)
+	public static void UpdateFirstVersionStringLegacy(SaveManagers.SaveManagerLegacy saveManager)
 	{
 		if (saveManager.HasString("gameversionshort"))
 			firstVersionString = saveManager.GetString("gameversionshort");
@@ -242,12 +241,12 @@ public static class GameVersion
 			// Splitting a string shaped like ToString's output, "Release-1.4.15 (y-m-d)", on '-',
 			// '.' and '(' gives seven parts, with the three numbers at indexes 1 to 3; any other
 			// shape falls back to the running version.
-			var val =  saveManager.GetString("gameversion").Split('-', '.', '(');
-			if (val.Length == 7)
+			var parts =  saveManager.GetString("gameversion").Split('-', '.', '(');
+			if (parts.Length == 7)
 			{
-				int.TryParse(val[1], out main);
-				int.TryParse(val[2], out ite);
-				int.TryParse(val[3], out mIte);
+				int.TryParse(parts[1], out main);
+				int.TryParse(parts[2], out ite);
+				int.TryParse(parts[3], out mIte);
 				firstVersionString = main + "." + ite + "." + mIte;
 			}
 			else

@@ -140,7 +140,7 @@ public class RecordTests : ServerTest {
 		StoredSave("1.5.0", "1.5.0", minimum);
 		NewPlayer();
 		Assert.Equal(blocks, Popup() == "Incompatible version");
-		Assert.Equal(blocks ? minimum : GameVersion.minCombatibleVersion, Saves.LocalSave.versionInfo.minCompatibleVersion);
+		Assert.Equal(blocks ? minimum : GameVersion.minCompatibleVersion, Saves.LocalSave.versionInfo.minCompatibleVersion);
 	}
 
 	[Fact]
