@@ -374,7 +374,7 @@ public class SaveManager : MonoBehaviour
     /// optionally removed and the dataset released, then credentials and the sync manager's local
     /// data are wiped, and LoggedOut fires last.
     /// </summary>
-    public void Logout(bool wipeSyncedData, bool wideLocalData = false)
+    public void Logout(bool wipeSyncedData, bool wipeLocalData = false)
     {
         if(GameVersion.ShouldDebug())
         {
@@ -406,7 +406,7 @@ public class SaveManager : MonoBehaviour
             SyncManager.WipeData(true);
         }
 
-        if(wideLocalData)
+        if(wipeLocalData)
         {
             // Only the in-memory save and its cached JSON are reset here; the stored local copy
             // changes on the next Save whose JSON differs from this blank state.
@@ -1233,8 +1233,7 @@ public class SaveManager : MonoBehaviour
         try
         {
             var jsonStr = GameData.Get(key);
-            var data = JsonUtility.FromJson<T>(jsonStr);
-            return data;
+            return JsonUtility.FromJson<T>(jsonStr);
         }
         catch(Exception e)
         {
@@ -1349,7 +1348,7 @@ public class SaveManager : MonoBehaviour
         {
             string stringData = string.Empty;
 
-            stringData += string.Join<string>("<".ToString(), booleanKeys) + ">";
+            stringData += string.Join<string>("<", booleanKeys) + ">";
             for(int i = 0; i < booleanData.Length - 1; i++)
             {
                 // Booleans are written as "1" or "0"; for example keys a,b with true,false start
@@ -1362,7 +1361,7 @@ public class SaveManager : MonoBehaviour
             }
             stringData += ">";
 
-            stringData += string.Join<string>("<".ToString(), integerKeys) + ">";
+            stringData += string.Join<string>("<", integerKeys) + ">";
             for(int i = 0; i < integerData.Length - 1; i++)
             {
                 stringData += (integerData[i].ToString()) + "<";
@@ -1373,7 +1372,7 @@ public class SaveManager : MonoBehaviour
             }
             stringData += ">";
 
-            stringData += string.Join<string>("<".ToString(), floatKeys) + ">";
+            stringData += string.Join<string>("<", floatKeys) + ">";
             for(int i = 0; i < floatData.Length - 1; i++)
             {
                 stringData += floatData[i].ToString() + "<";
@@ -1384,7 +1383,7 @@ public class SaveManager : MonoBehaviour
             }
             stringData += ">";
 
-            stringData += string.Join<string>("<".ToString(), vector3Keys) + ">";
+            stringData += string.Join<string>("<", vector3Keys) + ">";
 
             for(int i = 0; i < vector3Data.Length - 1; i++)
             {
@@ -1397,7 +1396,7 @@ public class SaveManager : MonoBehaviour
 
             stringData += ">";
 
-            stringData += string.Join<string>("<".ToString(), stringKeys) + ">";
+            stringData += string.Join<string>("<", stringKeys) + ">";
             for(int i = 0; i < this.stringData.Length - 1; i++)
             {
                 stringData += (this.stringData[i]) + "<";
@@ -1436,7 +1435,7 @@ public class SaveManager : MonoBehaviour
             for(int i = 0; i < values.Length; i++)
             {
                 // Any value other than "1" reads as false.
-                gameSave.booleanData[i] = values[i] == "1" ? true : false;
+                gameSave.booleanData[i] = values[i] == "1";
             }
 
             gameSave.integerKeys = splitArrays[2].Split(new char[] { '<' });
