@@ -1,5 +1,5 @@
 /*
- * Stands in for the game's TransformArray: a scene component that lists transforms in a fixed
+ * A scene component that lists transforms in a fixed
  * order, such as the adventure entry point slots of a region (AdventureFactory.CreateEntryPoints).
  */
 using UnityEngine;
