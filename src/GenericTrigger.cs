@@ -178,10 +178,10 @@ public class GenericTrigger : MonoBehaviour {
         }
 
         foreach (var curElement in targetObjects) {
-            // The as casts set curMonoBehaviour only for Behaviour targets, which Enable and
+            // The as casts set curBehaviour only for Behaviour targets, which Enable and
             // Disable rely on. curGameObject is set directly for GameObject targets and taken from
             // the owning object for any Component.
-            Behaviour curMonoBehaviour = curElement as Behaviour;
+            Behaviour curBehaviour = curElement as Behaviour;
             GameObject curGameObject = curElement as GameObject;
             if (curGameObject == null && curElement is Component) {
                 curGameObject = ((Component)curElement).gameObject;
@@ -261,13 +261,13 @@ public class GenericTrigger : MonoBehaviour {
                 case Mode.Enable:
                     // Enable and Disable act only on targets that are Behaviours, so GameObject
                     // targets are skipped.
-                    if (curMonoBehaviour != null) {
-                        curMonoBehaviour.enabled = true;
+                    if (curBehaviour != null) {
+                        curBehaviour.enabled = true;
                     }
                     break;
                 case Mode.Disable:
-                    if (curMonoBehaviour != null) {
-                        curMonoBehaviour.enabled = false;
+                    if (curBehaviour != null) {
+                        curBehaviour.enabled = false;
                     }
                     break;
                 case Mode.Animate:
