@@ -164,8 +164,8 @@ public class PriorityMessageManager : MonoBehaviour {
 		   && Region.current == RegionId.Home
 		   && messages != null) {
 
-			var contains_important = messages.FirstOrDefault(m => m.priority == PriorityMessage.Priority.Important && !m.isRead);
-			if(contains_important != null) {
+			var importantMessage = messages.FirstOrDefault(m => m.priority == PriorityMessage.Priority.Important && !m.isRead);
+			if(importantMessage != null) {
 				ShowDefaultMessage();
 			}
 		}
