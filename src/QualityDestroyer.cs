@@ -10,7 +10,7 @@ using UnityEngine;
 public class QualityDestroyer : MonoBehaviour
 {
 	public int minQuality = 0;
-	public int maxQuality = 5;
+	public int maxQuality = QualityMenu.highestLevel;
 
 	void Awake()
 	{
