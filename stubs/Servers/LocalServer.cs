@@ -1,6 +1,6 @@
 // Stands in for the game's outside servers, which can't be had: the accounts service, the game API (messages and
 // priority messages) and the leaderboard server, as one small HTTP server on 127.0.0.1 (HttpListener). It answers in
-// the shapes the game's callers parse (../shared/surface.md D; CustomLeaderboard's form protocol):
+// the shapes the game's callers parse (CustomLeaderboard's form protocol for the leaderboard):
 //   accounts/create, signin, resendverification, signinwithaccesstoken (POST form) -> JSON; 401 for a bad access token;
 //   accounts/verify?id=&code= (the link of the verification mail), accounts/forgotmypassword -> a page;
 //   api/messages -> "MESSAGE:" + "text^link|text^link..."; api/<identityId>/messages (GET) and api/prioritymessages

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's art assets (Material, Texture, Texture2D, Sprite, Mesh, AudioClip, AnimationClip with its
-// AnimationEvents), written from the callers in src/ and /work/shared/surface.md A.3. Nothing is rendered or decoded beyond image sizes;
+// AnimationEvents), written from the callers in src/. Nothing is rendered or decoded beyond image sizes;
 // a material is a list of named shader properties (a .mat JSON may list them: {"properties":[{"name":"_Color",
 // "color":{"r":1,"g":1,"b":1,"a":1}}]}), and HasProperty answers whether a property is in that list.
 using System;

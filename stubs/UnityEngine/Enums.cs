@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine enums used by src/ (surface.md A.8), with Unity's numeric values so that
+// Stand-in for the Unity engine enums used by src/, with Unity's numeric values so that
 // serialized fields (ints) read back the same keys.
 namespace UnityEngine {
 	public enum KeyCode {

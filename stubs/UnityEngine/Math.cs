@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's value types and maths (Vector2, Vector3, Quaternion, Mathf, Color, Rect, Bounds,
-// Ray, RaycastHit, Touch, LayerMask, Random), written from the callers in src/ and /work/shared/surface.md A.4.
+// Ray, RaycastHit, Touch, LayerMask, Random), written from the callers in src/.
 // Left-handed convention: Euler(0, 90, 0) * forward = right; Euler angles apply Z, then X, then Y.
 using System;
 

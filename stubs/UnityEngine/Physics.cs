@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's physics parts (Collider, BoxCollider, CharacterController, Rigidbody, Collision,
-// ControllerColliderHit, Physics) plus Gizmos and ScreenCapture, written from the callers in src/ and
-// /work/shared/surface.md A.2 and A.5. There is no simulation: colliders are world-axis boxes used for ray casts and
-// for the character controller's ground contact and triggers; rigidbodies only keep the velocities their forces give them.
+// ControllerColliderHit, Physics) plus Gizmos and ScreenCapture, written from the callers in src/.
+// There is no simulation: colliders are world-axis boxes used for ray casts and for the character controller's ground
+// contact and triggers; rigidbodies only keep the velocities their forces give them.
 using System;
 using System.Collections.Generic;
 using System.IO;
