@@ -241,27 +241,27 @@ namespace Servers {
 			return string.Join("|", board.OrderByDescending(s => s.score).Take(boardSize).Select(s => named ? s.name + "=" + s.score : s.score.ToString()));
 		}
 
-		string Leaderboard(Dictionary<string, string> f) {
+		string Leaderboard(Dictionary<string, string> form) {
 			int action;
-			if (!int.TryParse(Field(f, "action"), out action)) return "§error§ no action";
+			if (!int.TryParse(Field(form, "action"), out action)) return "§error§ no action";
 			switch ((Action)action) {
 				case Action.NEWID:
-					if (Sign(Field(f, "adam")) != Field(f, "steve")) return "§error§ bad signature";
+					if (Sign(Field(form, "adam")) != Field(form, "steve")) return "§error§ bad signature";
 					string id = (state.leaderboardIds.Count + 1).ToString();
 					state.leaderboardIds.Add(id);
 					return id;
 				case Action.SUBMITDEATH:
-					if (!state.leaderboardIds.Contains(Field(f, "a"))) return "§error§ unknown id";
-					if (Sign(Field(f, "a") + Field(f, "b") + Field(f, "c") + Field(f, "d") + Field(f, "e") + Field(f, "f")) != Field(f, "g")) return "§error§ bad signature";
-					Keep(state.deaths, new Score { id = f["a"], name = f["e"], title = f["f"], score = int.Parse(f["b"]) }, false);
-					Keep(state.characters, new Score { id = f["a"], name = f["e"], score = int.Parse(f["c"]) }, false);
-					Keep(state.totals, new Score { id = f["a"], score = int.Parse(f["d"]) }, true);
+					if (!state.leaderboardIds.Contains(Field(form, "a"))) return "§error§ unknown id";
+					if (Sign(Field(form, "a") + Field(form, "b") + Field(form, "c") + Field(form, "d") + Field(form, "e") + Field(form, "f")) != Field(form, "g")) return "§error§ bad signature";
+					Keep(state.deaths, new Score { id = form["a"], name = form["e"], title = form["f"], score = int.Parse(form["b"]) }, false);
+					Keep(state.characters, new Score { id = form["a"], name = form["e"], score = int.Parse(form["c"]) }, false);
+					Keep(state.totals, new Score { id = form["a"], score = int.Parse(form["d"]) }, true);
 					return "OK";
 				case Action.SUBMITWIN:
-					if (!state.leaderboardIds.Contains(Field(f, "a"))) return "§error§ unknown id";
-					if (Sign(Field(f, "a") + Field(f, "b") + Field(f, "c")) != Field(f, "d")) return "§error§ bad signature";
-					Keep(state.wins, new Score { id = f["a"], score = int.Parse(f["b"]) }, false);
-					Keep(state.totals, new Score { id = f["a"], score = int.Parse(f["c"]) }, true);
+					if (!state.leaderboardIds.Contains(Field(form, "a"))) return "§error§ unknown id";
+					if (Sign(Field(form, "a") + Field(form, "b") + Field(form, "c")) != Field(form, "d")) return "§error§ bad signature";
+					Keep(state.wins, new Score { id = form["a"], score = int.Parse(form["b"]) }, false);
+					Keep(state.totals, new Score { id = form["a"], score = int.Parse(form["c"]) }, true);
 					return "OK";
 				case Action.GETBESTTOTALSCORES: return Board(state.totals, false);
 				case Action.GETBESTDEATHSCORES: return Board(state.deaths, true);
