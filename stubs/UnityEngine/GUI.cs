@@ -94,9 +94,9 @@ namespace UnityEngine {
 		public static void QueuePress(string label) { presses.Add(new Press { label = label ?? "" }); }
 		// Host: the labels of the buttons drawn this frame, in draw order.
 		public static List<string> ButtonLabels() {
-			List<string> l = new List<string>();
-			foreach (Entry e in Record) if (e.kind == "Button") l.Add(e.text);
-			return l;
+			List<string> labels = new List<string>();
+			foreach (Entry e in Record) if (e.kind == "Button") labels.Add(e.text);
+			return labels;
 		}
 
 		static Entry Add(string kind, Rect r, string text, GUIStyle style) {
