@@ -32,7 +32,7 @@ namespace UnityEngine {
 			_parent = p;
 			if (p != null) {
 				p.children.Add(this);
-				if (!gameObject.isAsset && p.gameObject.isAsset == false) gameObject.sceneName = p.root.gameObject.sceneName;
+				if (!gameObject.isAsset && !p.gameObject.isAsset) gameObject.sceneName = p.root.gameObject.sceneName;
 			}
 			if (worldPositionStays) {
 				position = pos; rotation = rot;

@@ -22,7 +22,7 @@ namespace UnityEngine {
 		public static int pendingRequests => pending;
 		static int pending;
 
-		public WWW(string url) : this(url, (byte[])null, null) { }
+		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
