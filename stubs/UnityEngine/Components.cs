@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's rendering, text, audio, animation, particle and UI-container components
 // (Camera, Renderer family, MeshFilter, TextMesh, GUIText, AudioSource/Listener, Animation, ParticleSystem, Cloth,
-// Canvas, CanvasGroup), written from the callers in src/. Nothing is drawn or heard;
-// each component keeps the state its callers read back, and timed state (animation, audio, particles) follows Time.
+// Canvas, CanvasGroup), written from the callers in src/. Nothing is drawn or heard; each component keeps the state
+// its callers read back, and timed state (animation, audio, particles) follows Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
