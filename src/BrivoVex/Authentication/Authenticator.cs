@@ -30,8 +30,7 @@ namespace BrivoVex.Authentication {
 		/// <summary>Loads the stored accounts and renews the session of each one signed in.</summary>
 		public static void Init() {
 			providers = new List<IAuthenticationProvider> { new BrivoVexAccountAuthenticationProvider(), new FacebookAuthenticationProvider() };
-			foreach (IAuthenticationProvider provider in providers) {
-				IAuthenticationProvider p = provider;
+			foreach (IAuthenticationProvider p in providers) {
 				p.CognitoTokenAcquiredHandler = token => {
 					if (ProviderTokenAcquired != null) ProviderTokenAcquired(p.ProviderName, token);
 				};
