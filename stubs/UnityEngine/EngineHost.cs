@@ -319,7 +319,7 @@ namespace UnityEngine {
 			while (co.stack.Count > 0) {
 				IEnumerator top = co.stack.Peek();
 				bool more;
-				try { more = top.MoveNext(); } catch (Exception e) { Report(e); more = false; co.stack.Clear(); break; }
+				try { more = top.MoveNext(); } catch (Exception e) { Report(e); co.stack.Clear(); break; }
 				if (co.done) return;
 				if (!more) { co.stack.Pop(); co.waitingOn = null; if (co.stack.Count == 0) break; continue; }
 				object y = top.Current;

@@ -107,7 +107,7 @@ namespace UnityEngine {
 					ey = (float)Math.Atan2(2f * (q.x * q.z + q.w * q.y), 1f - 2f * (q.x * q.x + q.y * q.y));
 					ez = (float)Math.Atan2(2f * (q.x * q.y + q.w * q.z), 1f - 2f * (q.x * q.x + q.z * q.z));
 				} else {
-					ex = r12 < 0f ? (float)Math.PI / 2f : -(float)Math.PI / 2f;
+					ex = r12 < 0f ? Mathf.PI / 2f : -Mathf.PI / 2f;
 					ey = (float)Math.Atan2(-2f * (q.x * q.z - q.w * q.y), 1f - 2f * (q.y * q.y + q.z * q.z));
 					ez = 0f;
 				}
