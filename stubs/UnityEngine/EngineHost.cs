@@ -132,7 +132,7 @@ namespace UnityEngine {
 			GUI.BeginFrame();
 			if (BeforeFrame != null) BeforeFrame();
 			SceneManagement.SceneManager.ProcessPending();
-			foreach (Behaviour b in Live()) if (!b.started && b.awoken) { b.started = true; if (b is MonoBehaviour) RunMessage(b, "Start"); }
+			foreach (Behaviour b in Live()) if (!b.started && b.awoken) { b.started = true; if (b is MonoBehaviour) Call(b, "Start"); }
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "FixedUpdate");
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "Update");
 			StepCoroutines(false);
@@ -181,7 +181,6 @@ namespace UnityEngine {
 			} catch (TargetInvocationException e) { Report(e.InnerException); }
 			return true;
 		}
-		static void RunMessage(object target, string message) { Call(target, message); }
 		static void Report(Exception e) {
 			errors.Add(e);
 			Debug.LogException(e);
