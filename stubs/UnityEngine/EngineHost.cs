@@ -132,7 +132,7 @@ namespace UnityEngine {
 			GUI.BeginFrame();
 			if (BeforeFrame != null) BeforeFrame();
 			SceneManagement.SceneManager.ProcessPending();
-			foreach (Behaviour b in Live()) if (!b.started && b.awoken) { b.started = true; if (b is MonoBehaviour) RunMessage(b, "Start"); }
+			foreach (Behaviour b in Live()) if (!b.started && b.awoken) { b.started = true; if (b is MonoBehaviour) Call(b, "Start"); }
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "FixedUpdate");
 			foreach (Behaviour b in Live()) if (b.started) Call(b, "Update");
 			StepCoroutines(false);
@@ -181,7 +181,6 @@ namespace UnityEngine {
 			} catch (TargetInvocationException e) { Report(e.InnerException); }
 			return true;
 		}
-		static void RunMessage(object target, string message) { Call(target, message); }
 		static void Report(Exception e) {
 			errors.Add(e);
 			Debug.LogException(e);
@@ -319,7 +318,7 @@ namespace UnityEngine {
 			while (co.stack.Count > 0) {
 				IEnumerator top = co.stack.Peek();
 				bool more;
-				try { more = top.MoveNext(); } catch (Exception e) { Report(e); more = false; co.stack.Clear(); break; }
+				try { more = top.MoveNext(); } catch (Exception e) { Report(e); co.stack.Clear(); break; }
 				if (co.done) return;
 				if (!more) { co.stack.Pop(); co.waitingOn = null; if (co.stack.Count == 0) break; continue; }
 				object y = top.Current;
