@@ -547,12 +547,12 @@ public class Funeral : MonoBehaviour
 		valueText+="\n"+combat.matchTimeMax+"s";
 		valueText+="\n"+combat.maxMovement+"m";
 		valueText+="\n"+combat.movement+"m";
-		valueText+="\n"+career.defeatedClans[1];
-		valueText+="\n"+career.defeatedClans[3];
-		valueText+="\n"+career.defeatedClans[2];
-		valueText+="\n"+career.defeatedClans[4];
-		valueText+="\n"+career.defeatedClans[5];
-		valueText+="\n"+career.defeatedClans[6];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Elk];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Eagle];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Bear];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Clanless];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Foreigner];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Darkness];
 
 
 		return valueText;
