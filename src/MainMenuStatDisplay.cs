@@ -36,11 +36,11 @@ public class MainMenuStatDisplay : MonoBehaviour
 	{
 		if (!Debug.isDebugBuild)
 		{
-			if ((bool)clearButton)
+			if (clearButton)
 			{
 				Object.Destroy(clearButton.gameObject);
 			}
-			if ((bool)resetAchievementsButton)
+			if (resetAchievementsButton)
 			{
 				Object.Destroy(resetAchievementsButton.gameObject);
 			}
@@ -49,15 +49,15 @@ public class MainMenuStatDisplay : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if ((bool)initButton)
+		if (initButton)
 		{
 			initButton.OnButtonPress += OnButtonPress;
 		}
-		if ((bool)clearButton)
+		if (clearButton)
 		{
 			clearButton.OnButtonPress += OnButtonPress;
 		}
-		if ((bool)resetAchievementsButton)
+		if (resetAchievementsButton)
 		{
 			resetAchievementsButton.OnButtonPress += OnButtonPress;
 		}
@@ -65,15 +65,15 @@ public class MainMenuStatDisplay : MonoBehaviour
 
 	private void OnDisable()
 	{
-		if ((bool)initButton)
+		if (initButton)
 		{
 			initButton.OnButtonPress -= OnButtonPress;
 		}
-		if ((bool)clearButton)
+		if (clearButton)
 		{
 			clearButton.OnButtonPress -= OnButtonPress;
 		}
-		if ((bool)resetAchievementsButton)
+		if (resetAchievementsButton)
 		{
 			resetAchievementsButton.OnButtonPress -= OnButtonPress;
 		}
@@ -85,11 +85,11 @@ public class MainMenuStatDisplay : MonoBehaviour
 	/// </summary>
 	private void OnButtonPress(GenericButton button)
 	{
-		if ((Object)button == (Object)initButton)
+		if (button == initButton)
 		{
 			MakeStats();
 		}
-		else if ((Object)button == (Object)resetAchievementsButton)
+		else if (button == resetAchievementsButton)
 		{
 			SocialManager.ResetAchievements();
 		}
@@ -122,10 +122,10 @@ public class MainMenuStatDisplay : MonoBehaviour
 			AddRow(ref text, Player.Instance.totalStats.victories.ToString(), statColumnWidth);
 			AddRow(ref text, Player.Instance.totalStats.moneySpent.ToString(), statColumnWidth);
 			AddRow(ref text, Player.Instance.totalStats.moneyTakenToGrave.ToString(), statColumnWidth);
-			AddRow(ref text, Player.Instance.totalStats.charactersClan[1].ToString(), statColumnWidth);
-			AddRow(ref text, Player.Instance.totalStats.charactersClan[3].ToString(), statColumnWidth);
-			AddRow(ref text, Player.Instance.totalStats.charactersClan[2].ToString(), statColumnWidth);
-			AddRow(ref text, Player.Instance.totalStats.charactersClan[4].ToString(), statColumnWidth);
+			AddRow(ref text, Player.Instance.totalStats.charactersClan[(int)Clan.Elk].ToString(), statColumnWidth);
+			AddRow(ref text, Player.Instance.totalStats.charactersClan[(int)Clan.Eagle].ToString(), statColumnWidth);
+			AddRow(ref text, Player.Instance.totalStats.charactersClan[(int)Clan.Bear].ToString(), statColumnWidth);
+			AddRow(ref text, Player.Instance.totalStats.charactersClan[(int)Clan.Clanless].ToString(), statColumnWidth);
 			columns[1].text = text;
 		}
 		if (columns.Length >= 3 && columns[2] != null)
