@@ -39,7 +39,7 @@ public class EquipmentShowCase : MonoBehaviour {
 		if (go != null){
 			Destroy(go);
 		}
-		go = Instantiate(prefab,objectPos.position,objectPos.rotation) as GameObject;
+		go = Instantiate(prefab,objectPos.position,objectPos.rotation);
 		Equipment e = go.GetComponent<Equipment>();
 		if (e.slot == Equipment.Slot.Hat)
 		{

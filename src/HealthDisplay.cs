@@ -68,14 +68,14 @@ public class HealthDisplay : MonoBehaviour
 			if (direction == 0) 
 			{
 				mult = 1;
-				startPos = startPos - (this.transform.right * xDiff * ((float) (maxHearts + 1)) * 0.5f);
+				startPos = startPos - (this.transform.right * xDiff * (maxHearts + 1) * 0.5f);
 			}
 
 			for(int i = 0; i < maxHearts; i++)
 			{
-				startPos = startPos + (this.transform.right * (float)mult * xDiff);
+				startPos = startPos + (this.transform.right * mult * xDiff);
 
-				heartFilters[i] = (Instantiate(heartPrefab, startPos, this.transform.rotation) as GameObject).GetComponent<MeshFilter>();
+				heartFilters[i] = Instantiate(heartPrefab, startPos, this.transform.rotation).GetComponent<MeshFilter>();
 				heartFilters[i].transform.parent = this.transform;
 
 				if(currentHearts > i)
@@ -108,14 +108,14 @@ public class HealthDisplay : MonoBehaviour
 			if (direction == 0) 
 			{
 				mult = 1;
-				startPos = startPos - (this.transform.right * xDiff * ((float) (maxHearts + 1)) * 0.5f);
+				startPos = startPos - (this.transform.right * xDiff * (maxHearts + 1) * 0.5f);
 			}
 			
 			for(int i = 0; i < maxHearts; i++)
 			{
-                startPos = startPos + (this.transform.right * (float)mult * xDiff);
+                startPos = startPos + (this.transform.right * mult * xDiff);
 
-                heartFilters[i] = (Instantiate(heartPrefab, startPos, this.transform.rotation) as GameObject).GetComponent<MeshFilter>();
+                heartFilters[i] = Instantiate(heartPrefab, startPos, this.transform.rotation).GetComponent<MeshFilter>();
 				heartFilters[i].transform.parent = this.transform;
 				
 				if(currentHearts > i)

@@ -69,7 +69,7 @@ public class PerkTimerDisplayManager : MonoBehaviour
 
     private void Add(Perk perk)
     {
-        GameObject displayObject = Instantiate(displayPrefab.gameObject) as GameObject;
+        GameObject displayObject = Instantiate(displayPrefab.gameObject);
 
         displayObject.transform.parent = cachedTransform;
         displayObject.transform.position = cachedTransform.position - (Vector3.up * yInterval * displays.Count);
