@@ -142,7 +142,7 @@ public class Funeral : MonoBehaviour
 		}
 		else if (menuState==MenuState.Stats)
 		{
-			float groupHeight=GUI.skin.GetStyle(("funeralstats")).CalcHeight(new GUIContent(statsTitlesString),groupRect.width*.98f);
+			float groupHeight=GUI.skin.GetStyle("funeralstats").CalcHeight(new GUIContent(statsTitlesString),groupRect.width*.98f);
 			statsScrollPos=ScreenManager.GetScrollPos(statsScrollPos,new Rect(groupRect.x+groupRect.width*.11f,groupRect.y+groupRect.height*.1f,groupRect.width*.89f,groupRect.height*.88f),Vector2.zero,groupHeight);
 			GUI.Box(groupRect,character.name+" "+lifeTitle.title,"boxSquareBlack");
 			GUI.BeginScrollView(new Rect(groupRect.x+groupRect.width*.11f,groupRect.y+groupRect.height*.1f,groupRect.width*.89f,groupRect.height*.88f),statsScrollPos,new Rect(0,0,groupRect.width*.98f,groupHeight));
@@ -214,7 +214,7 @@ public class Funeral : MonoBehaviour
 		}
 		else if (menuState==MenuState.Graveyard)
 		{
-			float groupHeight=GUI.skin.GetStyle(("funeralstats")).CalcHeight(new GUIContent(graveyardNames),groupRect.width*.98f);
+			float groupHeight=GUI.skin.GetStyle("funeralstats").CalcHeight(new GUIContent(graveyardNames),groupRect.width*.98f);
 			statsScrollPos=ScreenManager.GetScrollPos(statsScrollPos,new Rect(groupRect.x+groupRect.width*.11f,groupRect.y+groupRect.height*.1f,groupRect.width*.89f,groupRect.height*.88f),Vector2.zero,groupHeight);
 			GUI.Box(groupRect,"They Are Remembered","boxSquareBlack");
 			GUI.BeginScrollView(new Rect(groupRect.x+groupRect.width*.03f,groupRect.y+groupRect.height*.1f,groupRect.width*.94f,groupRect.height*.88f),statsScrollPos,new Rect(0,0,groupRect.width*.98f,groupHeight));
