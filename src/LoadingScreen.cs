@@ -22,7 +22,7 @@ public class LoadingScreen : MonoBehaviour
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
 	}
 
-	void SceneManager_sceneLoaded (UnityEngine.SceneManagement.Scene arg0, UnityEngine.SceneManagement.LoadSceneMode arg1)
+	void SceneManager_sceneLoaded (UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
 	{
 		loading = false;
 	}
@@ -39,7 +39,7 @@ public class LoadingScreen : MonoBehaviour
 
 			GUIStyle titleStyle = GUI.skin.GetStyle ("title");
 
-			titleStyle.fontSize = Mathf.RoundToInt (Screen.height * ((float)60 / 1024f));
+			titleStyle.fontSize = Mathf.RoundToInt (Screen.height * (60 / 1024f));
 
 			GUI.DrawTexture (new Rect (0, 0, Screen.width, Screen.height), bg);
 			GUI.Label (new Rect (0, Screen.height * 0.45f, Screen.width, Screen.height * 0.1f), text, "title");
