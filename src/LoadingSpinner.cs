@@ -11,8 +11,7 @@ public class LoadingSpinner : MonoBehaviour
         {
             if (_instance == null)
             {
-                var gameObject = Game.Instance.gameObject;
-                _instance = gameObject.GetComponentInChildren<LoadingSpinner>(true);
+                _instance = Game.Instance.gameObject.GetComponentInChildren<LoadingSpinner>(true);
             }
             return _instance;
         }

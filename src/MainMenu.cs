@@ -199,8 +199,7 @@ public class MainMenu : MonoBehaviour
 		if (newCharacterPosition)
 		{
 			iTween.Stop(menuCamera.gameObject);
-			var _v = newCharacterPosition.position;
-			iTween.MoveTo(menuCamera.gameObject, iTween.Hash("time", 0.9f, "position", _v + new Vector3(0f, 0f, -10f)));
+			iTween.MoveTo(menuCamera.gameObject, iTween.Hash("time", 0.9f, "position", newCharacterPosition.position + new Vector3(0f, 0f, -10f)));
 		}
 	}
 }
