@@ -26,8 +26,8 @@ public class HealingScreen : MonoBehaviour {
 			// Loads the sauna picture when the object is created; Close2 unloads it again.
 			if (instance == null)
             {
-                GameObject obj = new GameObject("HealingScreen");
-                instance = obj.AddComponent<HealingScreen>();
+                GameObject screenObject = new GameObject("HealingScreen");
+                instance = screenObject.AddComponent<HealingScreen>();
 				instance.saunaImage = Resources.Load("AdventureScreens/Sauna") as Texture;
 			
 				if(Debug.isDebugBuild){

@@ -70,20 +70,20 @@ public class HuntingEntryPoint : MonoBehaviour {
         if (this.requiredLevel <= 0 && this.requiredPerk.Trim().Length == 0 && this.requiredGlory <= 0 && this.costMoney <= 0)
             return string.Empty;
 
-        string str = "This hunt requires:";
+        string text = "This hunt requires:";
 
         if (this.requiredGlory > 0 && UnlockManager.IsLockedhunt(this.id.ToString(), Player.Instance.totalStats.totalGlory))
-            str += "\n " + this.requiredGlory + " total Glory (You have " + Player.Instance.totalStats.totalGlory + ")";
+            text += "\n " + this.requiredGlory + " total Glory (You have " + Player.Instance.totalStats.totalGlory + ")";
 
         if (this.requiredPerk.Trim().Length > 0 && !Player.GetCharacterData().perks.Contains(requiredPerk))
-            str += "\n perk " + Perk.Get(this.requiredPerk).name;
+            text += "\n perk " + Perk.Get(this.requiredPerk).name;
         if (this.requiredLevel > 1 && Player.GetCharacterData().level < this.requiredLevel)
-            str += "\n level " + this.requiredLevel;
+            text += "\n level " + this.requiredLevel;
         // The cost is listed whenever it is set, even if the player can already pay it.
         if (this.costMoney > 0)
-            str += "\n $" + this.costMoney;
+            text += "\n $" + this.costMoney;
 
-        return str;
+        return text;
     }
 
 }

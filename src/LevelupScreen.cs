@@ -148,11 +148,11 @@ public class LevelupScreen
 					// analytics
 					if (totalPrice > 0)
 					{
-						string eventName2 = "use_epic";
+						string epicEventName = "use_epic";
 						eventParameters = new Dictionary<string,string>();
 						eventParameters.Add("amount", totalPrice.ToString());
 						eventParameters.Add("context", "levelup");
-						GameStats.Log(eventName2, eventParameters, false);
+						GameStats.Log(epicEventName, eventParameters, false);
 					}
 					// analytics end
 

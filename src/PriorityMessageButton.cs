@@ -29,12 +29,12 @@ public class PriorityMessageButton : MonoBehaviour
 		PriorityMessageView.Closed -= PriorityMessageView_Closed;
 	}
 
-	private void PriorityMessageManager_MessagesChanged(System.Collections.Generic.List<PriorityMessage> obj)
+	private void PriorityMessageManager_MessagesChanged(System.Collections.Generic.List<PriorityMessage> messages)
 	{
 		UpdateState();
 	}
 
-	private void PriorityMessageView_Closed(PriorityMessageView obj)
+	private void PriorityMessageView_Closed(PriorityMessageView view)
 	{
 		UpdateState();
 	}

@@ -25,34 +25,34 @@ public class ScreenAnchor : MonoBehaviour
 		{
 			this.referenceCamera = Camera.main;
 		}
-		Vector3 vector = this.referenceCamera.WorldToViewportPoint(this.tr.position);
+		Vector3 viewportPoint = this.referenceCamera.WorldToViewportPoint(this.tr.position);
 		if (this.horizontal == ScreenAnchor.HorizontalAlignment.Middle)
 		{
-			vector.x = 0.5f;
+			viewportPoint.x = 0.5f;
 		}
 		else if (this.horizontal == ScreenAnchor.HorizontalAlignment.Left)
 		{
-			vector.x = 0f;
+			viewportPoint.x = 0f;
 		}
 		else if (this.horizontal == ScreenAnchor.HorizontalAlignment.Right)
 		{
-			vector.x = 1f;
+			viewportPoint.x = 1f;
 		}
 		if (this.vertical == ScreenAnchor.VerticalAlignment.Center)
 		{
-			vector.y = 0.5f;
+			viewportPoint.y = 0.5f;
 		}
 		else if (this.vertical == ScreenAnchor.VerticalAlignment.Top)
 		{
-			vector.y = 1f;
+			viewportPoint.y = 1f;
 		}
 		else if (this.vertical == ScreenAnchor.VerticalAlignment.Bottom)
 		{
-			vector.y = 0f;
+			viewportPoint.y = 0f;
 		}
-		vector.x += this.percentageOffset.x;
-		vector.y += this.percentageOffset.y;
-		this.tr.position = this.referenceCamera.ViewportToWorldPoint(vector);
+		viewportPoint.x += this.percentageOffset.x;
+		viewportPoint.y += this.percentageOffset.y;
+		this.tr.position = this.referenceCamera.ViewportToWorldPoint(viewportPoint);
 	}
 
 	public ScreenAnchor.HorizontalAlignment horizontal;
