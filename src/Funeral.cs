@@ -142,7 +142,7 @@ public class Funeral : MonoBehaviour
 		}
 		else if (menuState==MenuState.Stats)
 		{
-			float groupHeight=GUI.skin.GetStyle(("funeralstats")).CalcHeight(new GUIContent(statsTitlesString),groupRect.width*.98f);
+			float groupHeight=GUI.skin.GetStyle("funeralstats").CalcHeight(new GUIContent(statsTitlesString),groupRect.width*.98f);
 			statsScrollPos=ScreenManager.GetScrollPos(statsScrollPos,new Rect(groupRect.x+groupRect.width*.11f,groupRect.y+groupRect.height*.1f,groupRect.width*.89f,groupRect.height*.88f),Vector2.zero,groupHeight);
 			GUI.Box(groupRect,character.name+" "+lifeTitle.title,"boxSquareBlack");
 			GUI.BeginScrollView(new Rect(groupRect.x+groupRect.width*.11f,groupRect.y+groupRect.height*.1f,groupRect.width*.89f,groupRect.height*.88f),statsScrollPos,new Rect(0,0,groupRect.width*.98f,groupHeight));
@@ -214,7 +214,7 @@ public class Funeral : MonoBehaviour
 		}
 		else if (menuState==MenuState.Graveyard)
 		{
-			float groupHeight=GUI.skin.GetStyle(("funeralstats")).CalcHeight(new GUIContent(graveyardNames),groupRect.width*.98f);
+			float groupHeight=GUI.skin.GetStyle("funeralstats").CalcHeight(new GUIContent(graveyardNames),groupRect.width*.98f);
 			statsScrollPos=ScreenManager.GetScrollPos(statsScrollPos,new Rect(groupRect.x+groupRect.width*.11f,groupRect.y+groupRect.height*.1f,groupRect.width*.89f,groupRect.height*.88f),Vector2.zero,groupHeight);
 			GUI.Box(groupRect,"They Are Remembered","boxSquareBlack");
 			GUI.BeginScrollView(new Rect(groupRect.x+groupRect.width*.03f,groupRect.y+groupRect.height*.1f,groupRect.width*.94f,groupRect.height*.88f),statsScrollPos,new Rect(0,0,groupRect.width*.98f,groupHeight));
@@ -547,12 +547,12 @@ public class Funeral : MonoBehaviour
 		valueText+="\n"+combat.matchTimeMax+"s";
 		valueText+="\n"+combat.maxMovement+"m";
 		valueText+="\n"+combat.movement+"m";
-		valueText+="\n"+career.defeatedClans[1];
-		valueText+="\n"+career.defeatedClans[3];
-		valueText+="\n"+career.defeatedClans[2];
-		valueText+="\n"+career.defeatedClans[4];
-		valueText+="\n"+career.defeatedClans[5];
-		valueText+="\n"+career.defeatedClans[6];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Elk];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Eagle];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Bear];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Clanless];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Foreigner];
+		valueText+="\n"+career.defeatedClans[(int)Clan.Darkness];
 
 
 		return valueText;
