@@ -51,8 +51,8 @@ public class CombatCamera : MonoBehaviour
 
 	private void Start()
 	{
-		targetPos = base.transform.position;
-		transformPointer = base.transform;
+		targetPos = transform.position;
+		transformPointer = transform;
 	}
 
 	private void OnEnable()
@@ -67,13 +67,13 @@ public class CombatCamera : MonoBehaviour
 
 	private void Combat_OnLoadCombat()
 	{
-		Combat.Instance.warriorOne.OnTakeHit += delegate(Warrior v, Attack.Type a, CombatStatusDisplayText.ResultType r, float d)
+		Combat.Instance.warriorOne.OnTakeHit += delegate(Warrior victim, Attack.Type attack, CombatStatusDisplayText.ResultType result, float damage)
 		{
-			Sway(0f - d);
+			Sway(-damage);
 		};
-		Combat.Instance.warriorTwo.OnTakeHit += delegate(Warrior v, Attack.Type a, CombatStatusDisplayText.ResultType r, float d)
+		Combat.Instance.warriorTwo.OnTakeHit += delegate(Warrior victim, Attack.Type attack, CombatStatusDisplayText.ResultType result, float damage)
 		{
-			Sway(d);
+			Sway(damage);
 		};
 	}
 
@@ -90,7 +90,7 @@ public class CombatCamera : MonoBehaviour
 		if (shakeAmount > 0f)
 		{
 			shakePos = Vector3.one * UnityEngine.Random.value * shakeAmount;
-			shakeAmount -= Time.deltaTime * 1.25f;
+			shakeAmount -= Time.deltaTime * shakeReduction;
 		}
 		else
 		{
@@ -100,7 +100,7 @@ public class CombatCamera : MonoBehaviour
 		{
 			return;
 		}
-		if ((bool)warriorOne && (bool)warriorTwo)
+		if (warriorOne && warriorTwo)
 		{
 			if (Combat.state == Gamestate.Intro)
 			{
@@ -108,28 +108,28 @@ public class CombatCamera : MonoBehaviour
 			}
 			else if (Combat.state == Gamestate.Play)
 			{
-				float b = 0.5f;
+				float targetDistanceX = 0.5f;
 				if (warriorOne.IsLosing)
 				{
-					b = 0.2f;
+					targetDistanceX = 0.2f;
 				}
 				else if (warriorTwo.IsLosing)
 				{
-					b = 0.8f;
+					targetDistanceX = 0.8f;
 				}
-				distanceX = Mathf.MoveTowards(distanceX, b, Time.deltaTime * 0.5f);
+				distanceX = Mathf.MoveTowards(distanceX, targetDistanceX, Time.deltaTime * 0.5f);
 				swayPos = warriorOne.transformPointer.forward * swayAmount * sway;
 				focusPos = Vector3.Lerp(warriorOne.transformPointer.position, warriorTwo.transformPointer.position, distanceX) + Vector3.up * baseFocusHeight;
 				float sqrMagnitude = (warriorOne.transformPointer.position - warriorTwo.transformPointer.position).sqrMagnitude;
 				float z = Mathf.Lerp(maxZoom, baseDistance.z, Mathf.Clamp01((sqrMagnitude - minDistForZoom) * zoomFalloff));
-				float num = focusPos.y + baseDistance.y;
-				if (num > focusPos.y + z)
+				float height = focusPos.y + baseDistance.y;
+				if (height > focusPos.y + z)
 				{
-					num = focusPos.y + z;
+					height = focusPos.y + z;
 				}
 				targetPos = focusPos + warriorOne.transformPointer.right * z - swayPos;
-				targetPos.y = num;
-				transformPointer.position = Vector3.MoveTowards(transformPointer.position, targetPos, 12f * Time.deltaTime);
+				targetPos.y = height;
+				transformPointer.position = Vector3.MoveTowards(transformPointer.position, targetPos, moveSpeed * Time.deltaTime);
 				transformPointer.LookAt(focusPos + shakePos - lastShakePos, Vector3.up);
 				sway = Mathf.MoveTowards(sway, 0f, Time.deltaTime * swayReduction);
 			}
