@@ -83,13 +83,13 @@ public class CombatPreview
 
 	public void Init(CharacterData playerOneData, CharacterData playerTwoData)
 	{
-		areaWidth = (float)Screen.width * 0.5f;
-		areaHeight = (float)Screen.height * 0.8f;
-		playerOne = new CharacterDisplay(Player.GetCareerData(), playerOneData, true, areaWidth, areaHeight, this, new Vector2((float)Screen.width * 0.5f - areaWidth, 0f), playerTwoData);
+		areaWidth = Screen.width * 0.5f;
+		areaHeight = Screen.height * 0.8f;
+		playerOne = new CharacterDisplay(Player.GetCareerData(), playerOneData, true, areaWidth, areaHeight, this, new Vector2(Screen.width * 0.5f - areaWidth, 0f), playerTwoData);
 		playerTwo = new CharacterDisplay(new CareerData(), playerTwoData, false, areaWidth, areaHeight, this, new Vector2(areaWidth, 0f), playerOneData);
-		buttonSize = (float)Screen.height - areaHeight;
-		descArea = new Rect(buttonSize, areaHeight, (float)Screen.width - 2f * buttonSize, (float)Screen.height - areaHeight - 30f);
-		decorationArea = new Rect((float)Screen.width * 0.5f - (float)Screen.height * 0.15f, (float)Screen.height * 0.1f, (float)Screen.height * 0.3f, (float)Screen.height * 0.6f);
+		buttonSize = Screen.height - areaHeight;
+		descArea = new Rect(buttonSize, areaHeight, Screen.width - 2f * buttonSize, Screen.height - areaHeight - 30f);
+		decorationArea = new Rect(Screen.width * 0.5f - Screen.height * 0.15f, Screen.height * 0.1f, Screen.height * 0.3f, Screen.height * 0.6f);
 		state = State.Preview;
 		float perkGloryFactor = Glory.GetPerkGloryFactor(playerOneData, playerTwoData, true, false);
 		int combatGlory = Glory.GetCombatGlory(playerOneData, playerTwoData, 1f + perkGloryFactor, true);
@@ -111,7 +111,7 @@ public class CombatPreview
 
 	public void Draw()
 	{
-		GUI.DrawTexture(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), AdventureManager.Instance.background);
+		GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), AdventureManager.Instance.background);
 		GUI.DrawTexture(decorationArea, AdventureManager.Instance.previewImage);
 		if (state == State.Preview || state == State.Ready)
 		{
@@ -122,16 +122,16 @@ public class CombatPreview
 
 	private float CalculateCharacterCombatEffectiveness(CharacterData target, CharacterData opponent)
 	{
-		float num = 0f;
-		foreach (string perk2 in target.perks)
+		float effectiveness = 0f;
+		foreach (string perkId in target.perks)
 		{
-			Perk perk = Perk.Get(perk2);
+			Perk perk = Perk.Get(perkId);
 			if (Perk.IsCombatEffect(perk.effectType) && perk.IsActiveBeforeCombat(target, opponent, true))
 			{
-				num += (float)perk.tier;
+				effectiveness += perk.tier;
 				if (perk.effectType == Perk.EffectType.Dominance)
 				{
-					num += (float)perk.tier;
+					effectiveness += perk.tier;
 				}
 			}
 		}
@@ -139,10 +139,10 @@ public class CombatPreview
 		{
 			if (Perk.IsCombatEffect(equipmentPerk.effectType) && equipmentPerk.IsActiveBeforeCombat(target, opponent, true))
 			{
-				num += (float)equipmentPerk.tier;
+				effectiveness += equipmentPerk.tier;
 				if (equipmentPerk.effectType == Perk.EffectType.Dominance)
 				{
-					num += (float)equipmentPerk.tier;
+					effectiveness += equipmentPerk.tier;
 				}
 			}
 		}
@@ -150,53 +150,53 @@ public class CombatPreview
 		{
 			if (Perk.IsCombatEffect(homeUpgrade.effectType) && homeUpgrade.IsActiveBeforeCombat(target, opponent, true))
 			{
-				num += (float)homeUpgrade.tier;
+				effectiveness += homeUpgrade.tier;
 				if (homeUpgrade.effectType == Perk.EffectType.Dominance)
 				{
-					num += (float)homeUpgrade.tier;
+					effectiveness += homeUpgrade.tier;
 				}
 			}
 		}
 		if (target.aging > 0)
 		{
-			num += Aging.GetAgeEffectLevel(target.aging, Perk.EffectType.Speed);
-			num += Aging.GetAgeEffectLevel(target.aging, Perk.EffectType.Stamina);
+			effectiveness += Aging.GetAgeEffectLevel(target.aging, Perk.EffectType.Speed);
+			effectiveness += Aging.GetAgeEffectLevel(target.aging, Perk.EffectType.Stamina);
 		}
-		if (num < 1f)
+		if (effectiveness < 1f)
 		{
-			num = 1f;
+			effectiveness = 1f;
 		}
-		return num;
+		return effectiveness;
 	}
 
 	private void DrawPreview()
 	{
-		GUI.BeginGroup(new Rect((float)Screen.width * 0.5f - areaWidth, (float)Screen.height * 0.1f, areaWidth, areaHeight));
+		GUI.BeginGroup(new Rect(Screen.width * 0.5f - areaWidth, Screen.height * 0.1f, areaWidth, areaHeight));
 		playerOne.Draw();
 		GUI.EndGroup();
-		GUI.BeginGroup(new Rect(areaWidth, (float)Screen.height * 0.1f, areaWidth, areaHeight));
+		GUI.BeginGroup(new Rect(areaWidth, Screen.height * 0.1f, areaWidth, areaHeight));
 		playerTwo.Draw();
 		GUI.EndGroup();
-		float num = CalculateCharacterCombatEffectiveness(playerOne.characterData, playerTwo.characterData);
-		float num2 = CalculateCharacterCombatEffectiveness(playerTwo.characterData, playerOne.characterData);
-		float num3 = num + num2;
-		num /= num3;
-		num2 /= num3;
+		float playerOneShare = CalculateCharacterCombatEffectiveness(playerOne.characterData, playerTwo.characterData);
+		float playerTwoShare = CalculateCharacterCombatEffectiveness(playerTwo.characterData, playerOne.characterData);
+		float total = playerOneShare + playerTwoShare;
+		playerOneShare /= total;
+		playerTwoShare /= total;
 		GUI.color = Color.red;
-		GUI.DrawTexture(new Rect((float)Screen.width * 0.4f, (float)Screen.height * 0.03f, (float)Screen.width * 0.2f * num, (float)Screen.height * 0.02f), AdventureManager.Instance.whiteImage);
+		GUI.DrawTexture(new Rect(Screen.width * 0.4f, Screen.height * 0.03f, Screen.width * 0.2f * playerOneShare, Screen.height * 0.02f), AdventureManager.Instance.whiteImage);
 		GUI.color = Color.white;
-		GUI.DrawTexture(new Rect((float)Screen.width * 0.4f + (float)Screen.width * 0.2f * num, (float)Screen.height * 0.03f, (float)Screen.width * 0.2f * num2, (float)Screen.height * 0.02f), AdventureManager.Instance.whiteImage);
-		float num4 = GUI.skin.GetStyle("centered").CalcHeight(new GUIContent(opponentGloryString), descArea.width);
-		descScroll = ScreenManager.GetScrollPos(descScroll, descArea, lastMousePos, num4);
-		GUI.BeginScrollView(descArea, descScroll, new Rect(0f, 0f, descArea.width, num4));
-		GUI.Label(new Rect(0f, 0f, descArea.width, num4), opponentGloryString, "centered");
+		GUI.DrawTexture(new Rect(Screen.width * 0.4f + Screen.width * 0.2f * playerOneShare, Screen.height * 0.03f, Screen.width * 0.2f * playerTwoShare, Screen.height * 0.02f), AdventureManager.Instance.whiteImage);
+		float descHeight = GUI.skin.GetStyle("centered").CalcHeight(new GUIContent(opponentGloryString), descArea.width);
+		descScroll = ScreenManager.GetScrollPos(descScroll, descArea, lastMousePos, descHeight);
+		GUI.BeginScrollView(descArea, descScroll, new Rect(0f, 0f, descArea.width, descHeight));
+		GUI.Label(new Rect(0f, 0f, descArea.width, descHeight), opponentGloryString, "centered");
 		GUI.EndScrollView();
 		if (GUI.Button(new Rect(0f, areaHeight, buttonSize, buttonSize), "Back", "buttonSquare"))
 		{
 			SoundManager.PlaySound(SoundManager.SoundEffect.Click);
 			AdventureManager.Instance.CancelCombatPreview();
 		}
-		if (GUI.Button(new Rect((float)Screen.width - buttonSize, areaHeight, buttonSize, buttonSize), "Fight", "buttonSquare"))
+		if (GUI.Button(new Rect(Screen.width - buttonSize, areaHeight, buttonSize, buttonSize), "Fight", "buttonSquare"))
 		{
 			SoundManager.PlaySound(SoundManager.SoundEffect.ClickBig);
 			AdventureManager.Instance.StartCombat();
