@@ -178,23 +178,23 @@ public class CombatSceneNameRenderer : MonoBehaviour
 		if (SetCauseText())
 		{
 			Debug.Log("Showing combat scene name " + label.text);
-			LTDescr lTDescr = LeanTween.alpha(background.GetComponent<RectTransform>(), 0f, 0.6f);
-			lTDescr.delay = 1.8f;
-			lTDescr.setEase(LeanTweenType.easeInQuad);
-			LTDescr lTDescr2 = LeanTween.alphaCanvas(_labelRoot, 1f, 0.6f);
-			lTDescr2.delay = 0.3f;
-			lTDescr2.setEase(LeanTweenType.easeInQuad);
+			LTDescr backgroundFade = LeanTween.alpha(background.GetComponent<RectTransform>(), 0f, 0.6f);
+			backgroundFade.delay = 1.8f;
+			backgroundFade.setEase(LeanTweenType.easeInQuad);
+			LTDescr labelFade = LeanTween.alphaCanvas(_labelRoot, 1f, 0.6f);
+			labelFade.delay = 0.3f;
+			labelFade.setEase(LeanTweenType.easeInQuad);
 		}
 		else
 		{
 			Debug.Log("No combat cause to show.");
-			Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
 	private string GetSceneName()
 	{
-		string empty = string.Empty;
+		string sceneName = string.Empty;
 		Adventure.Tag tag = Adventure.Tag.Nothing;
 		if (_combatManager.currentLocation != null)
 		{
@@ -213,20 +213,20 @@ public class CombatSceneNameRenderer : MonoBehaviour
 		}
 		if (sceneNames.ContainsKey(tag))
 		{
-			empty = sceneNames[tag];
+			sceneName = sceneNames[tag];
 		}
 		else
 		{
-			empty = SceneManager.GetActiveScene().name;
-			empty = empty.Replace("Arena-", string.Empty);
-			empty = Regex.Replace(empty, "[A-Z]", " $0");
+			sceneName = SceneManager.GetActiveScene().name;
+			sceneName = sceneName.Replace("Arena-", string.Empty);
+			sceneName = Regex.Replace(sceneName, "[A-Z]", " $0");
 		}
-		empty = empty.Trim();
-		if (empty.ToLower() == "arena")
+		sceneName = sceneName.Trim();
+		if (sceneName.ToLower() == "arena")
 		{
-			empty = string.Empty;
+			sceneName = string.Empty;
 		}
-		return empty;
+		return sceneName;
 	}
 
 	public void Hide()
@@ -239,13 +239,13 @@ public class CombatSceneNameRenderer : MonoBehaviour
 
 	public void ForceHide()
 	{
-		if (!_isTransitionOut && base.isActiveAndEnabled)
+		if (!_isTransitionOut && isActiveAndEnabled)
 		{
 			_isTransitionOut = true;
-			LTDescr lTDescr = LeanTween.alphaCanvas(_canvasGroup, 0f, 0.25f);
-			lTDescr.onComplete = delegate
+			LTDescr fadeOut = LeanTween.alphaCanvas(_canvasGroup, 0f, 0.25f);
+			fadeOut.onComplete = delegate
 			{
-				Object.Destroy(base.gameObject);
+				Destroy(gameObject);
 			};
 		}
 	}
