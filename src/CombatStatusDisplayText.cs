@@ -45,11 +45,11 @@ public class CombatStatusDisplayText : MonoBehaviour
 	{
 		player = playerOne;
 		enemy = playerTwo;
-		if ((bool)player)
+		if (player)
 		{
 			player.OnTakeHit += HandlePlayerOnTakeHit;
 		}
-		if ((bool)enemy)
+		if (enemy)
 		{
 			enemy.OnTakeHit += HandlePlayerOnTakeHit;
 		}
@@ -60,11 +60,11 @@ public class CombatStatusDisplayText : MonoBehaviour
 	{
 		if (registered)
 		{
-			if ((bool)player)
+			if (player)
 			{
 				player.OnTakeHit -= HandlePlayerOnTakeHit;
 			}
-			if ((bool)enemy)
+			if (enemy)
 			{
 				enemy.OnTakeHit -= HandlePlayerOnTakeHit;
 			}
