@@ -116,28 +116,28 @@ public class CharacterCreation : MonoBehaviour
 		//5. Set clanbutton event handlers
 		foreach (PerkButton button in clanButtons)
 		{
-			if ((bool)button)
+			if (button)
 				button.OnButtonPress += SetTempClan;
 		}
 		
 		//6. Set religionbutton event handlers
 		foreach (PerkButton button in religionButtons)
 		{
-			if ((bool)button)
+			if (button)
 			button.OnButtonPress += SetTempReligion;
 		}
 		
 		//7. Set personalitybutton event handlers
 		foreach (PerkButton button in personalityButtons)
 		{
-			if ((bool)button)
+			if (button)
 				button.OnButtonPress += SetTempPersonality;
 		}
 	}
 	
 	PerkButton MakePerkButton (string id, Transform pos, Vector3 offset)
 	{
-		PerkButton perkButton = ((GameObject)Instantiate (perkButtonPrefab.gameObject, pos.position + offset, Quaternion.identity)).GetComponent<PerkButton>();
+		PerkButton perkButton = Instantiate (perkButtonPrefab.gameObject, pos.position + offset, Quaternion.identity).GetComponent<PerkButton>();
 		perkButton.transform.parent = pos;
 		perkButton.transform.localRotation = Quaternion.identity;
 		perkButton.Init(id);
@@ -163,7 +163,7 @@ public class CharacterCreation : MonoBehaviour
 		{
 			foreach (PerkButton button in clanButtons)
 			{
-				if ((bool)button)
+				if (button)
 					button.OnButtonPress -= SetTempClan;
 			}
 		}
@@ -172,7 +172,7 @@ public class CharacterCreation : MonoBehaviour
 		{
 			foreach (PerkButton button in religionButtons)
 			{
-				if ((bool)button)
+				if (button)
 					button.OnButtonPress -= SetTempReligion;
 			}
 		}
@@ -181,7 +181,7 @@ public class CharacterCreation : MonoBehaviour
 		{
 			foreach (PerkButton button in personalityButtons)
 			{
-				if ((bool)button)
+				if (button)
 					button.OnButtonPress -= SetTempPersonality;
 			}
 		}
@@ -463,18 +463,18 @@ public class CharacterCreation : MonoBehaviour
 
 	public static string FormatString(string text, int maxLength)
 	{
-		string fString = string.Empty;
+		string formatted = string.Empty;
 		int count = 0;
-		string[] tSplit = text.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+		string[] words = text.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
 
-		string cString = string.Empty;
-		for (int i = 0; i < tSplit.Length; i++)
+		string built = string.Empty;
+		for (int i = 0; i < words.Length; i++)
 		{
-			string s = tSplit[i].Trim();
+			string s = words[i].Trim();
 			if (i == 0)
 			{
-				cString += tSplit[0];
-				fString = cString;
+				built += words[0];
+				formatted = built;
 				count = s.Length - s.LastIndexOf('\n') - 1;
 				continue;
 			}
@@ -485,19 +485,19 @@ public class CharacterCreation : MonoBehaviour
 
 			if (count <= maxLength)
 			{
-				cString = cString + " "+ s;
+				built = built + " "+ s;
 			}
 			else
 			{
 				count = head;
-				cString = cString +"\n"+ s;
+				built = built +"\n"+ s;
 			}
 			if (s.Contains("\n"))
 			{
 				count = s.Length - s.LastIndexOf('\n') - 1;
 			}
-			fString = cString;
+			formatted = built;
 		}
-		return fString;
+		return formatted;
 	}
 }
