@@ -438,7 +438,7 @@ public class Customization : MonoBehaviour {
 
 			btnText = showList[i].data.name + " " + btnCost;
 			
-			if (showList[i].data.effectType != Perk.Effect.None) {
+			if (showList[i].data.effectType != Perk.EffectType.None) {
 				btnText += "\n " + Perk.GetEffectText(showList[i].data);
 			}
 
@@ -615,7 +615,7 @@ public class Customization : MonoBehaviour {
 			character.characterData.equipment.Add(currentPreviewEquipment.id);
 		}
 		
-		GameObject newEq = Instantiate(currentPreviewEquipment.prefab) as GameObject;
+		GameObject newEq = Instantiate(currentPreviewEquipment.prefab);
 		if (newEq == null) {
 			if (Debug.isDebugBuild) {
 				Debug.LogError("No equipment prefab for "+currentPreviewEquipment.id);
@@ -644,9 +644,9 @@ public class Customization : MonoBehaviour {
 			newEq.transform.position = weaponPos.position;
 			newEq.transform.rotation = weaponPos.rotation;
 			
-			Weapon asd = newEq.GetComponent<Weapon>();
-			if (asd != null) {
-				if (asd.weaponClass == WeaponClass.Axe || asd.weaponClass == WeaponClass.Spear || asd.weaponClass == WeaponClass.Mace) {
+			Weapon weapon = newEq.GetComponent<Weapon>();
+			if (weapon != null) {
+				if (weapon.weaponClass == WeaponClass.Axe || weapon.weaponClass == WeaponClass.Spear || weapon.weaponClass == WeaponClass.Mace) {
 					RotateObjectBottomUp(newEq.transform);
 				}
 			}
@@ -719,7 +719,7 @@ public class Customization : MonoBehaviour {
 		}
 		
 		
-		tempObject = Instantiate(currentPreviewEquipment.prefab) as GameObject;
+		tempObject = Instantiate(currentPreviewEquipment.prefab);
 		tempObject.transform.position = highLightPos.position;
 		tempObject.transform.rotation = highLightPos.rotation;
 		
