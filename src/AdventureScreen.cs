@@ -21,7 +21,7 @@ public class AdventureScreen
     {
         if (image == null)
         {
-            image = Resources.Load("AdventureScreens/" + imageId+"") as Texture;
+            image = Resources.Load("AdventureScreens/" + imageId) as Texture;
         }
     }
 

@@ -15,7 +15,7 @@ public class AdventureSource : MonoBehaviour {
             textObject.text = entryPoint.adventureName;
             textObject.transform.eulerAngles = new Vector3(45.0f, 0, 0);
             // The added 5 by 1 by 0.1 box collider gives the flat text a clickable area.
-            BoxCollider bc = textObject.gameObject.AddComponent<BoxCollider>() as BoxCollider;
+            BoxCollider bc = textObject.gameObject.AddComponent<BoxCollider>();
             bc.size = new Vector3(5.0f, 1f, 0.1f);
         }
     }

@@ -11,7 +11,7 @@ public class CharacterMenuHealthPanel : MonoBehaviour {
         } else {
             gameObject.SetActive(true);
             int maxHealth = Mathf.RoundToInt(Perk.GetAlwaysBonus(character, Perk.EffectType.Health));
-            int currentHealth = maxHealth - (int)character.wounds;
+            int currentHealth = maxHealth - character.wounds;
             text.text = currentHealth + "/" + maxHealth;
         }
     }
