@@ -134,9 +134,9 @@ public class CharacterMainViewController : MonoBehaviour
         foreach (Perk.EffectType effectType in System.Enum.GetValues(typeof(Perk.EffectType)))
         {
 			float levelAlways = Perk.GetAlwaysLevel(characterData, effectType);
-			float levelCoditional = Perk.GetConditionalLevel(characterData, effectType);
+			float levelConditional = Perk.GetConditionalLevel(characterData, effectType);
 
-			if ((levelAlways + levelCoditional) > 0)
+			if ((levelAlways + levelConditional) > 0)
 			{
 				GameObject go = GameObject.Instantiate(statsBarPrefab.gameObject);
 				var bar = go.GetComponent<CharacterStatBar>();
@@ -266,7 +266,7 @@ public class CharacterMainViewController : MonoBehaviour
         go.GetComponent<RectTransform>().SetSiblingIndex(0);
     }
 
-    void MakeEquipmenChangeView(Equipment.Slot slot)
+    void MakeEquipmentChangeView(Equipment.Slot slot)
     {
         List<EquipmentContainer> availableEquipment = new EquipmentSelection(slot).availableEquipment.OrderByDescending(x => x.OrderNum()).ToList();
 
@@ -853,7 +853,7 @@ public class CharacterMainViewController : MonoBehaviour
             }
             else if (CurrentSection == Section.ChangeEquipment)
             {
-                this.MakeEquipmenChangeView((Equipment.Slot)param);
+                this.MakeEquipmentChangeView((Equipment.Slot)param);
                 newPanel = equipmentChangeContentPanel;
             }
             else if (CurrentSection == Section.ChangeSkin)
