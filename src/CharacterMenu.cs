@@ -54,9 +54,9 @@ public class CharacterMenu : MonoBehaviour {
 			return;
 		}
 
-		GameObject obj = Instantiate(prefab);
+		GameObject menuObject = Instantiate(prefab);
 
-		CharacterMenu menu = obj.GetComponent<CharacterMenu>();
+		CharacterMenu menu = menuObject.GetComponent<CharacterMenu>();
 		menu.closeCallBack = closeCallBack;
 		menu.Initialize(careerData, character, forOpponent, opponent);
 	}
