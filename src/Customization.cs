@@ -153,13 +153,13 @@ public class Customization : MonoBehaviour {
 		
 		iconSize = Screen.height * 0.16666666f;
 		
-		string facebookText = "customizescreen";
-		var facebookParameters = new Dictionary<string, string>()
+		string eventId = "customizescreen";
+		var eventParameters = new Dictionary<string, string>()
 		{
 			{"totalglory" , Player.Instance.totalStats.totalGlory.ToString()},
 			{"characterlevel" , Player.GetCharacterData().level.ToString()},
 		};
-		GameStats.Log(facebookText, facebookParameters, true);
+		GameStats.Log(eventId, eventParameters, true);
 		
 		InitCharacter();
 	}
@@ -190,13 +190,13 @@ public class Customization : MonoBehaviour {
 	
 	public void Close() {
 		
-		string facebookText = "customizescreen";
-		var facebookParameters = new Dictionary<string, string>()
+		string eventId = "customizescreen";
+		var eventParameters = new Dictionary<string, string>()
 		{
 			{"totalglory" , Player.Instance.totalStats.totalGlory.ToString()},
 			{"characterlevel" , Player.GetCharacterData().level.ToString()},
 		};
-		GameStats.EndTimedEvent(facebookText, facebookParameters);
+		GameStats.EndTimedEvent(eventId, eventParameters);
 		
 		Invoke("Close2",0.05f);
 	}
@@ -501,15 +501,15 @@ public class Customization : MonoBehaviour {
 				
 				//GameStats
 				if (!owned) {					
-					string facebookText = "buy_equipment";
-					var facebookParameters = new Dictionary<string, string>()
+					string eventId = "buy_equipment";
+					var eventParameters = new Dictionary<string, string>()
 					{
 						{"equipment_id" , currentPreviewEquipment.id},
 						{"equipment_category" , currentPreviewEquipment.data.category.ToString()},
 						{"equipment_costsilver" , currentPreviewEquipment.costSilver.ToString()},
 						{"equipment_costepic" , currentPreviewEquipment.costEpic.ToString()},				
 					};
-					GameStats.Log(facebookText, facebookParameters, false);
+					GameStats.Log(eventId, eventParameters, false);
 				}
 				
 				ClearMessage();
@@ -521,15 +521,15 @@ public class Customization : MonoBehaviour {
 					ClearMessage();
 					if (Buy(currentPreviewEquipment))
 					{
-						string facebookText = "buy_equipment";
-						var facebookParameters = new Dictionary<string, string>()
+						string eventId = "buy_equipment";
+						var eventParameters = new Dictionary<string, string>()
 						{
 							{"equipment_id" , currentPreviewEquipment.id},
 							{"equipment_category" , currentPreviewEquipment.data.category.ToString()},
 							{"equipment_costsilver" , currentPreviewEquipment.costSilver.ToString()},
 							{"equipment_costepic" , currentPreviewEquipment.costEpic.ToString()},				
 						};
-						GameStats.Log(facebookText, facebookParameters, false);
+						GameStats.Log(eventId, eventParameters, false);
 						Equip();	
 					}				
 				}	
