@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class CharacterInfoDisplay {
 	const int minLines = 3;
 	const int playerLines = 0;
-	static float sh;
+	static float screenHeight;
 	static Texture background;
 	
 	Rect area, staticTextArea, staticTextBounds, infoBoxBounds, infoBoxArea;
@@ -22,13 +22,13 @@ public class CharacterInfoDisplay {
 	
 	
 	public CharacterInfoDisplay(Warrior warrior, Rect area, bool isPlayer) {
-		sh = Screen.height;
+		screenHeight = Screen.height;
 		this.area = area;
 		this.warrior = warrior;
 		data = warrior.characterData;
 		background = Resources.Load("characterInfoBackground") as Texture;
 		this.isPlayer = isPlayer;
-		infoBoxBounds = new Rect(this.area.x, this.area.y + this.area.height - sh * 0.3f, this.area.width, sh * 0.3f);
+		infoBoxBounds = new Rect(this.area.x, this.area.y + this.area.height - screenHeight * 0.3f, this.area.width, screenHeight * 0.3f);
 		staticTextBounds = new Rect(this.area.x, this.area.y, this.area.width, this.area.height * 0.65f);
 		staticTextArea = new Rect(0f, 0f, area.width, 20f);
 		infoBoxArea = new Rect(0f, 0f, area.width, 20f);
@@ -53,13 +53,13 @@ public class CharacterInfoDisplay {
 			staticString += "\n" + warrior.shield.GetComponent<Equipment>().text;
 		}
 		
-		string wepString = warrior.weapon ? warrior.weapon.GetComponent<Equipment>().id : null;
-		string shieldString = warrior.shield ? warrior.shield.GetComponent<Equipment>().id : null;
+		string weaponId = warrior.weapon ? warrior.weapon.GetComponent<Equipment>().id : null;
+		string shieldId = warrior.shield ? warrior.shield.GetComponent<Equipment>().id : null;
 		equipmentList = new List<Perk>();
 		Perk p;
 		for (int i = 0; i < warrior.characterData.selectedEquipment.Count; i++) {
-			if (warrior.characterData.selectedEquipment[i] != wepString &&
-			    warrior.characterData.selectedEquipment[i] != shieldString) {
+			if (warrior.characterData.selectedEquipment[i] != weaponId &&
+			    warrior.characterData.selectedEquipment[i] != shieldId) {
 				p = Equipment.GetEquipmentPerk(warrior.characterData.selectedEquipment[i]);
 				equipmentList.Add(p);
 				staticString += ("\n" + p.name);
