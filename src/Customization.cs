@@ -153,13 +153,13 @@ public class Customization : MonoBehaviour {
 		
 		iconSize = Screen.height * 0.16666666f;
 		
-		string facebookText = "customizescreen";
-		var facebookParameters = new Dictionary<string, string>()
+		string eventId = "customizescreen";
+		var eventParameters = new Dictionary<string, string>()
 		{
 			{"totalglory" , Player.Instance.totalStats.totalGlory.ToString()},
 			{"characterlevel" , Player.GetCharacterData().level.ToString()},
 		};
-		GameStats.Log(facebookText, facebookParameters, true);
+		GameStats.Log(eventId, eventParameters, true);
 		
 		InitCharacter();
 	}
@@ -190,13 +190,13 @@ public class Customization : MonoBehaviour {
 	
 	public void Close() {
 		
-		string facebookText = "customizescreen";
-		var facebookParameters = new Dictionary<string, string>()
+		string eventId = "customizescreen";
+		var eventParameters = new Dictionary<string, string>()
 		{
 			{"totalglory" , Player.Instance.totalStats.totalGlory.ToString()},
 			{"characterlevel" , Player.GetCharacterData().level.ToString()},
 		};
-		GameStats.EndTimedEvent(facebookText, facebookParameters);
+		GameStats.EndTimedEvent(eventId, eventParameters);
 		
 		Invoke("Close2",0.05f);
 	}
@@ -438,7 +438,7 @@ public class Customization : MonoBehaviour {
 
 			btnText = showList[i].data.name + " " + btnCost;
 			
-			if (showList[i].data.effectType != Perk.Effect.None) {
+			if (showList[i].data.effectType != Perk.EffectType.None) {
 				btnText += "\n " + Perk.GetEffectText(showList[i].data);
 			}
 
@@ -501,15 +501,15 @@ public class Customization : MonoBehaviour {
 				
 				//GameStats
 				if (!owned) {					
-					string facebookText = "buy_equipment";
-					var facebookParameters = new Dictionary<string, string>()
+					string eventId = "buy_equipment";
+					var eventParameters = new Dictionary<string, string>()
 					{
 						{"equipment_id" , currentPreviewEquipment.id},
 						{"equipment_category" , currentPreviewEquipment.data.category.ToString()},
 						{"equipment_costsilver" , currentPreviewEquipment.costSilver.ToString()},
 						{"equipment_costepic" , currentPreviewEquipment.costEpic.ToString()},				
 					};
-					GameStats.Log(facebookText, facebookParameters, false);
+					GameStats.Log(eventId, eventParameters, false);
 				}
 				
 				ClearMessage();
@@ -521,15 +521,15 @@ public class Customization : MonoBehaviour {
 					ClearMessage();
 					if (Buy(currentPreviewEquipment))
 					{
-						string facebookText = "buy_equipment";
-						var facebookParameters = new Dictionary<string, string>()
+						string eventId = "buy_equipment";
+						var eventParameters = new Dictionary<string, string>()
 						{
 							{"equipment_id" , currentPreviewEquipment.id},
 							{"equipment_category" , currentPreviewEquipment.data.category.ToString()},
 							{"equipment_costsilver" , currentPreviewEquipment.costSilver.ToString()},
 							{"equipment_costepic" , currentPreviewEquipment.costEpic.ToString()},				
 						};
-						GameStats.Log(facebookText, facebookParameters, false);
+						GameStats.Log(eventId, eventParameters, false);
 						Equip();	
 					}				
 				}	
@@ -615,7 +615,7 @@ public class Customization : MonoBehaviour {
 			character.characterData.equipment.Add(currentPreviewEquipment.id);
 		}
 		
-		GameObject newEq = Instantiate(currentPreviewEquipment.prefab) as GameObject;
+		GameObject newEq = Instantiate(currentPreviewEquipment.prefab);
 		if (newEq == null) {
 			if (Debug.isDebugBuild) {
 				Debug.LogError("No equipment prefab for "+currentPreviewEquipment.id);
@@ -644,9 +644,9 @@ public class Customization : MonoBehaviour {
 			newEq.transform.position = weaponPos.position;
 			newEq.transform.rotation = weaponPos.rotation;
 			
-			Weapon asd = newEq.GetComponent<Weapon>();
-			if (asd != null) {
-				if (asd.weaponClass == WeaponClass.Axe || asd.weaponClass == WeaponClass.Spear || asd.weaponClass == WeaponClass.Mace) {
+			Weapon weapon = newEq.GetComponent<Weapon>();
+			if (weapon != null) {
+				if (weapon.weaponClass == WeaponClass.Axe || weapon.weaponClass == WeaponClass.Spear || weapon.weaponClass == WeaponClass.Mace) {
 					RotateObjectBottomUp(newEq.transform);
 				}
 			}
@@ -719,7 +719,7 @@ public class Customization : MonoBehaviour {
 		}
 		
 		
-		tempObject = Instantiate(currentPreviewEquipment.prefab) as GameObject;
+		tempObject = Instantiate(currentPreviewEquipment.prefab);
 		tempObject.transform.position = highLightPos.position;
 		tempObject.transform.rotation = highLightPos.rotation;
 		
