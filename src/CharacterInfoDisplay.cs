@@ -91,7 +91,7 @@ public class CharacterInfoDisplay {
 				
 				selection = i;
 				detailText = Perk.Get (data.perks[i]).description + "\n\n" + Perk.GetEffectText(data.perks[i]);
-				if ((int)Perk.Get (data.perks[i]).condition == (int)Perk.ConditionType.NONCOMBATACTIVATED) detailText += " (Non-Combat Perk)";
+				if (Perk.Get (data.perks[i]).condition == Perk.Condition.NonCombat) detailText += " (Non-Combat Perk)";
 			}
 		}
 		

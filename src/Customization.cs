@@ -438,7 +438,7 @@ public class Customization : MonoBehaviour {
 
 			btnText = showList[i].data.name + " " + btnCost;
 			
-			if (showList[i].data.effectType != Perk.Effect.None) {
+			if (showList[i].data.effectType != Perk.EffectType.None) {
 				btnText += "\n " + Perk.GetEffectText(showList[i].data);
 			}
 

@@ -269,10 +269,6 @@ public class Perk
 		Unknown,
 	}
 
-	public enum ConditionType { NONCOMBATACTIVATED = (int)Condition.NonCombat }
-
-	public static class Effect { public const EffectType None = EffectType.None; }
-
 	public string id = "0";
 	public string name = "Undefined";
 	public int tier = 1;
