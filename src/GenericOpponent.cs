@@ -1368,7 +1368,7 @@ public static class GenericOpponent
 		OpponentContainerList opponents = SaveManager.Instance.LocalSave.opponents;
 		if (opponents != null && opponents.opponents != null)
 		{
-			for (int i = 0; i < 6 && i < opponents.opponents.Count; i++)
+			for (int i = 0; i < maxSaveOpponents && i < opponents.opponents.Count; i++)
 			{
 				Opponents.Add(opponents.opponents[i]);
 			}
@@ -1388,7 +1388,7 @@ public static class GenericOpponent
 		OpponentContainerList serializable = SaveManager.Instance.GetSerializable<OpponentContainerList>("Opponents");
 		if (serializable != null)
 		{
-			for (int i = 0; i < 6 && i < serializable.opponents.Count; i++)
+			for (int i = 0; i < maxSaveOpponents && i < serializable.opponents.Count; i++)
 			{
 				Opponents.Add(serializable.opponents[i]);
 			}
@@ -1405,7 +1405,7 @@ public static class GenericOpponent
 		{
 			Opponents.Clear();
 		}
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < maxSaveOpponents; i++)
 		{
 			if (saveManager.HasString("characterdata-genericopponent_" + i))
 			{
