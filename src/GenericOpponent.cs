@@ -95,36 +95,36 @@ public static class GenericOpponent
 
 	public static string GetRandomName(Religion religion, Gender gender)
 	{
-		string[] array;
+		string[] names;
 		if (gender == Gender.Female)
 		{
 			if (religion == Religion.Christian)
 			{
-				array = genericNamesChristianFemale;
+				names = genericNamesChristianFemale;
 			}
 			else if (religion == Religion.Pagan)
 			{
-				array = genericNamesPaganFemale;
+				names = genericNamesPaganFemale;
 			}
 			else
 			{
-				array = genericNamesWorldlyFemale;
+				names = genericNamesWorldlyFemale;
 			}
 		}
 		else if (religion == Religion.Christian)
 		{
-			array = genericNamesChristianMale;
+			names = genericNamesChristianMale;
 		}
 		else if (religion == Religion.Pagan)
 		{
-			array = genericNamesPaganMale;
+			names = genericNamesPaganMale;
 		}
 		else
 		{
-			array = genericNamesWorldlyMale;
+			names = genericNamesWorldlyMale;
 		}
-		int num = UnityEngine.Random.Range(0, array.Length);
-		return array[num];
+		int index = UnityEngine.Random.Range(0, names.Length);
+		return names[index];
 	}
 
 	public static void ClearOpponents()
@@ -176,17 +176,17 @@ public static class GenericOpponent
 
 	public static CharacterData GetGenericCharacterData(CharacterData baseData)
 	{
-		string[] array = baseData.name.Split('_');
+		string[] tokens = baseData.name.Split('_');
 		CharacterData characterData = new CharacterData();
 		characterData.id = baseData.id;
 		int tier = Player.GetCharacterData().Tier;
 		float level = tier;
 		string nickName = string.Empty;
 		string weaponId = null;
-		List<string> list = new List<string>();
-		for (int i = 0; i < array.Length; i++)
+		List<string> extraPerks = new List<string>();
+		for (int i = 0; i < tokens.Length; i++)
 		{
-			if (array[i] == "easy")
+			if (tokens[i] == "easy")
 			{
 				level = SetLevel(0, tier, characterData);
 				if (UnityEngine.Random.value < 0.25f)
@@ -194,120 +194,120 @@ public static class GenericOpponent
 					characterData.aging++;
 				}
 			}
-			else if (array[i] == "medium")
+			else if (tokens[i] == "medium")
 			{
 				level = SetLevel(1, tier, characterData);
 			}
-			else if (array[i] == "hard")
+			else if (tokens[i] == "hard")
 			{
 				level = SetLevel(2, tier, characterData);
 			}
-			else if (array[i] == "randomdiff")
+			else if (tokens[i] == "randomdiff")
 			{
 				level = SetLevel(UnityEngine.Random.Range(0, 3), tier, characterData);
 			}
-			else if (array[i] == "christian")
+			else if (tokens[i] == "christian")
 			{
 				characterData.religion = Religion.Christian;
 			}
-			else if (array[i] == "pagan")
+			else if (tokens[i] == "pagan")
 			{
 				characterData.religion = Religion.Pagan;
 			}
-			else if (array[i] == "worldly")
+			else if (tokens[i] == "worldly")
 			{
 				characterData.religion = Religion.Worldly;
 			}
-			else if (array[i] == "elk")
+			else if (tokens[i] == "elk")
 			{
 				characterData.clan = Clan.Elk;
 			}
-			else if (array[i] == "bear")
+			else if (tokens[i] == "bear")
 			{
 				characterData.clan = Clan.Bear;
 			}
-			else if (array[i] == "trader")
+			else if (tokens[i] == "trader")
 			{
-				list.Add("trader");
+				extraPerks.Add("trader");
 			}
-			else if (array[i] == "eagle")
+			else if (tokens[i] == "eagle")
 			{
 				characterData.clan = Clan.Eagle;
 			}
-			else if (array[i] == "clanless")
+			else if (tokens[i] == "clanless")
 			{
 				characterData.clan = Clan.Clanless;
 			}
-			else if (array[i] == "thief")
+			else if (tokens[i] == "thief")
 			{
-				list.Add("thief");
+				extraPerks.Add("thief");
 			}
-			else if (array[i] == "bandit")
+			else if (tokens[i] == "bandit")
 			{
-				list.Add("thief");
+				extraPerks.Add("thief");
 				nickName = "the Bandit";
 				if (characterData.personality == Personality.Neutral)
 				{
-					int num = UnityEngine.Random.Range(0, 4);
-					if (num == 0)
+					int roll = UnityEngine.Random.Range(0, 4);
+					if (roll == 0)
 					{
 						characterData.personality = Personality.Loner;
 					}
-					else if (num == 1)
+					else if (roll == 1)
 					{
 						characterData.personality = Personality.Impulsive;
 					}
-					else if (num == 2)
+					else if (roll == 2)
 					{
 						characterData.personality = Personality.Selfish;
 					}
-					else if (num == 3)
+					else if (roll == 3)
 					{
 						characterData.personality = Personality.Moody;
 					}
 				}
 			}
-			else if (array[i] == "hunter")
+			else if (tokens[i] == "hunter")
 			{
-				list.Add("hunter");
+				extraPerks.Add("hunter");
 			}
-			else if (array[i] == "warrior")
+			else if (tokens[i] == "warrior")
 			{
-				list.Add("warrior");
+				extraPerks.Add("warrior");
 			}
-			else if (array[i] == "wildling")
+			else if (tokens[i] == "wildling")
 			{
 				characterData.clan = Clan.Clanless;
 				weaponId = "sword_saex";
 				level -= UnityEngine.Random.value * 0.5f + 0.5f;
 			}
-			else if (array[i] == "foreigner")
+			else if (tokens[i] == "foreigner")
 			{
 				characterData.clan = Clan.Foreigner;
 			}
-			else if (array[i] == "goodguy")
+			else if (tokens[i] == "goodguy")
 			{
 				level += UnityEngine.Random.value * 0.5f;
-				list.Add("friendly");
+				extraPerks.Add("friendly");
 			}
-			else if (array[i] == "badguy")
+			else if (tokens[i] == "badguy")
 			{
 				level -= UnityEngine.Random.value * 0.5f;
 				characterData.personality = Personality.Selfish;
 			}
-			else if (array[i] == "old")
+			else if (tokens[i] == "old")
 			{
 				characterData.aging += 2;
 			}
-			else if (array[i] == "male")
+			else if (tokens[i] == "male")
 			{
 				characterData.gender = Gender.Male;
 			}
-			else if (array[i] == "female")
+			else if (tokens[i] == "female")
 			{
 				characterData.gender = Gender.Female;
 			}
-			else if (array[i] == "randomgender")
+			else if (tokens[i] == "randomgender")
 			{
 				if (GameVersion.ShouldDebug())
 				{
@@ -324,34 +324,34 @@ public static class GenericOpponent
 			}
 			else
 			{
-				bool flag = false;
+				bool isPersonality = false;
 				foreach (Personality key in Perk.personalityPerks.Keys)
 				{
-					if (key != Personality.Neutral && key.ToString().ToLower() == array[i])
+					if (key != Personality.Neutral && key.ToString().ToLower() == tokens[i])
 					{
 						characterData.personality = key;
-						flag = true;
+						isPersonality = true;
 						break;
 					}
 				}
-				if (!flag && Perk.Get(array[i]) != null)
+				if (!isPersonality && Perk.Get(tokens[i]) != null)
 				{
-					list.Add(array[i]);
+					extraPerks.Add(tokens[i]);
 				}
 			}
 		}
 		if (characterData.clan == Clan.NoClan)
 		{
-			int num2 = UnityEngine.Random.Range(1, 5);
-			if (num2 == 1)
+			int roll = UnityEngine.Random.Range(1, 5);
+			if (roll == 1)
 			{
 				characterData.AddPerk("elk_clan");
 			}
-			else if (num2 == 2)
+			else if (roll == 2)
 			{
 				characterData.AddPerk("bear_clan");
 			}
-			else if (num2 == 3)
+			else if (roll == 3)
 			{
 				characterData.AddPerk("eagle_clan");
 			}
@@ -366,12 +366,12 @@ public static class GenericOpponent
 		}
 		if (characterData.religion == Religion.NoReligion)
 		{
-			int num3 = UnityEngine.Random.Range(1, 4);
-			if (num3 == 1)
+			int roll = UnityEngine.Random.Range(1, 4);
+			if (roll == 1)
 			{
 				characterData.AddPerk("christian");
 			}
-			else if (num3 == 2)
+			else if (roll == 2)
 			{
 				characterData.AddPerk("pagan");
 			}
@@ -404,40 +404,40 @@ public static class GenericOpponent
 			}
 			else
 			{
-				int num4 = UnityEngine.Random.Range(1, 11);
-				if (num4 == 1)
+				int roll = UnityEngine.Random.Range(1, 11);
+				if (roll == 1)
 				{
 					characterData.AddPerk("openminded");
 				}
-				else if (num4 == 2)
+				else if (roll == 2)
 				{
 					characterData.AddPerk("conservative");
 				}
-				else if (num4 == 3)
+				else if (roll == 3)
 				{
 					characterData.AddPerk("organized");
 				}
-				else if (num4 == 4)
+				else if (roll == 4)
 				{
 					characterData.AddPerk("impulsive");
 				}
-				else if (num4 == 5)
+				else if (roll == 5)
 				{
 					characterData.AddPerk("social");
 				}
-				else if (num4 == 6)
+				else if (roll == 6)
 				{
 					characterData.AddPerk("loner");
 				}
-				else if (num4 == 7)
+				else if (roll == 7)
 				{
 					characterData.AddPerk("friendly");
 				}
-				else if (num4 == 8)
+				else if (roll == 8)
 				{
 					characterData.AddPerk("selfish");
 				}
-				else if (num4 == 9)
+				else if (roll == 9)
 				{
 					characterData.AddPerk("stable");
 				}
@@ -451,11 +451,11 @@ public static class GenericOpponent
 		{
 			characterData.AddPerk(Perk.personalityPerks[characterData.personality]);
 		}
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < extraPerks.Count; j++)
 		{
-			if (!characterData.perks.Contains(list[j]))
+			if (!characterData.perks.Contains(extraPerks[j]))
 			{
-				characterData.AddPerk(list[j]);
+				characterData.AddPerk(extraPerks[j]);
 			}
 		}
 		if (characterData.perks.Count < 4 && UnityEngine.Random.value < 0.25f && characterData.perks.Contains("impulsive"))
@@ -471,8 +471,8 @@ public static class GenericOpponent
 			characterData.perks.Add("fighting_style_balanced");
 		}
 		tier = 1;
-		string text = string.Empty;
-		List<string> list2 = null;
+		string perkId = string.Empty;
+		List<string> perkChoices = null;
 		while (characterData.perks.Count < characterData.level + 3)
 		{
 			if (characterData.perks.Count < 6)
@@ -491,19 +491,19 @@ public static class GenericOpponent
 			{
 				tier = 4;
 			}
-			list2 = Perk.GetOpponentPerkIdList(characterData, tier);
-			if (list2.Count == 0)
+			perkChoices = Perk.GetOpponentPerkIdList(characterData, tier);
+			if (perkChoices.Count == 0)
 			{
-				list2 = Perk.GetOpponentPerkIdList(characterData, tier - 1);
+				perkChoices = Perk.GetOpponentPerkIdList(characterData, tier - 1);
 			}
-			if (list2.Count == 0)
+			if (perkChoices.Count == 0)
 			{
 				break;
 			}
-			int index = UnityEngine.Random.Range(0, list2.Count);
-			text = list2[index];
-			characterData.perks.Add(text);
-			list2.Remove(text);
+			int index = UnityEngine.Random.Range(0, perkChoices.Count);
+			perkId = perkChoices[index];
+			characterData.perks.Add(perkId);
+			perkChoices.Remove(perkId);
 		}
 		if (characterData.level == 0 && Player.GetCharacterData() != null && Player.GetCharacterData().level == 1)
 		{
@@ -540,28 +540,28 @@ public static class GenericOpponent
 		}
 		else if (characterData.perks.Contains("warrior"))
 		{
-			int num5 = UnityEngine.Random.Range(0, 6);
-			if (num5 == 0)
+			int roll = UnityEngine.Random.Range(0, 6);
+			if (roll == 0)
 			{
 				characterData.equipment.Add("shield_black_arrows");
 			}
-			else if (num5 == 1)
+			else if (roll == 1)
 			{
 				characterData.equipment.Add("shield_black_cross");
 			}
-			else if (num5 == 2)
+			else if (roll == 2)
 			{
 				characterData.equipment.Add("shield_red_yellow");
 			}
-			else if (num5 == 3)
+			else if (roll == 3)
 			{
 				characterData.equipment.Add("shield_red_yellow_swirl");
 			}
-			else if (num5 == 4)
+			else if (roll == 4)
 			{
 				characterData.equipment.Add("shield_white_cross");
 			}
-			else if (num5 == 5)
+			else if (roll == 5)
 			{
 				characterData.equipment.Add("shield_white_red");
 			}
@@ -582,33 +582,33 @@ public static class GenericOpponent
 		{
 			characterData.equipment.Add("basicshieldpagan");
 		}
-		string text2 = "dark";
+		string hairColor = "dark";
 		if (UnityEngine.Random.value < 0.5f)
 		{
-			text2 = "blond";
+			hairColor = "blond";
 		}
 		if (characterData.gender == Gender.Male)
 		{
-			int num6 = UnityEngine.Random.Range(0, 6);
-			if (num6 == 0)
+			int roll = UnityEngine.Random.Range(0, 6);
+			if (roll == 0)
 			{
-				characterData.equipment.Add("beard_big_" + text2);
+				characterData.equipment.Add("beard_big_" + hairColor);
 			}
-			else if (num6 == 1)
+			else if (roll == 1)
 			{
-				characterData.equipment.Add("beard_braided_" + text2);
+				characterData.equipment.Add("beard_braided_" + hairColor);
 			}
-			else if (num6 == 2)
+			else if (roll == 2)
 			{
-				characterData.equipment.Add("beard_braided_mustache_" + text2);
+				characterData.equipment.Add("beard_braided_mustache_" + hairColor);
 			}
-			else if (num6 == 3)
+			else if (roll == 3)
 			{
-				characterData.equipment.Add("beard_double_braided_" + text2);
+				characterData.equipment.Add("beard_double_braided_" + hairColor);
 			}
-			else if (num6 == 4)
+			else if (roll == 4)
 			{
-				characterData.equipment.Add("beard_small_mustache_" + text2);
+				characterData.equipment.Add("beard_small_mustache_" + hairColor);
 			}
 			else if (characterData.equipment.Contains("beard_small_blond"))
 			{
@@ -619,10 +619,10 @@ public static class GenericOpponent
 				characterData.equipment.Remove("beard_small_dark");
 			}
 		}
-		int num7 = UnityEngine.Random.Range(0, 10);
+		int hairRoll = UnityEngine.Random.Range(0, 10);
 		if (characterData.gender == Gender.Female)
 		{
-			num7++;
+			hairRoll++;
 		}
 		if (characterData.perks.Contains("shaman"))
 		{
@@ -640,25 +640,25 @@ public static class GenericOpponent
 		{
 			characterData.equipment.Add("hat_fur");
 		}
-		else if (num7 == 0)
+		else if (hairRoll == 0)
 		{
-			characterData.equipment.Add("hair_long_" + text2);
+			characterData.equipment.Add("hair_long_" + hairColor);
 		}
-		else if (num7 == 1)
+		else if (hairRoll == 1)
 		{
-			characterData.equipment.Add("hair_long_braided_" + text2);
+			characterData.equipment.Add("hair_long_braided_" + hairColor);
 		}
-		else if (num7 == 2)
+		else if (hairRoll == 2)
 		{
-			characterData.equipment.Add("hair_medium_" + text2);
+			characterData.equipment.Add("hair_medium_" + hairColor);
 		}
-		else if (num7 == 3)
+		else if (hairRoll == 3)
 		{
-			characterData.equipment.Add("hair_medium_braided_" + text2);
+			characterData.equipment.Add("hair_medium_braided_" + hairColor);
 		}
-		else if (num7 == 4)
+		else if (hairRoll == 4)
 		{
-			characterData.equipment.Add("hair_ponytail_" + text2);
+			characterData.equipment.Add("hair_ponytail_" + hairColor);
 		}
 		else
 		{
@@ -670,32 +670,32 @@ public static class GenericOpponent
 			{
 				characterData.equipment.Remove("hair_short_dark");
 			}
-			if (num7 == 5)
+			if (hairRoll == 5)
 			{
 				characterData.equipment.Add("hat_fur");
 			}
-			else if (num7 == 6)
+			else if (hairRoll == 6)
 			{
 				characterData.equipment.Add("hat_hood");
 			}
-			else if (num7 == 7)
+			else if (hairRoll == 7)
 			{
 				characterData.equipment.Add("hat_simple");
 			}
 			else if (characterData.gender == Gender.Female)
 			{
-				characterData.equipment.Add("hair_ponytail_" + text2);
+				characterData.equipment.Add("hair_ponytail_" + hairColor);
 			}
 		}
 		characterData.name = GetRandomGenericName(characterData, false);
-		string randomGenericName = GetNickName(characterData);
-		if (randomGenericName == string.Empty && nickName != string.Empty)
+		string nick = GetNickName(characterData);
+		if (nick == string.Empty && nickName != string.Empty)
 		{
-			randomGenericName = nickName;
+			nick = nickName;
 		}
-		if (randomGenericName != string.Empty)
+		if (nick != string.Empty)
 		{
-			characterData.name = characterData.name + " " + randomGenericName;
+			characterData.name = characterData.name + " " + nick;
 		}
 		if (characterData.perks.Count > 6)
 		{
@@ -729,26 +729,26 @@ public static class GenericOpponent
 		{
 			if (UnityEngine.Random.value < 0.25f)
 			{
-				string[] array2 = new string[] { "necklace_dualaxe", "necklace_fangs", "necklace_knot", "necklace_thor" };
-				characterData.equipment.Add(array2[UnityEngine.Random.Range(0, array2.Length)]);
+				string[] necklaces = new string[] { "necklace_dualaxe", "necklace_fangs", "necklace_knot", "necklace_thor" };
+				characterData.equipment.Add(necklaces[UnityEngine.Random.Range(0, necklaces.Length)]);
 			}
 			if (UnityEngine.Random.value < 0.25f)
 			{
-				string[] array3 = new string[] { "bracelet_1", "bracelet_2", "bracelet_3" };
-				characterData.equipment.Add(array3[UnityEngine.Random.Range(0, array3.Length)]);
+				string[] bracelets = new string[] { "bracelet_1", "bracelet_2", "bracelet_3" };
+				characterData.equipment.Add(bracelets[UnityEngine.Random.Range(0, bracelets.Length)]);
 			}
 		}
 		else if (Player.GetCharacterData().Tier > 2)
 		{
 			if (UnityEngine.Random.value < 0.75f)
 			{
-				string[] array4 = new string[] { "necklace_dualaxe", "necklace_fangs", "necklace_knot", "necklace_thor" };
-				characterData.equipment.Add(array4[UnityEngine.Random.Range(0, array4.Length)]);
+				string[] necklaces = new string[] { "necklace_dualaxe", "necklace_fangs", "necklace_knot", "necklace_thor" };
+				characterData.equipment.Add(necklaces[UnityEngine.Random.Range(0, necklaces.Length)]);
 			}
 			if (UnityEngine.Random.value < 0.75f)
 			{
-				string[] array5 = new string[] { "bracelet_1", "bracelet_2", "bracelet_3" };
-				characterData.equipment.Add(array5[UnityEngine.Random.Range(0, array5.Length)]);
+				string[] bracelets = new string[] { "bracelet_1", "bracelet_2", "bracelet_3" };
+				characterData.equipment.Add(bracelets[UnityEngine.Random.Range(0, bracelets.Length)]);
 			}
 		}
 		if (characterData.Tier == 2)
@@ -760,28 +760,28 @@ public static class GenericOpponent
 		}
 		else if (characterData.Tier == 3)
 		{
-			int num8 = UnityEngine.Random.Range(0, 10);
-			if (num8 <= 1)
+			int roll = UnityEngine.Random.Range(0, 10);
+			if (roll <= 1)
 			{
 				characterData.aging += 2;
 			}
-			else if (num8 <= 4)
+			else if (roll <= 4)
 			{
 				characterData.aging++;
 			}
 		}
 		else if (characterData.Tier >= 4)
 		{
-			int num9 = UnityEngine.Random.Range(0, 20);
-			if (num9 <= 1)
+			int roll = UnityEngine.Random.Range(0, 20);
+			if (roll <= 1)
 			{
 				characterData.aging += 3;
 			}
-			else if (num9 <= 4)
+			else if (roll <= 4)
 			{
 				characterData.aging += 2;
 			}
-			else if (num9 <= 9)
+			else if (roll <= 9)
 			{
 				characterData.aging++;
 			}
@@ -936,120 +936,120 @@ public static class GenericOpponent
 		return result;
 	}
 
-	public static string GetRandomGenericName(CharacterData data, bool nickName)
+	public static string GetRandomGenericName(CharacterData data, bool addNickName)
 	{
 		if (data.gender == Gender.Female)
 		{
-			string text = "Henrietta";
+			string name = "Henrietta";
 			if (data.level == 13 && UnityEngine.Random.value < 0.1f)
 			{
-				text = "Ruby";
+				name = "Ruby";
 			}
 			else if (data.clan == Clan.Foreigner)
 			{
-				text = genericNamesForeignFemale[UnityEngine.Random.Range(0, genericNamesForeignFemale.Length)];
+				name = genericNamesForeignFemale[UnityEngine.Random.Range(0, genericNamesForeignFemale.Length)];
 			}
 			else if (data.religion == Religion.Christian)
 			{
-				text = genericNamesChristianFemale[UnityEngine.Random.Range(0, genericNamesChristianFemale.Length)];
+				name = genericNamesChristianFemale[UnityEngine.Random.Range(0, genericNamesChristianFemale.Length)];
 			}
 			else if (data.religion == Religion.Pagan)
 			{
-				text = genericNamesPaganFemale[UnityEngine.Random.Range(0, genericNamesPaganFemale.Length)];
+				name = genericNamesPaganFemale[UnityEngine.Random.Range(0, genericNamesPaganFemale.Length)];
 			}
 			else
 			{
-				int num = UnityEngine.Random.Range(0, 10);
-				if (num <= 1)
+				int roll = UnityEngine.Random.Range(0, 10);
+				if (roll <= 1)
 				{
-					text = genericNamesChristianFemale[UnityEngine.Random.Range(0, genericNamesChristianFemale.Length)];
+					name = genericNamesChristianFemale[UnityEngine.Random.Range(0, genericNamesChristianFemale.Length)];
 				}
-				else if (num <= 4)
+				else if (roll <= 4)
 				{
-					text = genericNamesPaganFemale[UnityEngine.Random.Range(0, genericNamesPaganFemale.Length)];
+					name = genericNamesPaganFemale[UnityEngine.Random.Range(0, genericNamesPaganFemale.Length)];
 				}
-				else if (num == 5)
+				else if (roll == 5)
 				{
-					text = genericNamesForeignFemale[UnityEngine.Random.Range(0, genericNamesForeignFemale.Length)];
+					name = genericNamesForeignFemale[UnityEngine.Random.Range(0, genericNamesForeignFemale.Length)];
 				}
 				else
 				{
-					text = genericNamesWorldlyFemale[UnityEngine.Random.Range(0, genericNamesWorldlyFemale.Length)];
+					name = genericNamesWorldlyFemale[UnityEngine.Random.Range(0, genericNamesWorldlyFemale.Length)];
 				}
 			}
-			if (nickName)
+			if (addNickName)
 			{
-				string nickName2 = GetNickName(data);
-				if (nickName2 != string.Empty)
+				string nick = GetNickName(data);
+				if (nick != string.Empty)
 				{
-					text = text + " " + nickName2;
+					name = name + " " + nick;
 				}
 				else if (UnityEngine.Random.value < 0.25f)
 				{
-					text = text + " daughter of " + GetRandomGenericName(data, false);
+					name = name + " daughter of " + GetRandomGenericName(data, false);
 				}
 			}
-			return text;
+			return name;
 		}
 		else
 		{
-			string text2 = "Henry";
+			string name = "Henry";
 			if (data.level == 13 && UnityEngine.Random.value < 0.1f)
 			{
-				text2 = "Ruben";
+				name = "Ruben";
 			}
 			else if (data.clan == Clan.Foreigner)
 			{
-				text2 = genericNamesForeignMale[UnityEngine.Random.Range(0, genericNamesForeignMale.Length)];
+				name = genericNamesForeignMale[UnityEngine.Random.Range(0, genericNamesForeignMale.Length)];
 			}
 			else if (data.religion == Religion.Christian)
 			{
-				text2 = genericNamesChristianMale[UnityEngine.Random.Range(0, genericNamesChristianMale.Length)];
+				name = genericNamesChristianMale[UnityEngine.Random.Range(0, genericNamesChristianMale.Length)];
 			}
 			else if (data.religion == Religion.Pagan)
 			{
-				text2 = genericNamesPaganMale[UnityEngine.Random.Range(0, genericNamesPaganMale.Length)];
+				name = genericNamesPaganMale[UnityEngine.Random.Range(0, genericNamesPaganMale.Length)];
 			}
 			else
 			{
-				int num2 = UnityEngine.Random.Range(0, 10);
-				if (num2 <= 1)
+				int roll = UnityEngine.Random.Range(0, 10);
+				if (roll <= 1)
 				{
-					text2 = genericNamesChristianMale[UnityEngine.Random.Range(0, genericNamesChristianMale.Length)];
+					name = genericNamesChristianMale[UnityEngine.Random.Range(0, genericNamesChristianMale.Length)];
 				}
-				else if (num2 <= 4)
+				else if (roll <= 4)
 				{
-					text2 = genericNamesPaganMale[UnityEngine.Random.Range(0, genericNamesPaganMale.Length)];
+					name = genericNamesPaganMale[UnityEngine.Random.Range(0, genericNamesPaganMale.Length)];
 				}
-				else if (num2 == 5)
+				else if (roll == 5)
 				{
-					text2 = genericNamesForeignMale[UnityEngine.Random.Range(0, genericNamesForeignMale.Length)];
+					name = genericNamesForeignMale[UnityEngine.Random.Range(0, genericNamesForeignMale.Length)];
 				}
 				else
 				{
-					text2 = genericNamesWorldlyMale[UnityEngine.Random.Range(0, genericNamesWorldlyMale.Length)];
+					name = genericNamesWorldlyMale[UnityEngine.Random.Range(0, genericNamesWorldlyMale.Length)];
 				}
 			}
-			if (nickName)
+			if (addNickName)
 			{
-				string nickName3 = GetNickName(data);
-				if (nickName3 != string.Empty)
+				string nick = GetNickName(data);
+				if (nick != string.Empty)
 				{
-					text2 = text2 + " " + nickName3;
+					name = name + " " + nick;
 				}
 				else if (UnityEngine.Random.value < 0.25f)
 				{
-					text2 = text2 + " son of " + GetRandomGenericName(data, false);
+					name = name + " son of " + GetRandomGenericName(data, false);
 				}
 			}
-			return text2;
+			return name;
 		}
 	}
 
 	public static string GetNickName(CharacterData data)
 	{
 		string result = string.Empty;
-		float num = UnityEngine.Random.value;
+		float roll = UnityEngine.Random.value;
 		if (data.perks.Contains("sympathetic_wisdom"))
 		{
 			result = "the Wise";
@@ -1323,23 +1323,23 @@ public static class GenericOpponent
 		}
 		else if (data.Tier >= 1 && data.clan != Clan.Foreigner)
 		{
-			if (num <= 0.25f)
+			if (roll <= 0.25f)
 			{
 				result = "of " + nicksPlace[UnityEngine.Random.Range(0, nicksPlace.Length)];
 			}
-			else if (num <= 0.3f && data.clan == Clan.Bear)
+			else if (roll <= 0.3f && data.clan == Clan.Bear)
 			{
 				result = "of Bear Clan";
 			}
-			else if (num <= 0.3f && data.clan == Clan.Elk)
+			else if (roll <= 0.3f && data.clan == Clan.Elk)
 			{
 				result = "of Elk Clan";
 			}
-			else if (num <= 0.3f && data.clan == Clan.Eagle)
+			else if (roll <= 0.3f && data.clan == Clan.Eagle)
 			{
 				result = "of Eagle Clan";
 			}
-			else if (num <= 0.6f)
+			else if (roll <= 0.6f)
 			{
 				result = data.gender == Gender.Female ? nicksRandomFemale[UnityEngine.Random.Range(0, nicksRandomFemale.Length)] : nicksRandomMale[UnityEngine.Random.Range(0, nicksRandomMale.Length)];
 			}
@@ -1416,32 +1416,31 @@ public static class GenericOpponent
 
 	public static void SetHomeUpgrades(CharacterData data, float level)
 	{
-		List<Perk> list = new List<Perk>(HomeUpgrade.GetDefaultBuildings());
-		List<Perk> list2 = new List<Perk>(list);
-		foreach (Perk item in list2)
+		List<Perk> defaultBuildings = new List<Perk>(HomeUpgrade.GetDefaultBuildings());
+		foreach (Perk item in defaultBuildings)
 		{
 			data.AddHomeUpgrade(item);
 		}
 		List<Perk> availableBuildingPerkList = Perk.GetAvailableBuildingPerkList();
-		int num = 0;
+		int buildingsLeft = 0;
 		if (data.Tier <= 1)
 		{
-			num = Mathf.RoundToInt(8f * level);
+			buildingsLeft = Mathf.RoundToInt(8f * level);
 		}
 		else if (data.Tier <= 2)
 		{
-			num = Mathf.RoundToInt(14f * level);
+			buildingsLeft = Mathf.RoundToInt(14f * level);
 		}
 		else
 		{
-			num = Mathf.RoundToInt(18f * level);
+			buildingsLeft = Mathf.RoundToInt(18f * level);
 		}
-		while (num > 0)
+		while (buildingsLeft > 0)
 		{
-			bool flag = false;
+			bool added = false;
 			for (int i = 0; i < availableBuildingPerkList.Count; i++)
 			{
-				if (num <= 0)
+				if (buildingsLeft <= 0)
 				{
 					break;
 				}
@@ -1455,11 +1454,11 @@ public static class GenericOpponent
 					data.AddHomeUpgrade(availableBuildingPerkList[i]);
 					availableBuildingPerkList.RemoveAt(i);
 					i--;
-					num--;
-					flag = true;
+					buildingsLeft--;
+					added = true;
 				}
 			}
-			if (!flag)
+			if (!added)
 			{
 				break;
 			}
