@@ -117,7 +117,7 @@ public static class Glory {
     public static int GetWealthGlory (int money) {
         // Below 100 money there is no glory; 250 gives 250 and 5000 is capped at 1000.
         if (money < baseGlory) return 0;
-        return Mathf.RoundToInt ((float) Mathf.Clamp(money, 0, 1000));
+        return Mathf.RoundToInt (Mathf.Clamp(money, 0, 1000));
     }	
 
 	/// <summary>

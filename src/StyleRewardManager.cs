@@ -306,7 +306,7 @@ public class StyleRewardManager : MonoBehaviour {
 	private GameObject CreateRewardObject(string text)
 	{
 		
-		GameObject g = (GameObject) Instantiate(rewardObjectPrefab);
+		GameObject g = Instantiate(rewardObjectPrefab);
 		
 		g.GetComponent<TextMesh>().text = text;
 		

@@ -21,7 +21,7 @@ public class Weapon : MonoBehaviour
 
     private void Start()
     {
-        if (!(bool)hitCol)
+        if (!hitCol)
         {
             hitCol = GetComponent<Collider>();
         }
