@@ -1,8 +1,7 @@
 /*
- * Stands in for the game's generic opponent record (GenericOpponentData), written from its callers
- * in src/: an id and the token name of a generic fighter ("_hard_pagan_elk" etc.), from which
- * GenericOpponent builds the actual opponent. Two records are the same character when their token
- * names match.
+ * A generic opponent record: an id and the token name of a generic fighter ("_hard_pagan_elk"
+ * etc.), from which GenericOpponent builds the actual opponent. Two records are the same character
+ * when their token names match.
  */
 using System;
 

@@ -1,6 +1,6 @@
 /*
- * Stands in for the game's HuntId: the hunts of HuntFactory. The names are keys of the saved hunt
- * counts and of hunt unlocks; the numbers are what hunting spots in the scenes hold.
+ * The hunts of HuntFactory. The names are keys of the saved hunt counts and of hunt unlocks; the
+ * numbers are what hunting spots in the scenes hold.
  */
 public enum HuntId {
 	Fishing,

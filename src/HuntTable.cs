@@ -1,6 +1,6 @@
 /*
- * Stands in for the game's Hunt: one hunt of HuntFactory, with the title and description the hunt
- * menu shows and the rewards it draws from by weight.
+ * One hunt of HuntFactory, with the title and description the hunt menu shows and the rewards it
+ * draws from by weight.
  */
 public class Hunt {
 	public string title;

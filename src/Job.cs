@@ -1,7 +1,7 @@
 /*
- * Stands in for the game's Job: a coroutine run on the shared JobManager object, so it goes on when
- * the object that made it is disabled. JobComplete reports the end; its argument tells whether the
- * job was stopped early (never, as nothing stops a job).
+ * A coroutine run on the shared JobManager object, so it goes on when the object that made it is
+ * disabled. JobComplete reports the end; its argument tells whether the job was stopped early
+ * (never, as nothing stops a job).
  */
 using System;
 using System.Collections;
