@@ -956,7 +956,7 @@ public class LifeTitleFactory {
                 (scoreMemories != null ? scoreMemories.Length * 4 : 0) + 
                 killWeightSum + moneyWeight;
 
-            return ((float)score * weight) / normalizingFactor;
+            return (score * weight) / normalizingFactor;
         }
 
         public void AddScores(CareerData career, CharacterData character)
