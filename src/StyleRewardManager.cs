@@ -58,16 +58,16 @@ public class StyleRewardManager : MonoBehaviour {
 		
 		if(playerWon && AdventureManager.Instance != null && AdventureManager.Instance.currentScreen != null && AdventureManager.Instance.currentScreen.id > 0)
 		{
-			int epic = 2;
+			int epic = Epic.gainFight;
 			
 			if(AdventureManager.Instance.currentScreen != null && AdventureManager.Instance.currentScreen.id == 122)
 			{
 				if(AdventureManager.Instance.LastChoice.id == 155)
-					epic = 0;
+					epic = Epic.gainFightEternalTournamentEasy;
 				if(AdventureManager.Instance.LastChoice.id == 156)
-					epic = 1;
+					epic = Epic.gainFightEternalTournamentMedium;
 				if(AdventureManager.Instance.LastChoice.id == 157)
-					epic = 2;
+					epic = Epic.gainFightEternalTournamentHard;
 			}
 			
 			if(epic > 0)
