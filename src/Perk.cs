@@ -473,10 +473,10 @@ public class Perk
 				if (Perk.IsAllowed (perk, character, false, false, false, true)) {
 
 					//Check found slot
-					bool isKnown = true;
+					bool isAvailable = true;
 					foreach (Perk known in character.homeUpgrades) {
 						if (known.id == perk.id) {
-							isKnown = false;
+							isAvailable = false;
 							break;
 						} else if (HomeUpgrade.slotsById[known.id] == HomeUpgrade.slotsById[perk.id]) {
 							if (known.tier < perk.tier || (known.tier == perk.tier && perk.requiredPerks.Contains(known.id))) {
@@ -484,13 +484,13 @@ public class Perk
 								perkList.Remove(known);
 								break;
 							} else {
-								isKnown = false;
+								isAvailable = false;
 								break;
 							}
 						}
 					}
 
-					if (isKnown) {
+					if (isAvailable) {
 						perkList.Add (perk);
 					}
 				}
@@ -1392,11 +1392,11 @@ public class Perk
 	{
 		Dictionary<string, Perk> newPerks = new Dictionary<string, Perk> ();
 		
-		UnityEngine.Object[] array = Resources.LoadAll ("Perks", typeof(TextAsset));
+		UnityEngine.Object[] assets = Resources.LoadAll ("Perks", typeof(TextAsset));
 		
 		TextAsset txt;
-		for (int o = 0; o < array.Length; o++) {
-			txt = array [o] as TextAsset;
+		for (int o = 0; o < assets.Length; o++) {
+			txt = assets [o] as TextAsset;
 			assetText = txt.text;
 			
 			string[] lines = assetText.Split ('\n');
@@ -1454,7 +1454,7 @@ public class Perk
 			assetText = null;
 		}
 		
-		array = null;
+		assets = null;
 		
 		//Clean resource memory usage
 		Resources.UnloadUnusedAssets ();
