@@ -156,8 +156,7 @@ public static class GenericOpponent
 		{
 			LoadSyncV1();
 		}
-		int i;
-		for (i = 0; i < Opponents.Count; i++)
+		for (int i = 0; i < Opponents.Count; i++)
 		{
 			if (Opponents[i].baseName == baseData.name && Opponents[i].adventureId == adventureId)
 			{
