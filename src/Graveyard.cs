@@ -51,9 +51,9 @@ public class Graveyard
         if (SaveManagerLegacy.FileExists("graveyard"))
         {
             string text = SaveManagerLegacy.ReadFileContents("graveyard");
-            object obj = Json.Deserialize(text);
+            object parsed = Json.Deserialize(text);
 
-            Dictionary<string, object> readDictionary = obj as Dictionary<string, object>;
+            Dictionary<string, object> readDictionary = parsed as Dictionary<string, object>;
 
             List<CharacterMemory> charactersLoaded = new List<CharacterMemory>();
 

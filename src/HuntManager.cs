@@ -198,16 +198,16 @@ public class HuntManager : MonoBehaviour
 
 		for(int j = 0; j < currentHunt.rewards.Length; j++)
 		{
-			GameObject obj = Instantiate(huntResultObjectPrefab);
+			GameObject resultObject = Instantiate(huntResultObjectPrefab);
 			
-			obj.transform.parent = menuObject.transform;
+			resultObject.transform.parent = menuObject.transform;
 			
-			obj.transform.position = rewardObjectsPosition.position - Vector3.up * 0.5f * j;
-			obj.transform.rotation = rewardObjectsPosition.rotation;
+			resultObject.transform.position = rewardObjectsPosition.position - Vector3.up * 0.5f * j;
+			resultObject.transform.rotation = rewardObjectsPosition.rotation;
 			
-			obj.GetComponent<HuntRewardObject>().Init(currentHunt.rewards[j].ToString(), currentHunt.rewards[j].weight/totalWeight);
+			resultObject.GetComponent<HuntRewardObject>().Init(currentHunt.rewards[j].ToString(), currentHunt.rewards[j].weight/totalWeight);
 			
-			huntResultsObjects.Add(obj);
+			huntResultsObjects.Add(resultObject);
 		}
 
 		UpdateState();
