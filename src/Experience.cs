@@ -19,8 +19,7 @@ public static class Experience
         if (dataVersion > 1)
             levelMultiplyer = levelMultiplyerV2;
 
-        int exp = (level - 1) * level * levelMultiplyer;
-        return exp;
+        return (level - 1) * level * levelMultiplyer;
     }
 
     public static int GetExpForNextLevel(int currentLevel, int dataVersion)
